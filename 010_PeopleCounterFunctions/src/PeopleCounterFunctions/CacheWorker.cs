@@ -1,0 +1,712 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Collections;
+using System.Collections.Generic;
+using System.Xml;
+using System.Windows.Forms;
+using System.Security;
+using System.Runtime.InteropServices;
+
+using Blowfish_NET;
+using DateStringConverter;
+using XmlFunctions;
+
+namespace PeopleCounterFunctions
+{
+    public partial class CacheWorker
+    {
+        #region Fields
+
+        /// <summary>
+        /// Both folder paths are stored with a trailing separator.
+        /// </summary>
+        private string m_reportsFolder;
+        private string m_cacheFolder;
+
+        #endregion Fields
+
+        #region Properties
+
+        public string CacheFolder
+        {
+            get
+            {
+                return m_cacheFolder;
+            }
+        }
+
+        #endregion Properties
+
+        #region Constructors
+
+        public CacheWorker(string reportsFolder)
+        {
+            m_reportsFolder = XmlFunctions.XmlFunctions.AddLastSlashToFolderPath(reportsFolder);
+
+            InitCacheFolder();
+        }
+
+        /// <summary>
+        /// Takes the reports folder from the office settings instead of a caller.
+        /// </summary>
+        public CacheWorker()
+        {
+            OfficeSettings office = null;
+            office = OfficeSettingsFactory.Create();
+            m_reportsFolder = XmlFunctions.XmlFunctions.AddLastSlashToFolderPath(office.ReportFolder);
+
+            InitCacheFolder();
+        }
+        #endregion Constructors
+
+        #region Methods
+
+        public void InitCacheFolder()
+        {
+            string md5str;
+            string fullPath = null;
+
+            md5str = null;
+
+            fullPath = Path.GetFullPath(m_reportsFolder);
+
+            // The separator is added before hashing, so a path with or without one maps to the
+            // same cache subfolder. Each reports folder gets its own cache.
+            md5str = fullPath.GetHashCode().ToString();
+
+            m_cacheFolder = Path.Combine(ResourcesDepository.GetString("CacheFolder"), md5str);
+        }
+
+        //Проверяет, существуют ли dat'файлы
+        public bool AreDatFilesExist()
+        {
+            // Only a null result counts as missing; an empty list still gives true.
+            bool areDatFilesExist;
+            ArrayList datFilesArray = null;
+
+            datFilesArray = GetDatFilesArray(m_reportsFolder);
+            if (datFilesArray == null)
+                areDatFilesExist = false;
+            else
+                areDatFilesExist = true;
+
+            return areDatFilesExist;
+        }
+
+        /// <summary>
+        /// Returns false with an empty list when the cache folder or XML is missing, unreadable,
+        /// lists no File entries or was written under other passwords. Returns false with items
+        /// when only some spans need rebuilding, and true when nothing differs.
+        /// </summary>
+        public bool IsCacheUpToDate(ref List<NewReportItem> recreateList, IWaitClient waitForm)
+        {
+            bool isUpToDate;
+
+            DirectoryInfo cacheFolder = null;
+
+            string xmlCachePath;
+            FileInfo xmlCacheFile = null;
+            string xmlTxt;
+
+            XmlDocument xml = null;
+            XmlNodeList xmlFiles = null;
+
+            Exception exception = null;
+
+            try
+            {
+                cacheFolder = new DirectoryInfo(m_cacheFolder);
+
+                if (!cacheFolder.Exists)
+                {
+                    recreateList.Clear();
+                    isUpToDate = false;
+
+                    return isUpToDate;
+                }
+
+                xmlCachePath = Path.Combine(m_cacheFolder, ResourcesDepository.GetString("CacheXmlFilename"));
+                xmlCacheFile = new FileInfo(xmlCachePath);
+
+                if (!xmlCacheFile.Exists)
+                {
+                    recreateList.Clear();
+                    isUpToDate = false;
+
+                    return isUpToDate;
+                }
+
+                xmlTxt = File.ReadAllText(xmlCachePath);
+
+                xml = new XmlDocument();
+                xml.LoadXml(xmlTxt);
+
+                xmlFiles = xml.SelectNodes("/Cache/OriginalFiles/File");
+                // The password check runs only when the cache lists at least one file.
+                if (xmlFiles.Count == 0 || WerePasswordsChanged(xml))
+                {
+                    recreateList.Clear();
+                    isUpToDate = false;
+
+                    return isUpToDate;
+                }
+
+                // Items already in recreateList are kept and packed together with the new ones.
+                CreateNewReportsList(ref recreateList, xmlFiles, xml, waitForm);
+            }
+            catch (Exception ex)
+            {
+                // Any failure reading or parsing the cache means a full rebuild, not partial
+                // results.
+                exception = ex;
+                Log.UpdateDevLog("Error in Utilities::IsCacheUpToDate 2 " + exception.Message);
+                recreateList.Clear();
+                isUpToDate = false;
+
+                return isUpToDate;
+            }
+
+            if (recreateList.Count != 0)
+                isUpToDate = false;
+            else
+                isUpToDate = true;
+
+            return isUpToDate;
+        }
+
+        public void ClearCache(ref List<NewReportItem> recreateList)
+        {
+            DirectoryInfo cacheFolderInfo = null;
+
+            cacheFolderInfo = new DirectoryInfo(m_cacheFolder);
+
+            if (!cacheFolderInfo.Exists)
+            {
+                return;
+            }
+
+            // Recursive delete removes every cached file and subfolder.
+            cacheFolderInfo.Delete(true);
+        }
+
+        public ArrayList GetDatCacheFilesArray()
+        {
+            int i, j;
+            ArrayList dataCacheFilesArray = null;
+            FileStruct tagDatCache = null;
+            FileParameters parameters = null;
+            string[] linesArray = null;
+            Exception exception = null;
+
+            dataCacheFilesArray = GetDatFilesArray(m_cacheFolder);
+
+            for (i = 0; i < dataCacheFilesArray.Count; i++)
+            {
+                tagDatCache = (FileStruct)dataCacheFilesArray[i];
+                for (j = 0; j < tagDatCache.m_files.Count; j++)
+                {
+                    parameters = (FileParameters)tagDatCache.m_files[j];
+                    try
+                    {
+                        // Counts come from a side file named after the data file plus ".count":
+                        // first line in, second line out. With fewer than two lines the counts
+                        // keep their earlier values.
+                        if (File.Exists(parameters.m_name + ".count"))
+                        {
+                            linesArray = File.ReadAllLines(parameters.m_name + ".count");
+                            if (linesArray != null && linesArray.Length >= 2)
+                            {
+                                parameters.m_CountIn = Convert.ToInt32(linesArray[0]);
+                                parameters.m_CountOut = Convert.ToInt32(linesArray[1]);
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A bad count file is logged and skipped, so the other files are still
+                        // read.
+                        exception = ex;
+                        Log.UpdateDevLog("Error in StatisticsThread::GetDatCacheFilesArray " + exception.Message);
+                    }
+                }
+            }
+
+            return dataCacheFilesArray;
+        }
+
+        public void CreateNewCacheForDBFilling()
+        {
+            int i;
+            string[] fileNamesArray = null;
+            List<NewReportItem> recreateList = null;
+
+            fileNamesArray = Directory.GetFiles(m_reportsFolder, "*.dat");
+
+            if (fileNamesArray.Length == 0)
+            {
+                // An empty reports folder is an error here, not an empty cache.
+                throw new ApplicationException(ResourcesDepository.GetString("ReportsFolderIsEmpty"));
+            }
+            
+
+            recreateList = new List<NewReportItem>();
+
+            for (i = 0; i < fileNamesArray.Length; i++)
+            {
+                AddNewReportItem(ref recreateList, fileNamesArray[i]);
+            }
+
+            // Packing merges overlapping spans of the same tag before the cache is rebuilt.
+            PackRecreateList(ref recreateList);
+            TrunkDates(ref recreateList);
+            
+            // No progress window here, so a client that ignores progress is passed.
+            RecreateCache(ref recreateList, new FakeWaitClient());
+        }
+
+        /// <summary>
+        /// Adds spans for files listed in the cache XML but no longer among the .dat files, and for
+        /// .dat files the XML does not list. Spans are then hour-rounded, merged per tag and
+        /// widened.
+        /// </summary>
+        private void CreateNewReportsList(ref List<NewReportItem> recreateList, XmlNodeList xmlFiles, XmlDocument xml, IWaitClient waitForm)
+        {
+            int i, j;
+            string inCachePath;
+
+            string fullFilename;
+
+            FileInfo[] datFiles = null;
+            List<FileInfo> filesList = null;
+            string currentXmlFilePath;
+
+            XmlNode node = null;
+
+            DirectoryInfo reportsFolder = null;
+            reportsFolder = new DirectoryInfo(m_reportsFolder);
+            datFiles = reportsFolder.GetFiles("*.dat");
+            filesList = new List<FileInfo>();
+
+            int datFilesLength = datFiles.Length;
+            for (i = 0; i < datFilesLength; i++)
+            {
+                filesList.Add(datFiles[i]);
+            }
+
+            for (i = 0; i < xmlFiles.Count; i++)
+            {
+                currentXmlFilePath = xmlFiles[i]["Path"].InnerText;
+                DateTime xmlFileLastModTime = DateStringConverter.DateStringConverter.GetDateTime(xmlFiles[i]["ModificationDate"].InnerText);
+
+                for (j = 0; j < filesList.Count; j++)
+                {
+                    fullFilename = filesList[j].FullName;
+
+                    // Paths must match exactly, in case and form, the FullName stored by
+                    // UpdateCacheXML.
+                    if (fullFilename == currentXmlFilePath)
+                    {
+                        filesList.RemoveAt(j);
+                        // Each .dat file is matched at most once, and what is left in filesList is
+                        // still unmatched.
+                        j--;
+
+                        // E.g. 10 .dat files with 4 still unmatched gives 60 percent.
+                        waitForm.SetPercentage((int)(100.0 * (1.0 - (double)(filesList.Count) / (double)datFilesLength)));
+
+                        break;
+                    }
+                }
+
+                // A match leaves j below Count, so only a cached path with no .dat file reaches
+                // here.
+                if (j == filesList.Count)
+                {
+                    AddNewReportItem(ref recreateList, currentXmlFilePath);
+                }
+            }
+
+            //Теперь можно проверить, все ли новые файлы есть в списке файлов, помещённых в кэш
+            int filesListCount = filesList.Count;
+            for (i = 0; i < filesListCount; i++)
+            {
+                inCachePath = filesList[i].FullName;
+                // A path containing an apostrophe is quoted with double quotes so the XPath
+                // literal stays valid.
+                if (inCachePath.IndexOf('\'') == -1)
+                    node = xml.SelectSingleNode(string.Format("/Cache/OriginalFiles/File[Path='{0}']", inCachePath));
+                else
+                    node = xml.SelectSingleNode(string.Format("/Cache/OriginalFiles/File[Path=\"{0}\"]", inCachePath));
+
+                if (node == null)
+                {
+                    AddNewReportItem(ref recreateList, inCachePath);
+                }
+
+                waitForm.SetPercentage((int)(100.0 * (1.0 - (double)(filesList.Count) / (double)datFilesLength)));
+            }
+
+            // Rounding comes first so that spans in the same or adjacent hours touch and merge
+            // when packed. Widening comes last so it does not cause extra merges.
+            RoundDates(ref recreateList);
+            PackRecreateList(ref recreateList);
+            EnlargeRightBorder(ref recreateList);
+        }
+
+        /// <summary>
+        /// The caller's list object is refilled in place, and item order may change.
+        /// </summary>
+        private void PackRecreateList(ref List<NewReportItem> recreateList)
+        {
+            int i;
+            List<NewReportItem> packList = null;
+            NewReportItem item = null;
+            packList = new List<CacheWorker.NewReportItem>();
+
+            for (i = 0; i < recreateList.Count; i++)
+            {
+                item = recreateList[i];
+                TryToPut(item, packList);
+            }
+
+            recreateList.Clear();
+            for (i = 0; i < packList.Count; i++)
+            {
+                recreateList.Add(packList[i]);
+            }
+        }
+
+        /// <summary>
+        /// Dates come from the file itself and the tag from its name without the folder.
+        /// </summary>
+        private void AddNewReportItem(ref List<NewReportItem> recreateList, string fileName)
+        {
+            NewReportItem item;
+            FileParameters currentParameters = null;
+            string tag = null;
+            item = null;
+
+            currentParameters = new FileParameters();
+            currentParameters.m_name = fileName;
+
+            Utilities.GetDatesForFile(currentParameters);
+
+            // The tag is read from the name without the folder.
+            tag = GetTag(XmlFunctions.XmlFunctions.GetFilename(fileName));
+
+            item = new NewReportItem();
+            item._start = currentParameters.m_startDate;
+            item._finish = currentParameters.m_finishDate;
+            item._tag = tag;
+
+
+            recreateList.Add(item);
+        }
+
+        private void TryToPut(NewReportItem item, List<NewReportItem> packList)
+        {
+            int containIndex = IsContainIntersect(item, packList);
+
+            if (containIndex != -1)
+            {
+                item = Intersect(item, packList[containIndex]);
+                packList.RemoveAt(containIndex);
+
+                // A merged span can overlap another packed span, so the result is re-placed.
+                // packList never holds two overlapping spans with the same tag.
+                TryToPut(item, packList); // нужно ставить именно сюда, так как у нас могут быть как непересечённые интервалы, так и интервалы с другими тегами
+            }
+            else
+            {
+                packList.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// Each password is followed by ", ", e.g. {"a","b"} gives "a, b, ". The cache stores this
+        /// exact string, so both sides must build it the same way.
+        /// </summary>
+        private string GetStringWithPasswords()
+        {
+            int i;
+            string result = null;
+            string[] passwordsArray = null;
+
+            result = null;
+            passwordsArray = Utilities.GetDecodePasswords();
+
+            result = "";
+            int passwordsArrayLength = passwordsArray.Length;
+            for (i = 0; i < passwordsArrayLength; i++)
+                result += passwordsArray[i] + ", ";
+
+            return result;
+        }
+
+        private bool WerePasswordsChanged(XmlDocument xml)
+        {
+            bool changed;
+
+            string passwordsBF;
+            Exception exception = null;
+            BlowfishSimple b;
+
+            string currentPasswords = GetStringWithPasswords();
+
+            b = null;
+            passwordsBF = "";
+
+            try
+            {
+                passwordsBF = xml.SelectSingleNode("/Cache/CachePasswords").InnerText;
+                if (!string.IsNullOrEmpty(passwordsBF))
+                {
+                    b = new BlowfishSimple(Utilities.GetEncodePassword(Utilities.PasswordType.SETTINGS_PASSWORD));
+                    // Decrypts with the same key type that GetCacheXMLTemplate uses to encrypt.
+                    passwordsBF = b.Decrypt(passwordsBF);
+                }
+            }
+            catch (Exception ex)
+            {
+                exception = ex;
+                Log.UpdateDevLog("Error in Utilities::IsCacheUpToDate " + exception.Message);
+                // A missing node or failed decryption counts as an empty stored value.
+                passwordsBF = "";
+            }
+
+            changed = (passwordsBF != currentPasswords);
+
+            return changed;
+        }
+
+        private XmlDocument GetCacheXMLTemplate()
+        {
+            string passwordsBF = null;
+
+            XmlDocument xmlToCreate;
+            string cacheDate;
+            BlowfishSimple b;
+
+            b = null;
+            xmlToCreate = null;
+
+            passwordsBF = GetStringWithPasswords();
+
+            // Stored encrypted so WerePasswordsChanged can compare it with the current passwords.
+            b = new BlowfishSimple(Utilities.GetEncodePassword(Utilities.PasswordType.SETTINGS_PASSWORD));
+            passwordsBF = b.Encrypt(passwordsBF);
+
+            DateTime now = DateTime.Now;
+            cacheDate = DateStringConverter.DateStringConverter.GetCurrentFormattedTime(now);
+
+            cacheDate = string.Format("<Cache><CacheDate>{0}</CacheDate><CachePasswords>{1}</CachePasswords><OriginalFiles></OriginalFiles></Cache>", cacheDate, passwordsBF);
+
+            xmlToCreate = new XmlDocument();
+            xmlToCreate.LoadXml(cacheDate);
+
+            return xmlToCreate;
+        }
+
+        /// <summary>
+        /// tagDatFiles must point to a valid file list. Every listed file gets a File node with its
+        /// full path and its creation and write times.
+        /// </summary>
+        private unsafe void UpdateCacheXML(XmlDocument cacheXml, FileStructUnmanaged** tagDatFiles)
+        {
+            int i;
+            string curFileName = null;
+            int filesCount;
+            XmlNode tempNode;
+            string fileNodeInnerXml;
+            DateTime lastModTime, creationTime;
+            tempNode = null;
+
+            filesCount = (int)((FileListUnmanaged*)*tagDatFiles)[0].datafile_count;
+            for (i = 0; i < filesCount; i++)
+            {
+                curFileName = new string(((DataFileUnmanaged*)((FileListUnmanaged*)*tagDatFiles)[0].files)[i].full_file_name);
+
+                lastModTime = File.GetLastWriteTime(curFileName);
+                creationTime = File.GetCreationTime(curFileName);
+
+                tempNode = cacheXml.CreateNode(XmlNodeType.Element, "File", null);
+
+                // Escaping keeps characters such as & and < in paths from breaking the XML. Dates
+                // use the same converter that CreateNewReportsList parses with.
+                fileNodeInnerXml = string.Format("<Path>{0}</Path><CreationDate>{1}</CreationDate><ModificationDate>{2}</ModificationDate>",
+                                                                SecurityElement.Escape(curFileName), DateStringConverter.DateStringConverter.GetCurrentFormattedTime(creationTime), DateStringConverter.DateStringConverter.GetCurrentFormattedTime(lastModTime));
+                tempNode.InnerXml = fileNodeInnerXml;
+
+                cacheXml["Cache"]["OriginalFiles"].AppendChild(tempNode);
+            }
+        }
+
+        /// <summary>
+        /// The tag is the lowercased part before the first underscore, e.g. "Entrance_01.dat" gives
+        /// "entrance". A name without an underscore makes Substring throw.
+        /// </summary>
+        private string GetTag(string filename)
+        {
+            string tag = null;
+
+            tag = filename.Substring(0, filename.IndexOf('_'));
+            tag = tag.ToLower();
+
+            return tag;
+        }
+
+        /// <summary>
+        /// E.g. 10:20:15–12:40:30 becomes 10:00:00–13:00:00. A finish already on the hour stays.
+        /// </summary>
+        private void RoundDates(ref List<NewReportItem> recreateList)
+        {
+            if (recreateList == null)
+                return;
+
+            for (int i = 0; i < recreateList.Count; i++)
+            {
+                DateTime temp;
+
+                //Округляем start вниз до ближайшего часа
+                temp = recreateList[i]._start.AddMinutes(-recreateList[i]._start.Minute);
+                recreateList[i]._start = temp;
+                temp = recreateList[i]._start.AddSeconds(-recreateList[i]._start.Second);
+                recreateList[i]._start = temp;
+
+                if (recreateList[i]._finish.Minute != 0 || recreateList[i]._finish.Second != 0)
+                {
+                    //Округляем finish вверх до ближайшего часа
+                    temp = recreateList[i]._finish.AddMinutes(-recreateList[i]._finish.Minute);
+                    recreateList[i]._finish = temp;
+                    temp = recreateList[i]._finish.AddSeconds(-recreateList[i]._finish.Second);
+                    recreateList[i]._finish = temp;
+                    temp = recreateList[i]._finish.AddHours(1);
+                    recreateList[i]._finish = temp;
+                }
+            }
+        }
+
+        /// <summary>
+        /// E.g. finish 13:00:00 becomes 13:59:59.
+        /// </summary>
+        private void EnlargeRightBorder(ref List<NewReportItem> recreateList)
+        {
+            if (recreateList == null)
+                return;
+
+            for (int i = 0; i < recreateList.Count; i++)
+            {
+                DateTime temp;
+
+                temp = recreateList[i]._finish.AddMinutes(59);
+                recreateList[i]._finish = temp;
+                temp = recreateList[i]._finish.AddSeconds(59);
+                recreateList[i]._finish = temp;
+            }
+        }
+
+        /// <summary>
+        /// Both ends are inclusive.
+        /// </summary>
+        private bool IsDateInRange(DateTime date, DateTime start, DateTime finish)
+        {
+            bool isInRange;
+            if (date.CompareTo(start) >= 0 && date.CompareTo(finish) <= 0)
+            {
+                isInRange = true;
+            }
+            else
+            {
+                isInRange = false;
+            }
+
+            return isInRange;
+        }
+
+        /// <summary>
+        /// Touching ends count as intersecting, e.g. 10:00–11:00 and 11:00–12:00, so adjacent hours
+        /// merge.
+        /// </summary>
+        private bool IsIntervalsIntersected(DateTime interval1Start, DateTime interval1End, DateTime interval2Start, DateTime interval2End)
+        {
+            bool isIntersected;
+
+            if (IsDateInRange(interval1Start, interval2Start, interval2End) || IsDateInRange(interval1End, interval2Start, interval2End) ||
+                IsDateInRange(interval2Start, interval1Start, interval1End) || IsDateInRange(interval2End, interval1Start, interval1End))
+            {
+                isIntersected = true;
+            }
+            else
+            {
+                isIntersected = false;
+            }
+
+            return isIntersected;
+        }
+
+        /// <summary>
+        /// Returns the first same-tag item whose span overlaps, or -1. Tags are compared exactly.
+        /// </summary>
+        private int IsContainIntersect(NewReportItem item, List<NewReportItem> packList)
+        {
+            int containIndex;
+
+            for (int i = 0; i < packList.Count; i++)
+            {
+                if (packList[i]._tag == item._tag)
+                {
+                    DateTime packListItemStart = packList[i]._start;
+                    DateTime packListItemEnd = packList[i]._finish;
+                    DateTime itemStart = item._start;
+                    DateTime itemEnd = item._finish;
+
+                    if (IsIntervalsIntersected(packListItemStart, packListItemEnd, itemStart, itemEnd))
+                    {
+                        containIndex = i;
+
+                        return containIndex;
+                    }
+                }
+            }
+
+            containIndex = -1;
+
+            return containIndex;
+        }
+
+        /// <summary>
+        /// Returns the span covering both items, e.g. 10–12 and 11–14 give 10–14. The tag comes
+        /// from item1, and callers pass only equal tags.
+        /// </summary>
+        private NewReportItem Intersect(NewReportItem item1, NewReportItem item2)
+        {
+            NewReportItem intersection = null;
+            intersection = new NewReportItem();
+            if (item1._start.CompareTo(item2._start) < 0)
+                intersection._start = item1._start;
+            else
+                intersection._start = item2._start;
+
+            if (item1._finish.CompareTo(item2._finish) > 0)
+                intersection._finish = item1._finish;
+            else
+                intersection._finish = item2._finish;
+
+            intersection._tag = item1._tag;
+
+            return intersection;
+        }
+        #endregion Methods
+
+        #region NewReportItem Class
+        public class NewReportItem
+        {
+            public string _tag;
+            public DateTime _start;
+            public DateTime _finish;
+        }
+        #endregion NewReportItem class
+    }
+}

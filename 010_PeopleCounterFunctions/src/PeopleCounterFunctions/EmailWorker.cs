@@ -1,0 +1,527 @@
+using System;
+using System.Collections;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Data;
+using System.Reflection;
+using System.Text;
+using System.Security.Cryptography;
+using System.Net.Mail;
+using System.Net.Mime;
+using System.Text.RegularExpressions;
+using PopEngine;
+
+namespace PeopleCounterFunctions
+{
+    public partial class EmailWorker
+    {
+        /// <summary>
+        /// Sends one message built from the stored report settings, retrying the send; returns true
+        /// only when a send succeeded. Any failure is logged and returns false rather than
+        /// throwing.
+        /// </summary>
+        public static bool SendEmail(String to, String subject, String body, string[] attachmentsPaths)
+        {
+            SmtpClient smtp = null;
+
+            try
+            {
+                String from = XmlFunctions.GetXMLParameter("/CounterParameters/Reports/Email/From");
+                String smtpString = XmlFunctions.GetXMLParameter("/CounterParameters/Reports/Email/SMTPServer");
+                Boolean authenticationNeeded = true;
+                bool isSSL = true;
+                try
+                {
+                    // Convert.ToBoolean throws on anything but "True"/"False" (any case) and
+                    // returns false on null, so an unreadable flag aborts the whole send.
+                    authenticationNeeded = Convert.ToBoolean(XmlFunctions.GetXMLParameter("/CounterParameters/Reports/Email/Authentication"));
+                    isSSL = Convert.ToBoolean(XmlFunctions.GetXMLParameter("/CounterParameters/Reports/Email/EnableSSL"));
+                }
+                catch (Exception ex1)
+                {
+                    Log.UpdateDevLog("Error in Utilities::SendEmail " + ex1.Message);
+                    return false;
+                }
+                String username = XmlFunctions.GetXMLParameter("/CounterParameters/Reports/Email/Username");
+                String password = XmlFunctions.GetXMLParameter("/CounterParameters/Reports/Email/Password");
+                // All five settings must be present even when authentication is off and the
+                // username and password go unused.
+                if (((from == null) || (to == null)) || ((smtpString == null) || (username == null)) || (password == null))
+                {
+                    return false;
+                }
+                MailMessage mail = new MailMessage(from, to, subject, body);
+
+                if (attachmentsPaths != null)
+                {
+                    int numOfAttach = attachmentsPaths.Length;
+                    ContentDisposition cd;
+                    for (int i = 0; i < numOfAttach; i++)
+                    {
+                        // Each path must name a readable file; a bad path throws here and is
+                        // caught by the outer handler, so no message is sent.
+                        Attachment att = new Attachment(attachmentsPaths[i]);
+                        cd = att.ContentDisposition;
+                        cd.CreationDate = File.GetCreationTime(attachmentsPaths[i]);
+                        cd.ModificationDate = File.GetLastWriteTime(attachmentsPaths[i]);
+                        cd.ReadDate = File.GetLastAccessTime(attachmentsPaths[i]);
+                        mail.Attachments.Add(att);
+                    }
+                }
+                smtp = new SmtpClient(smtpString);
+                if (authenticationNeeded)
+                {
+                    smtp.Credentials = new NetworkCredential(username, password);
+
+                    // SSL is set only on the authenticated path; without authentication EnableSsl
+                    // keeps the SmtpClient default.
+                    if (isSSL)
+                    {
+                        smtp.EnableSsl = true;
+                    }
+                    else
+                    {
+                        smtp.EnableSsl = false;
+                    }
+                }
+                else
+                {
+                    // Without authentication the process's own Windows credentials are offered to
+                    // the server.
+                    smtp.Credentials = CredentialCache.DefaultNetworkCredentials;
+                }
+                DropLocalHostNameField(ref smtp);
+                // A missing or non-numeric attempt count throws and falls to the outer catch; zero
+                // or a negative count skips the loop, and because exceptionOccured starts true the
+                // result is false.
+                int maxAttempts = Convert.ToInt32(XmlFunctions.GetXMLParameter("/CounterParameters/Reports/Email/NumberOfAttempts"));
+                Boolean exceptionOccured = true;
+                // Stops on the first success, after maxAttempts tries, or when
+                // Utilities.stopWorking is raised.
+                for (int i = 0; i < maxAttempts && exceptionOccured && !Utilities.stopWorking; i++)
+                {
+                    // Cleared before each try so only the last attempt decides the result.
+                    exceptionOccured = false;
+                    if (i > 0)
+                    {
+                        // Waits about 10 seconds between attempts, in one-second steps so that a
+                        // stop request ends the wait within a second. With 3 attempts a failing
+                        // send takes at least 20 seconds.
+                        for (int j = 0; j < 10 && !Utilities.stopWorking; j++)
+                        {
+                            System.Threading.Thread.Sleep(1000);
+                        }
+                    }
+                    try
+                    {
+                        smtp.Send(mail);
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.UpdateDevLog("Error in Utilities::SendEmail 2 " + ex.Message);
+                        exceptionOccured = true;
+                    }
+                }
+                // Also true when stopWorking ended the loop before any attempt succeeded.
+                if (exceptionOccured)
+                {
+                    return false;
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.UpdateDevLog("Error in Utilities::SendEmail 3 " + ex.Message);
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Same client setup as SendEmail with caller-supplied settings and a single attempt; the
+        /// exception text is handed back through errorMessage. errorMessage is left unchanged when
+        /// a required value is empty.
+        /// </summary>
+        public static bool SendTestEmail(String from, String to, String smtpServer, Boolean auth, Boolean ssl,
+                                            String username, String password, ref String errorMessage)
+        {
+            SmtpClient smtp = null;
+
+            try
+            {
+                if (String.IsNullOrEmpty(from) || String.IsNullOrEmpty(to) || String.IsNullOrEmpty(smtpServer) ||
+                    String.IsNullOrEmpty(username) || String.IsNullOrEmpty(password))
+                {
+                    return false;
+                }
+                MailMessage mail = new MailMessage(from, to,
+                    ResourcesDepository.GetString("TestMessageSubject"), ResourcesDepository.GetString("TestMessageBody"));
+
+                smtp = new SmtpClient(smtpServer);
+                if (auth)
+                {
+                    smtp.Credentials = new NetworkCredential(username, password);
+
+                    if (ssl)
+                    {
+                        smtp.EnableSsl = true;
+                    }
+                    else
+                    {
+                        smtp.EnableSsl = false;
+                    }
+                }
+                else
+                {
+                    smtp.Credentials = CredentialCache.DefaultNetworkCredentials;
+                }
+
+                DropLocalHostNameField(ref smtp);
+                smtp.Send(mail);
+            }
+            catch (Exception ex)
+            {
+                Log.UpdateDevLog("Error in Utilities::SendTestEmail " + ex.Message);
+                errorMessage = ex.Message;
+                return false;
+            }
+
+            return true;
+        }
+
+        public static void ConnectToEmailSaveAllAttachments()
+        {
+            MailboxParameters connectionParameters = MailboxParameters.LoadParameters();
+
+            // The connection is checked first so a wrong mailbox setting never creates the report
+            // folder.
+            if (IsConectionInvalid(connectionParameters))
+            {
+                return;
+            }
+
+
+            Directory.CreateDirectory(connectionParameters.reportFolder);
+
+
+            int ProcessNMails = 5;
+            while (ProcessBatchOfMails(connectionParameters, ProcessNMails)) ;
+
+
+            return;
+        }
+
+
+
+
+        /// <summary>
+        /// Reflection on SmtpClient's non-public fields: if exactly one field named "localHostName"
+        /// or "clientDomain" exists, its value becomes "1". Nothing changes when none or both are
+        /// found, and errors are only logged.
+        /// </summary>
+        private static void DropLocalHostNameField(ref SmtpClient smtp)
+        {
+            object[] objects = new object[2]
+			{
+			"localHostName",
+			"clientDomain"
+			};
+            MemberInfo[] miArray = null;
+
+            Type t = null;
+            t = smtp.GetType();
+
+            Exception ex1 = null;
+            BindingFlags bFlags = BindingFlags.Instance | BindingFlags.NonPublic;
+
+            try
+            {
+                //Pull out all of the specified nonpublic fields
+                miArray = t.FindMembers(MemberTypes.Field,
+                                       BindingFlags.Instance | BindingFlags.NonPublic,
+                                       new MemberFilter(Module1.Filter),
+                                       objects);
+                if ((miArray.Length == 1))
+                {
+                    FieldInfo holder = t.GetField(miArray[0].Name, BindingFlags.Instance | BindingFlags.NonPublic);
+                    holder.SetValue(smtp, "1");
+                }
+
+            }
+            catch (Exception ex)
+            {
+                ex1 = ex;
+                Log.UpdateDevLog("Error in Utilities::SendTestEmail::DropLocalHostNameField " + ex1.Message);
+            }
+
+        }
+
+        /// <summary>
+        /// Walks mail text lines. A line starting with "--" opens a part: the header lines that
+        /// follow, up to the first empty line, are joined with spaces, and a later "--" line
+        /// restarts the header. Then consecutive base64 lines are concatenated. Output holds pairs:
+        /// name, then base64 data.
+        /// </summary>
+        private static string[] FilterArray(string[] arr)
+        {
+            ArrayList imgArray = new ArrayList(arr.Length);
+            for (int i = 0; i < arr.Length; i++)
+                if (!String.IsNullOrEmpty(arr[i]) && arr[i].IndexOf("--") == 0)
+                {
+                    String str = arr[i];
+                    bool flag = false;
+                    // This loop also moves past the empty line that ends the header, so the data
+                    // scan starts on the next line.
+                    for (i++; !flag && i < arr.Length; i++)
+                        if (!String.IsNullOrEmpty(arr[i]) && arr[i].IndexOf("--") != 0)
+                            str += " " + arr[i];
+                        else if (String.IsNullOrEmpty(arr[i]))
+                            flag = true;
+                        else
+                            str = arr[i];
+                    StringBuilder sb = new StringBuilder("");
+                    for (flag = false; !flag && i < arr.Length; i++)
+                    {
+                        if (CheckBase64(arr[i]))
+                        {
+                            sb = sb.Append(arr[i]);
+                            continue;
+                        }
+                        flag = true;
+                        // Steps back so the outer loop's increment lands on the line that stopped
+                        // the scan.
+                        i--;
+                        break;
+                    }
+                    string name = ExtractValue(str, "name");
+                    // Falls back to "filename" when no "name" value is found. "name" also matches
+                    // inside "filename", so the first occurrence wins.
+                    if (String.IsNullOrEmpty(name))
+                        name = ExtractValue(str, "filename");
+                    // Parts without a name are dropped, so the output length is always even.
+                    if (!String.IsNullOrEmpty(name))
+                    {
+                        imgArray.Add(name);
+                        imgArray.Add(sb.ToString());
+                    }
+                }
+            return CvtFunctions.ConvertArrayToArrayOfStrings(imgArray.ToArray());
+        }
+        /// <summary>
+        /// True only for a non-empty line made solely of base64 characters and padding; whitespace
+        /// fails it.
+        /// </summary>
+        private static bool CheckBase64(string str)
+        {
+            if (String.IsNullOrEmpty(str))
+            {
+                return false;
+            }
+            string sbase64 = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/=";
+            for (int i = 0; i < str.Length; i++)
+            {
+                if (sbase64.IndexOf(str[i]) == -1)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+        /// <summary>
+        /// Decodes the first RFC 2047 encoded word found ("=?charset?B|Q?text?="); text around it
+        /// is discarded. Input without one comes back unchanged, and a bad charset or bad data logs
+        /// and returns null.
+        /// </summary>
+        private static string Decode(string codedString)
+        {
+            string ret = null;
+            Regex r = null;
+            Match m;
+            try
+            {
+                ret = codedString;
+                r = new Regex(@"=\?(?<enc>.+?)\?(?<type>\w{1})\?(?<text>.+?)\?=", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+                m = r.Match(codedString);
+                if (m.Success)
+                {
+                    string encoding = m.Groups["enc"].Value;
+                    Encoding enc = Encoding.GetEncoding(m.Groups["enc"].Value);
+                    string type = m.Groups["type"].Value.ToUpper();
+
+                    if (type == "B")
+                    {
+                        ret = enc.GetString(Convert.FromBase64String(m.Groups["text"].Value));
+                    }
+                    else
+                    {
+                        // Q text is split on "_", so each underscore yields a space and every word
+                        // is followed by one, leaving a trailing space. A word starting with "="
+                        // is read wholly as =XX hex bytes: "=C3=A9" gives bytes C3 and A9.
+                        string[] splitSymbols = { "_" };
+                        string[] words = m.Groups["text"].Value.Split(splitSymbols, StringSplitOptions.RemoveEmptyEntries);
+                        StringBuilder res = new StringBuilder();
+                        for (int i = 0; i < words.Length; i++)
+                        {
+                            if (!words[i].StartsWith("="))
+                            {
+                                res.Append(words[i]);
+                            }
+                            else
+                            {
+                                char[] splitSequenceSymbols = { '=' };
+                                char[] trimSymbols = { '=' };
+                                string[] normalWords = words[i].TrimStart(trimSymbols).Split(splitSequenceSymbols);
+                                byte[] letters = new byte[normalWords.Length];
+                                for (int j = 0; j < normalWords.Length; j++)
+                                {
+                                    letters[j] = Convert.ToByte(normalWords[j], 16);
+                                }
+                                res.Append(enc.GetString(letters));
+                            }
+                            res.Append(" ");
+                        }
+                        ret = res.ToString();
+                    }
+                }
+                return ret;
+            }
+            catch (Exception ex1)
+            {
+                Log.UpdateDevLog("Error in Utilities::Decode " + ex1.Message);
+                return null;
+            }
+        }
+        /// <summary>
+        /// Case-insensitive search for key, then "=", then a value that is either quoted or runs to
+        /// the next space. Returns "" when the key, "=" or a value is missing.
+        /// </summary>
+        static private string ExtractValue(string str, string key)
+        {
+            int nameIndex;
+            string lower_str = null;
+            int quote_pos, end;
+            string ret;
+
+            String tmp = null;
+            if (!String.IsNullOrEmpty(str) && !String.IsNullOrEmpty(key))
+            {
+                lower_str = str.ToLower();
+                string lower_key = key.ToLower();
+                nameIndex = lower_str.IndexOf(lower_key);
+                // Requires at least one character after the key.
+                if (nameIndex == -1 || nameIndex + key.Length >= lower_str.Length)
+                {
+                    return "";
+                }
+                nameIndex += key.Length;
+
+                nameIndex = lower_str.IndexOf("=", nameIndex);
+                if (nameIndex == -1 || nameIndex + 1 >= lower_str.Length)
+                {
+                    return "";
+                }
+                nameIndex += 1;
+                // find string in quotes
+                quote_pos = -1;
+                for (quote_pos = nameIndex; quote_pos < lower_str.Length; quote_pos++)
+                {
+                    if (lower_str[quote_pos] == '"')
+                        break;
+                    else
+                    {
+                        // if not white space then nothing in quotes
+                        if (lower_str[quote_pos] != ' ')
+                        {
+                            quote_pos = -1;
+                            break;
+                        }
+                    }
+                }
+
+                // Unquoted value: anything other than spaces after "=" makes the value run to the
+                // next space, with stray quotes removed.
+                if ((quote_pos == -1) && quote_pos < lower_str.Length)
+                {
+                    // skip white spaces
+                    while (nameIndex < lower_str.Length && lower_str[nameIndex] == ' ')
+                        nameIndex++;
+                    if (nameIndex < lower_str.Length)
+                    {
+                        // if we had any value for key
+                        end = nameIndex;
+                        while (end < lower_str.Length && lower_str[end] != ' ')
+                            end++;
+
+                        tmp = str.Substring(nameIndex, end - nameIndex);
+                        tmp = tmp.Replace("\"", "");
+                        ret = tmp;
+                    }
+                    else
+                    {
+                        ret = "";
+                    }
+                }
+                else if ((quote_pos + 1) < lower_str.Length)
+                {
+                    // find string in quotes
+                    end = lower_str.IndexOf("\"", quote_pos + 1) - 1;
+                    ret = str.Substring(quote_pos + 1, end - quote_pos);
+                }
+                else
+                {
+                    ret = "";
+                }
+            }
+            else
+            {
+                ret = "";
+            }
+            return ret;
+
+        }
+
+        /// <summary>
+        /// Tries a POP list with the stored settings: port 995 when secure, 110 otherwise. Returns
+        /// true when that fails; the handler is disconnected either way.
+        /// </summary>
+        private static bool IsConectionInvalid(MailboxParameters connectionParameters)
+        {
+            PopHandler popHandler = null;
+
+            if (connectionParameters.secureConnection)
+            {
+                popHandler = new PopHandler(connectionParameters.popServer, 995, connectionParameters.username, connectionParameters.password,
+                connectionParameters.secureConnection, connectionParameters.timeout);
+            }
+            else
+            {
+                popHandler = new PopHandler(connectionParameters.popServer, 110, connectionParameters.username, connectionParameters.password,
+                connectionParameters.secureConnection, connectionParameters.timeout);
+            }
+            try
+            {
+                try
+                {
+                    popHandler.GetList();
+                }
+                catch (Exception)
+                {
+                    Log.UpdateDevLog("Error: Invalid POP connection settings");
+                    return true;
+                }
+            }
+            finally
+            {
+                if (popHandler != null)
+                {
+                    popHandler.Disconnect();
+                }
+            }
+
+            return false;
+        }
+
+
+    }
+}

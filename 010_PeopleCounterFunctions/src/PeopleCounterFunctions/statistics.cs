@@ -1,0 +1,849 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Collections;
+using System.Windows.Forms;
+using Blowfish_NET;
+using System.Drawing.Drawing2D;
+using System.Text.RegularExpressions;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Logger;
+
+namespace PeopleCounterFunctions
+{
+	public class UnmanagedQuery
+	{
+	   public UnmanagedQuery()
+	   {
+	   }
+	}
+
+	
+	public partial class StatisticsThread
+	{
+		UpdateReportProgressDelegate updateReportProgress = null;
+		ReportCompleteDelegate reportComplete = null;
+		SetReportDelegateMulticam setReport = null;
+		ReportSendingCompleteDelegate reportSendingComplete = null;
+		public ValueType dateStatistics;
+		private ValueType startDate, endDate;
+		private bool isAll;
+		private uint index;
+		private string reportContent;
+		private int sendBufferSize = 1024*1024*10;
+		private int nCountIn;
+		private int nCountOut;
+		private bool dataAccurate;
+		private bool stopReportGenerating;
+		private bool m_considerIngoing, m_considerOutgoing;
+		string dayStatisticsIn;
+		string dayStatisticsOut;
+		public int m_camIndex;
+		static bool ignoreUnsuccessfulOpening;
+
+		// following data should be shared by both multicam and single cam counters
+		string[] m_dayReportIn, m_dayReportOut;
+
+		public StatisticsThread(): base()
+		{
+			dayStatisticsIn = "";
+			dayStatisticsOut = "";
+			dateStatistics = null;
+			startDate = endDate = null;
+			reportContent = "";
+			nCountIn = 0;
+			dataAccurate = true;
+			updateReportProgress = null;
+			reportComplete = null;
+			setReport = null;
+			reportSendingComplete = null;
+			stopReportGenerating = false;
+			m_dayReportIn = null;
+			m_dayReportOut = null;
+			isAll = false;
+		    index = 0;
+		    m_considerIngoing = true;
+		    m_considerOutgoing = true;
+		}
+
+		//multicam-specific function
+		public void SetSelectedCamIndex(bool _isAll, uint _index)
+		{
+			isAll = _isAll;
+			index = _index;
+		}
+
+		//multicam-specific function
+		static public ArrayList GetObjectsNumbers(string folder)
+		{
+			DirectoryInfo dr = null;
+			FileInfo[] fi = null;
+			ArrayList al = null;
+			int i;
+			int iobjects;
+			string obj = null;
+			Exception ex = null;
+
+			try
+			{
+				dr = new DirectoryInfo(folder);
+				fi = dr.GetFiles("*.dat");
+				iobjects = fi.Length;
+				al = new ArrayList();
+				if (iobjects>0)
+				{
+					for (i=0; i<iobjects; ++i)
+					{
+						obj = fi[i].Name;
+						// File names must start with a numeric id before the first '_'; a name
+						// without '_' or with a non-numeric prefix throws, and the ids collected
+						// so far are returned.
+						obj = obj.Substring(0,obj.IndexOf('_'));
+						int id = Convert.ToInt32(obj);
+						bool bFound = false;
+						for (int j=0; j<al.Count; ++j)
+						{
+							if (id == (int)al[j])
+								bFound = true;
+						}
+						if (!bFound)
+						{
+							al.Add(id);
+						}
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::GetObjectsNumbers " + ex.Message);
+			}
+			// On an error al may be null (if the directory lookup failed) or hold the ids found
+			// before the failing file.
+			return al;
+		}
+
+		//multicam-specific function
+		static public int GetLatestReportIndex(ArrayList _files, DateTime _date, string _tag)
+		{
+			// If several files of the tag cover the date, the last matching index wins; -1 means
+			// none cover it or the tag is absent.
+			int idx = -1;
+			for (int i = 0; i < _files.Count; ++i)
+			{
+				FileStruct f = null;
+				f = (FileStruct)_files[i];
+				if( f.m_tag == _tag )
+				{
+					for( int j=0; j<f.m_files.Count; ++j )
+					{
+						if (((FileParameters)f.m_files[j]).m_startDate.CompareTo(_date) <= 0 && ((FileParameters)f.m_files[j]).m_finishDate.CompareTo(_date) >= 0)
+						{
+							idx = j;
+						}
+					}
+					// Only the first FileStruct with the matching tag is searched.
+					break;
+				}
+			}
+			return idx;
+		}
+
+		//multicam-specific fn
+		static public bool GetDatesArraysFromFile( FileParameters _file, ArrayList _start, ArrayList _finish)
+		{
+			string str = null;
+			int offset;
+			string fd = null;
+			int next;
+			Exception ex = null;
+			bool bRet;
+
+			try
+			{
+				str = GetFileContent(_file.m_name, false);
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::GetDatesArraysFromFile " + ex.Message);
+				bRet = false;
+				return bRet;
+			}
+			if (str == null)
+			{
+				return false;
+			}
+			// Appending "\r\n" when it is missing makes the last line end in '\n', so the loop
+			// below also reads it.
+			if(!string.IsNullOrEmpty(str) && str.LastIndexOf( "\r\n" ) != str.Length - 2 )
+			{
+				str += "\r\n";
+			}
+			offset = str.IndexOf("\n");
+			// A first line shorter than 30 characters is treated as a data line, so scanning
+			// starts at offset 0 and that line is parsed too; a longer first line is skipped as a
+			// header.
+			if (offset < 30)
+			{
+				offset = 0;
+			}
+			while(true)
+			{
+				next = str.IndexOf("\n", offset+1);
+				if (next == -1)
+				{
+					break;
+				}
+				// At offset 0 there is no preceding '\n' to skip, so the substring starts at 0;
+				// its length next-offset-1 drops the character before '\n'.
+				if (offset == 0)
+				{
+					fd = str.Substring(0, next-offset-1);
+				}
+				else
+				{
+					fd = str.Substring(offset+1,next-offset-1);
+				}
+				// A 20-character line is a start stamp (19-character date plus one trailing
+				// character, such as the '\r' before '\n'); anything longer is a finish line whose
+				// first 19 characters hold the date. Shorter lines are ignored.
+				if (fd.Length == 20)
+				{
+					_start.Add(DateStringConverter.GetDateTime(fd));
+				}
+				else if (fd.Length>20)
+				{
+					_finish.Add(DateStringConverter.GetDateTime(fd.Substring(0,19)));
+				}
+				offset = next;
+			}
+			bRet = true;
+			return bRet;
+		}
+
+		/// <summary>
+		/// reads file to stirng
+		/// </summary>
+		static public string GetFileContent(string filename, bool useEncodePassword)
+		{
+			string decoded;
+			string[] passwords;
+			int i;
+			BlowfishSimple[] enc;
+			string str = null;
+			Exception ex = null;
+
+			passwords = null;
+			enc = null;
+			decoded = null;
+			str = null;
+
+			try
+			{
+				if (File.Exists(filename))
+				{
+					str = File.ReadAllText(filename);
+				}
+				else
+				{
+					//not necessarily error
+					return null;
+				}
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::GetFileContent " + ex.Message);
+				return null;
+			}
+
+			passwords = Utilities.GetDecodePasswords();
+			if (useEncodePassword)
+			{
+				// The report encode password goes last, so the decode passwords are always tried
+				// before it.
+				Array.Resize(ref passwords, passwords.Length + 1);
+				passwords[passwords.Length - 1] = Utilities.GetEncodePassword(Utilities.PasswordType.REPORTS_PASSWORD);
+			}
+			// This check comes after the resize, so passwords must not be null when
+			// useEncodePassword is true, or the resize reads its Length first.
+			if (passwords == null || passwords.Length == 0)
+			{
+				throw new ApplicationException(ResourcesDepository.GetString("NoPassword"));
+			}
+
+			enc=new BlowfishSimple[passwords.Length];
+			for (i = 0; i < enc.Length; ++i)
+			{
+				enc[i] = new BlowfishSimple(passwords[i]);
+			}
+
+			if(!string.IsNullOrEmpty( str ))
+			{
+				decoded = null;
+				// Each password is tried in turn, and the first whose output contains a date-time
+				// stamp wins. If none match, i equals enc.Length after the loop.
+				for( i = 0; i < enc.Length; ++i )
+				{
+					decoded = enc[i].Decrypt(str);
+					if (IsReportContentValid(decoded))
+					{
+						break;
+					}
+				}
+				if( i == enc.Length )
+				{
+					return HandleUnsuccessfulOpening(filename);
+				}
+				else
+				{
+					if(!string.IsNullOrEmpty( decoded ) && decoded.LastIndexOf( "\r\n" ) != decoded.Length - 2 )
+					{
+						decoded += "\r\n";
+					}
+					return decoded;
+				}
+			}
+			// Empty or missing files return null, the same as a file whose password was not found
+			// and ignored.
+			return null;
+		}
+
+		public string GetDayStatistics()
+		{
+			string str = dayStatisticsIn;
+			return str;
+		}
+
+		public void SetDaysStatisticsArray(string[] _dayReportIn, string[] _dayReportOut)
+		{
+			// Both copies are sized by _dayReportIn, so _dayReportOut must be at least as long.
+			m_dayReportIn = new string[_dayReportIn.Length];
+			m_dayReportOut = new string[_dayReportIn.Length];
+			for (int i = 0; i < _dayReportIn.Length; ++i)
+			{
+				if (_dayReportIn[i] != null)
+				{
+					m_dayReportIn[i] = (string) _dayReportIn[i].Clone ();
+				}
+				else
+				{
+					m_dayReportIn[i] = null;
+				}
+				if (_dayReportOut[i] != null)
+				{
+					m_dayReportOut[i] = (string) _dayReportOut[i].Clone ();
+				}
+				else
+				{
+					m_dayReportOut[i] = null;
+				}
+			}
+		}
+
+		public string GetDayStatisticsOut()
+		{
+			string str = dayStatisticsOut;
+			return str;
+		}
+
+		public string GetPeriodStatistics()
+		{
+			string str = null;
+
+			Monitor.Enter (this);
+			str = reportContent;
+			Monitor.Exit (this);
+
+			return str;
+		}
+
+		public void SetPeriodStatistics(string stats)
+		{
+			Monitor.Enter (this);
+			reportContent = stats;
+			Monitor.Exit (this);
+		}
+
+		public void SetReportGenerationCallbacks(UpdateReportProgressDelegate _updateReportProgress, ReportCompleteDelegate _reportComplete, SetReportDelegateMulticam _setReport, ReportSendingCompleteDelegate _reportSendingComplete)
+		{
+			Monitor.Enter (this);
+			updateReportProgress = _updateReportProgress;
+			reportComplete = _reportComplete;
+			setReport = _setReport;
+			reportSendingComplete = _reportSendingComplete;
+			Monitor.Exit (this);
+		}
+
+		public int GetNumberOfPeopleOverPeriod()
+		{
+			int num = nCountIn;
+			return num;
+		}
+
+		public int GetNumberOfPeopleOverPeriodOut()
+		{
+			int num = nCountOut;
+			return num;
+		}
+
+		public void SetNumberOfPeopleOverPeriod(int num)
+		{
+			nCountIn = num;
+		}
+
+		public void SetNumberOfPeopleOverPeriodOut(int num)
+		{
+			nCountOut = num;
+		}
+
+		public bool IsDataAccurate()
+		{
+			bool isAccurate = dataAccurate;
+			return isAccurate;
+		}
+
+		public void SaveStatistics()
+		{
+			SaveStatisticsMethod();
+		}
+
+		public bool SaveStatisticsMethod()
+		{
+			string passphrase = null;
+			ValueType datestamp = DateTime.Now;
+			string filename = null, filenameOut = null;
+			StreamWriter file = null, fileOut = null;
+			Exception ex = null, exout = null;
+			BlowfishSimple encoder=null;
+
+
+			// Every return path below must call Monitor.Exit, since no finally block releases the
+			// lock.
+			Monitor.Enter (this);
+
+			passphrase = Utilities.GetEncodePassword(Utilities.PasswordType.DATA_PASSWORD);
+			if (string.IsNullOrEmpty(passphrase))
+			{
+				Monitor.Exit (this);
+				return false;
+			}
+
+			if (dateStatistics != null)
+			{
+				datestamp = dateStatistics;
+			}
+			// The "in" and "out" files differ only by the '-' after "__", one pair per entrance
+			// per day; entrances are numbered from 1.
+			filename = ResourcesDepository.GetString ("DataFolder") + "Entrance" + (m_camIndex+1) + "__" + DateStringConverter.GetCurrentFormattedDate(datestamp) + ".dat";
+			filenameOut = ResourcesDepository.GetString ("DataFolder") + "Entrance" + (m_camIndex+1) + "__-" + DateStringConverter.GetCurrentFormattedDate(datestamp) + ".dat";
+
+			try
+			{
+				Directory.CreateDirectory(ResourcesDepository.GetString("DataFolder"));
+				// Only the "in" file is deleted first; CreateText overwrites the "out" file
+				// anyway.
+				File.Delete(filename);
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::SaveStatisticsMethod " + ex.Message);
+				Monitor.Exit (this);
+				return false;
+			}
+			
+			file=null;
+			fileOut=null;
+			try
+			{
+				file = File.CreateText (filename);
+				fileOut = File.CreateText (filenameOut);
+			}
+			catch (Exception e)
+			{
+				exout = e;
+				Log.UpdateDevLog("Error in StatisticsThread::SaveStatisticsMethod 2 " + exout.Message);
+				Monitor.Exit (this);
+				return false;
+			}
+
+			encoder=new BlowfishSimple(passphrase);
+			file.Write(encoder.Encrypt(dayStatisticsIn));
+			file.Close ();				
+
+			fileOut.Write(encoder.Encrypt(dayStatisticsOut));
+			fileOut.Close ();
+
+			Monitor.Exit (this);
+			return true;
+		}
+
+		public void LoadStatistics(int camIdx)
+		{
+			LoadStatisticsMethod(camIdx);
+		}
+
+		public bool LoadStatisticsMethod(int camIdx)
+		{
+			string filename = null, filenameOut = null;
+			string file = null, fileOut = null;
+			string passphrase=null;
+			Exception exinput = null;
+			BlowfishSimple decoder=null;
+			ValueType Day = null;
+
+			Monitor.Enter(this);
+
+			// Loading always uses today's date, whereas saving uses dateStatistics when it is set,
+			// so a saved non-today file is not reloaded here.
+			Day=DateTime.Now.Date;
+			filename = ResourcesDepository.GetString ("DataFolder") + "Entrance" + (camIdx+1) + "__" + DateStringConverter.GetCurrentFormattedDate(Day) + ".dat";
+			filenameOut = ResourcesDepository.GetString ("DataFolder") + "Entrance" + (camIdx+1) + "__-" + DateStringConverter.GetCurrentFormattedDate(Day) + ".dat";
+			file = null;
+			fileOut = null;
+
+			bool inputFileExists = File.Exists(filename);
+			bool outputFileExists = File.Exists(filenameOut);
+			if(!inputFileExists && !outputFileExists){
+				dayStatisticsIn = "";
+				dayStatisticsOut = "";
+				Monitor.Exit (this);
+				return true;
+			}
+
+			try
+			{
+				if (inputFileExists)
+				{
+					file = File.ReadAllText(filename);
+				}
+				if (outputFileExists)
+				{
+					fileOut = File.ReadAllText(filenameOut);
+				}
+			}
+			catch (Exception e)
+			{
+				exinput = e;
+				Log.UpdateDevLog("Error in StatisticsThread::LoadStatisticsMethod " + exinput.Message);
+				Monitor.Exit (this);
+				return false;
+			}
+
+			// Both files present but empty count as no data, and success is returned without
+			// needing a password.
+			if (string.IsNullOrEmpty(file) && string.IsNullOrEmpty(fileOut))
+			{
+				dayStatisticsIn = "";
+				dayStatisticsOut = "";
+				Monitor.Exit(this);
+				return true;
+			}
+			passphrase = Utilities.GetEncodePassword(Utilities.PasswordType.DATA_PASSWORD);
+			if (string.IsNullOrEmpty(passphrase))
+			{
+				Monitor.Exit (this);
+				return false;
+			}
+
+			decoder=new BlowfishSimple(passphrase);
+			// If only one file exists, the other day string keeps its previous value.
+			if (!string.IsNullOrEmpty(file))
+			{
+				dayStatisticsIn = decoder.Decrypt(file);
+				if(!string.IsNullOrEmpty(dayStatisticsIn) && dayStatisticsIn.LastIndexOf( "\r\n" ) != dayStatisticsIn.Length - 2 )
+				{
+					dayStatisticsIn += "\r\n";
+				}
+			}
+			if (!string.IsNullOrEmpty(fileOut))
+			{
+				dayStatisticsOut = decoder.Decrypt(fileOut);
+				if(!string.IsNullOrEmpty(dayStatisticsOut) && dayStatisticsOut.LastIndexOf( "\r\n" ) != dayStatisticsOut.Length - 2 )
+				{
+					dayStatisticsOut += "\r\n";
+				}
+			}
+			Monitor.Exit (this);			
+			return true;
+		}
+
+		public void GenerateReport()
+		{
+			int stringLength, i;
+			bool keepGoing;
+			int sendChunkSize;
+			int numPeople;
+			int numPeopleSum= 0;
+			int numPeopleSumOut = 0;
+			string str;
+			int numEntrances;
+
+			Monitor.Enter (this);
+			numEntrances = Utilities.GetNumberOfEntrances();
+			for (int j = 0; j < numEntrances; ++j)
+			{
+				// With isAll false only the entrance at index is reported, and the loop breaks
+				// after it.
+				if (!isAll && j != (int) index)
+				{
+					continue;
+				}
+				// set report for all cams separately
+				//indices of o/p stored will be aray index + 1
+				str = ( j + 1 ).ToString();
+				GenerateReportMethod(false, str);
+				numPeople = GetNumberOfPeopleOverPeriod();
+				numPeopleSum += numPeople;
+				numPeople = GetNumberOfPeopleOverPeriodOut();
+				numPeopleSumOut += numPeople;
+
+				if (!stopReportGenerating)
+				{
+					stringLength = reportContent.Length;
+					i = 0;
+					keepGoing = true;
+					while (!stopReportGenerating)
+					{
+						if (i >= stringLength || keepGoing == false)
+						{
+							break;
+						}
+						// On shutdown, zero counts and an empty report are sent so listeners
+						// finish, and stopReportGenerating ends sending for all remaining
+						// entrances.
+						if (Utilities.stopWorking)//attempt to close the whole counter
+						{
+							SetNumberOfPeopleOverPeriod(0);
+							SetNumberOfPeopleOverPeriodOut(0);
+							SendReportComplete();
+							SetReport ("", 0, j);
+							stopReportGenerating = true;
+							break;
+						}
+						// For example, a 25 MB report with the 10 MB buffer is sent as chunks of
+						// 10, 10 and 5 MB; each call also gets the total length so the receiver
+						// can track progress.
+						if( i + sendBufferSize <= stringLength )
+						{
+							sendChunkSize = sendBufferSize;
+						}
+						else
+						{	
+							sendChunkSize = stringLength - i;
+						}
+						// set the chuck of the report to display in the form
+						// send the report to web
+						keepGoing = SetReport(reportContent.Substring(i,sendChunkSize),stringLength, j);
+						i += sendBufferSize;
+					}
+				}
+				if (!isAll)
+				{
+					break;
+				}
+			}
+			// The totals summed over the entrances are reported once, then reset to zero and the
+			// report freed so the next run starts clean.
+			SetNumberOfPeopleOverPeriod(numPeopleSum);
+			SetNumberOfPeopleOverPeriodOut(numPeopleSumOut);
+			SendReportComplete();
+			SendReportSendingComplete();
+			reportContent = null;
+			SetNumberOfPeopleOverPeriod(0);
+			SetNumberOfPeopleOverPeriodOut(0);
+			Monitor.Exit (this);
+		}
+
+		/// <summary>
+		/// The flag is never reset here, so once set, later GenerateReport calls send no chunks.
+		/// </summary>
+		public void StopGenerateReport()
+		{
+			stopReportGenerating = true;
+		}
+
+		static public bool IsReportContentValid(string fileContent)
+		{
+			Regex reportLinePattern= null;
+			Match reportLine=null;
+			Exception ex = null;
+
+			if (fileContent == null)
+			{
+				return false;
+			}
+			try
+			{
+				// A valid report contains at least one stamp like yyyy-MM-dd:HH-mm-ss; this is the
+				// only test of whether decryption used the right password.
+				reportLinePattern=new Regex(@"\d{4,4}-\d{2,2}-\d{2,2}:\d{2,2}-\d{2,2}-\d{2,2}");
+				reportLine = reportLinePattern.Match(fileContent);
+				return reportLine.Success;
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::IsReportContentValid " + ex.Message);
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// A callback that throws clears all four callbacks, so no later notification is sent until
+		/// SetReportGenerationCallbacks is called again.
+		/// </summary>
+		bool UpdateReportPercent(int percent)
+		{
+			Monitor.Enter (this);
+			Exception ex = null;
+			try
+			{
+				if (updateReportProgress != null)
+				{
+					updateReportProgress(percent);
+				}
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::UpdateReportPercent " + ex.Message);
+				updateReportProgress = null;
+				reportComplete = null;
+				setReport = null;
+				reportSendingComplete = null;
+				Monitor.Exit (this);
+				return false;
+			}
+			Monitor.Exit (this);
+			return true;
+		}
+
+		bool SendReportComplete()
+		{
+			Monitor.Enter (this);
+			Exception ex = null;
+			try
+			{
+				if (reportComplete != null)
+				{
+					reportComplete(nCountIn, nCountOut);
+				}
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::SendReportComplete " + ex.Message);
+				updateReportProgress = null;
+				reportComplete = null;
+				setReport = null;
+				reportSendingComplete = null;
+				Monitor.Exit (this);
+				return false;
+			}
+			Monitor.Exit (this);
+			return true;
+		}
+
+		bool SetReport(string report, int totalSize, int index)
+		{
+			Monitor.Enter (this);
+			Exception ex = null;
+			try
+			{
+				if (setReport != null)
+				{
+					setReport(report, totalSize, index);
+				}
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::SetReport " + ex.Message);
+				updateReportProgress = null;
+				reportComplete = null;
+				setReport = null;
+				reportSendingComplete = null;
+				Monitor.Exit (this);
+				return false;
+			}
+			Monitor.Exit (this);
+			return true;
+		}
+
+		bool SendReportSendingComplete()
+		{
+			Monitor.Enter (this);
+			Exception ex = null;
+			try
+			{
+				if (reportSendingComplete != null)
+				{
+					reportSendingComplete();
+				}
+			}
+			catch (Exception e)
+			{
+				ex = e;
+				Log.UpdateDevLog("Error in StatisticsThread::SendReportSendingComplete " + ex.Message);
+				updateReportProgress = null;
+				reportComplete = null;
+				setReport = null;
+				reportSendingComplete = null;
+				Monitor.Exit (this);
+				return false;
+			}
+			Monitor.Exit (this);
+			return true;
+		}
+
+		/// <summary>
+		/// Abort throws; Retry returns null for this file only; Ignore (or closing the box) sets a
+		/// static flag, so every later failed file in the process returns null without asking
+		/// again.
+		/// </summary>
+		static string HandleUnsuccessfulOpening(string filename)
+		{
+			if (ignoreUnsuccessfulOpening)
+			{
+				return null;
+			}
+			string str = null;
+
+			DialogResult userInput = MessageBox.Show(ResourcesDepository.GetString("NoApplicablePasswordsFound") + " " + filename + "\n" + ResourcesDepository.GetString("DoYouWantToContinue") + "\n\n" + ResourcesDepository.GetString("AbortDescription") + "\n" + ResourcesDepository.GetString("RetryDescription") + "\n" + ResourcesDepository.GetString("IgnoreDescription"), ResourcesDepository.GetString("Error"), MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Hand);
+			if (userInput == DialogResult.Abort)
+			{
+				throw new ApplicationException(ResourcesDepository.GetString("NoApplicablePasswordsFound"));
+			}
+			else if (userInput == DialogResult.Retry)
+			{
+				str = null;
+			}
+			else
+			{
+				ignoreUnsuccessfulOpening = true;
+			}
+			return str;
+		}
+
+		/// <summary>
+		/// The interval id has the form ShopID-entrance_start_end, with the entrance numbered from
+		/// 1.
+		/// </summary>
+		string GetIntervalInfo(int entranceIdx, ValueType startDate, ValueType endDate)
+		{
+			string interval = null;
+
+			interval = XmlFunctions.GetXMLParameter("/CounterParameters/ShopID") + "-" + (entranceIdx+1).ToString() + "_" + DateStringConverter.GetCurrentFormattedTime(startDate) + "_" + DateStringConverter.GetCurrentFormattedTime(endDate);
+			return interval;
+		}
+	}
+	public class FileStruct
+	{
+		public string m_tag;
+		public ArrayList m_files;
+	}
+}

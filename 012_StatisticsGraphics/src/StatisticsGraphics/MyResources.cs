@@ -1,0 +1,34 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using PeopleCounterFunctions;
+using Microsoft.Practices.Unity;
+using StatisticsGraphicsBusiness;
+using Font = PeopleCounterFunctions.OfficeSettings.Font;
+using ZedGraph;
+
+namespace StatisticsGraphics
+{
+    //Acess to translated string resourses
+    public class MyResources
+    {
+        /// <summary>
+        /// Created lazily on first lookup. Nothing guards it against two threads creating it at
+        /// once.
+        /// </summary>
+        private static System.Resources.ResourceManager resourceManager = null;
+        public static String GetString(String name)
+        {
+            if (resourceManager == null)
+                resourceManager = new System.Resources.ResourceManager("StatisticsGraphics.Resources", System.Reflection.Assembly.GetExecutingAssembly());
+            // Looks up by the thread's current culture and returns null when the name is not
+            // found.
+            String result = resourceManager.GetString(name, System.Threading.Thread.CurrentThread.CurrentCulture);
+            return result;
+        }
+    
+    }
+
+
+}
