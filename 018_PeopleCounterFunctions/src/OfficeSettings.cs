@@ -210,6 +210,52 @@ namespace PeopleCounterFunctions
         }
 
         /// <summary>
+        /// Reads the graphics settings file into the fields; false when it is missing or malformed.
+        /// </summary>
+        public bool Reload()
+        {
+            CheckObjectNotDisposed();
+            Font[] fonts = new Font[6];
+            string[] where = new string[] { "Title", "Legend", "XLabels", "XTitle", "YLabels", "YTitle" };
+            XmlDocument document = new XmlDocument();
+            if (!mutex.WaitOne(5000, true))
+            {
+                Log.UpdateDevLog(String.Format("Unable to wait for mutex in OfficeSettings::Reload()"));
+                return false;
+            }
+            try
+            {
+                document.Load(OfficeSettings.graphicsSettingsFilepath);
+                for (int i = 0; i < 6; ++i)
+                {
+                    XmlElement font = document["GraphicsParameters"]["Fonts"][where[i]];
+                    fonts[i] = new Font(font["Family"].InnerText, Convert.ToInt32(font["Size"].InnerText), Convert.ToBoolean(font["IsBold"].InnerText),
+                        Convert.ToBoolean(font["IsItalic"].InnerText), Convert.ToBoolean(font["IsUnderline"].InnerText));
+                }
+                this.accessType = (DataAccessType)Enum.Parse(typeof(DataAccessType), document["GraphicsParameters"]["DataLocation"]["DataSource"].InnerText);
+                this.reportFolder = document["GraphicsParameters"]["DataLocation"]["Folder"].InnerText;
+            }
+            catch (Exception ex)
+            {
+                Log.UpdateDevLog("Exception in OfficeSettings::Reload() trying to load " + OfficeSettings.graphicsSettingsFilepath + ": " + ex.Message);
+                return false;
+            }
+            finally
+            {
+                mutex.ReleaseMutex();
+            }
+            this.title = fonts[0]; this.legend = fonts[1]; this.xLabels = fonts[2];
+            this.xTitle = fonts[3]; this.yLabels = fonts[4]; this.yTitle = fonts[5];
+            return true;
+        }
+
+        void CheckObjectNotDisposed()
+        {
+            if (mutex == null)
+                throw new ObjectDisposedException("OfficeSettings");
+        }
+
+        /// <summary>
         /// Recracte the people graphics settings containing the last options for repors faying what and how to display it.
         /// </summary>
         public void RecreateGraphicsSettings()

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using System.Text;
 using Blowfish_NET;
@@ -272,6 +273,125 @@ namespace PeopleCounterFunctions
             logHeader += "==============================================\r\n";
 
             return logHeader;
+        }
+
+        /// <summary>
+        /// Appends one time-stamped line to the plain developer log.
+        /// </summary>
+        private bool AppendToDevLog(string message)
+        {
+            try
+            {
+                File.AppendAllText(m_LogFileName, DateStringConverter.GetCurrentFormattedTime(DateTime.Now) + " " + message + "\r\n");
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Appends one time-stamped record to the encrypted administrator log; an empty log starts
+        /// with its header.
+        /// </summary>
+        private bool AppendToAdmLog(string message)
+        {
+            string admLog = DecryptAdmLog();
+            if (string.IsNullOrEmpty(admLog))
+                admLog = CreateLogHeader();
+            admLog += DateStringConverter.GetCurrentFormattedTime(DateTime.Now) + " " + message + "\r\n";
+            return WriteAdmLog(admLog);
+        }
+
+        private bool WriteAdmLog(string admLog)
+        {
+            try
+            {
+                File.WriteAllText(m_LogFileName, m_Cryptor.Encrypt(admLog));
+            }
+            catch (Exception ex)
+            {
+                Log.UpdateDevLog("Error in Logger::WriteAdmLog " + ex.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The whole decrypted administrator log, or null when there is none or it cannot be read.
+        /// </summary>
+        public string DecryptAdmLog()
+        {
+            try
+            {
+                if (!File.Exists(m_LogFileName))
+                    return null;
+                return m_Cryptor.Decrypt(File.ReadAllText(m_LogFileName));
+            }
+            catch (Exception ex)
+            {
+                Log.UpdateDevLog("Error in Logger::DecryptAdmLog " + ex.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// True when the last record of the administrator log is the service stop (or there is no log).
+        /// </summary>
+        private bool IsServiceStoppedProperly()
+        {
+            string admLog = DecryptAdmLog();
+            if (string.IsNullOrEmpty(admLog))
+                return true;
+            string[] lines = admLog.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            return lines[lines.Length - 1].EndsWith(CreateMessageFromRecord(LoggingRecord.STOP_TIME));
+        }
+
+        /// <summary>
+        /// Writes the current time into the log header, as a sign that the service is alive.
+        /// </summary>
+        public bool MarkAdmLog()
+        {
+            lock (m_LogLock)
+            {
+                string admLog = DecryptAdmLog();
+                if (string.IsNullOrEmpty(admLog))
+                    admLog = CreateLogHeader();
+                else
+                    MarkDecryptedAdmLog(ref admLog);
+                return WriteAdmLog(admLog);
+            }
+        }
+
+        /// <summary>
+        /// Drops the records older than nDays; the header stays.
+        /// </summary>
+        public bool CleanAdmLog(int nDays)
+        {
+            lock (m_LogLock)
+            {
+                string admLog = DecryptAdmLog();
+                if (string.IsNullOrEmpty(admLog))
+                    return true;
+                DateTime oldest = DateTime.Now.AddDays(-nDays);
+                string[] lines = admLog.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                StringBuilder kept = new StringBuilder();
+                try
+                {
+                    for (int i = 0; i < lines.Length; i++)
+                    {
+                        if (i < 2 || DateStringConverter.GetDateTime(lines[i].Substring(0, 19)) >= oldest)
+                            kept.Append(lines[i] + "\r\n");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Log.UpdateDevLog("Error in Logger::CleanAdmLog " + ex.Message);
+                    return false;
+                }
+                return WriteAdmLog(kept.ToString());
+            }
         }
 
         /// <summary>

@@ -24,6 +24,28 @@ namespace CalibrationParamsReadWriter
         {
         }
 
+        /// <summary>
+        /// Each camera has one cell per field after the three cells of the previous camera; the
+        /// stored bits are the float's bits masked with the field's crypt value.
+        /// </summary>
+        public override unsafe float ReadFloatParam(string paramName, int cameraIndex)
+        {
+            KeyField field = fieldParams[paramName];
+            uint bits;
+            if (Guardant.GrdApi.GrdRead(hGrd, field.fieldId + cameraIndex * fieldParams.Count, field.password, &bits) != Guardant.GrdApi.GrdE_OK)
+                throw new ApplicationException(PeopleCounterFunctions.ResourcesDepository.GetString("CheckUSBKEY"));
+            bits ^= field.crypt;
+            return *(float*)&bits;
+        }
+
+        public override unsafe void WriteFloatParam(string paramName, int cameraIndex, float paramValue)
+        {
+            KeyField field = fieldParams[paramName];
+            uint bits = *(uint*)&paramValue ^ field.crypt;
+            if (Guardant.GrdApi.GrdWrite(hGrd, field.fieldId + cameraIndex * fieldParams.Count, field.password, bits) != Guardant.GrdApi.GrdE_OK)
+                throw new ApplicationException(PeopleCounterFunctions.ResourcesDepository.GetString("CheckUSBKEY"));
+        }
+
         public override unsafe void EndReadWriting()
         {
             // Closes the key session for this handle.

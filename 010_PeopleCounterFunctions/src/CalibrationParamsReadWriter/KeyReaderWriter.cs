@@ -96,6 +96,30 @@ namespace CalibrationParamsReadWriter
             return resultIsKeyBeingInserted;
         }
 
+        /// <summary>
+        /// 1 if the key is present, otherwise 0.
+        /// </summary>
+        static private unsafe int CheckKeyPresence()
+        {
+            return (Guardant.GrdApi.GrdCheck(hGrd) == Guardant.GrdApi.GrdE_OK) ? 1 : 0;
+        }
+
+        /// <summary>
+        /// The key's reader-writer when the key is present, otherwise the settings XML's. Throws
+        /// ApplicationException(CheckUSBKEY) when a key that was present has been removed.
+        /// </summary>
+        public static unsafe ReaderWriter CreateReaderWriter()
+        {
+            if (isInitialized == 0)
+            {
+                hGrd = Guardant.GrdApi.GrdCreateHandle();
+                isInitialized = 1;
+            }
+            if (IsKeyBeingInserted())
+                return new KeyReaderWriter(hGrd, isOldKey);
+            return new XMLReaderWriter();
+        }
+
         public static void CheckKeyEveryHour()
         {
             IsKeyBeingInserted();

@@ -10,8 +10,6 @@ using System.Security;
 using System.Runtime.InteropServices;
 
 using Blowfish_NET;
-using DateStringConverter;
-using XmlFunctions;
 
 namespace PeopleCounterFunctions
 {
@@ -43,7 +41,7 @@ namespace PeopleCounterFunctions
 
         public CacheWorker(string reportsFolder)
         {
-            m_reportsFolder = XmlFunctions.XmlFunctions.AddLastSlashToFolderPath(reportsFolder);
+            m_reportsFolder = XmlFunctions.AddLastSlashToFolderPath(reportsFolder);
 
             InitCacheFolder();
         }
@@ -54,8 +52,8 @@ namespace PeopleCounterFunctions
         public CacheWorker()
         {
             OfficeSettings office = null;
-            office = OfficeSettingsFactory.Create();
-            m_reportsFolder = XmlFunctions.XmlFunctions.AddLastSlashToFolderPath(office.ReportFolder);
+            office = OfficeSettings.Create();
+            m_reportsFolder = XmlFunctions.AddLastSlashToFolderPath(office.ReportFolder);
 
             InitCacheFolder();
         }
@@ -267,6 +265,169 @@ namespace PeopleCounterFunctions
         }
 
         /// <summary>
+        /// The .dat files of the folder grouped by tag, each tag's files in modification order;
+        /// null when the folder holds none.
+        /// </summary>
+        private ArrayList GetDatFilesArray(string folder)
+        {
+            FileInfo[] datFiles = null;
+            ArrayList datFilesArray = null;
+            FileParameters parameters = null;
+
+            if (!Directory.Exists(folder))
+                return null;
+            datFiles = new DirectoryInfo(folder).GetFiles("*.dat");
+            if (datFiles.Length == 0)
+                return null;
+
+            datFilesArray = new ArrayList();
+            for (int i = 0; i < datFiles.Length; i++)
+            {
+                parameters = new FileParameters();
+                parameters.m_name = datFiles[i].FullName;
+                parameters.m_lastModificationTime = datFiles[i].LastWriteTime;
+                if (Utilities.GetDatesForFile(parameters))
+                    Utilities.AddFile(parameters, datFilesArray, GetTag(datFiles[i].Name));
+            }
+
+            return datFilesArray;
+        }
+
+        /// <summary>
+        /// Rounds the spans out to whole hours, as CreateNewReportsList does.
+        /// </summary>
+        private void TrunkDates(ref List<NewReportItem> recreateList)
+        {
+            RoundDates(ref recreateList);
+            EnlargeRightBorder(ref recreateList);
+        }
+
+        /// <summary>
+        /// Rebuilds the cache for the listed tags and spans. Each report .dat file of a listed tag
+        /// whose span meets a listed span is decrypted into the cache folder, with its in/out totals
+        /// in a ".count" side file: the report's own .dat.count where the reports folder has one,
+        /// otherwise the sums of the in and out columns of its "time-stamp in out" lines. The cache
+        /// XML then lists every report file of the folder. Returns false when stopped or on error.
+        /// </summary>
+        public unsafe bool RecreateCache(ref List<NewReportItem> recreateList, IWaitClient waitClient)
+        {
+            FileInfo[] datFiles = null;
+            string content, cachePath;
+            XmlDocument cacheXml = null;
+            IntPtr[] fileNames = null;
+            DataFileUnmanaged* files = null;
+            FileListUnmanaged fileList;
+            FileStructUnmanaged* tagDatFiles;
+
+            try
+            {
+                Directory.CreateDirectory(m_cacheFolder);
+                datFiles = new DirectoryInfo(m_reportsFolder).GetFiles("*.dat");
+
+                // Cached copies of the listed spans go first, so reports deleted since are dropped.
+                foreach (string cachedFile in Directory.GetFiles(m_cacheFolder, "*.dat"))
+                {
+                    if (IsInRecreateList(recreateList, cachedFile))
+                    {
+                        File.Delete(cachedFile);
+                        File.Delete(cachedFile + ".count");
+                    }
+                }
+
+                for (int i = 0; i < datFiles.Length; i++)
+                {
+                    if (waitClient.GetIsStopWorking())
+                        return false;
+                    waitClient.SetPercentage(100 * i / datFiles.Length);
+
+                    if (!IsInRecreateList(recreateList, datFiles[i].FullName))
+                        continue;
+                    content = StatisticsThread.GetFileContent(datFiles[i].FullName, false);
+                    if (content == null)
+                        continue;
+
+                    cachePath = Path.Combine(m_cacheFolder, datFiles[i].Name);
+                    File.WriteAllText(cachePath, content);
+                    if (File.Exists(datFiles[i].FullName + ".count"))
+                        File.Copy(datFiles[i].FullName + ".count", cachePath + ".count", true);
+                    else
+                        File.WriteAllLines(cachePath + ".count", CountPassages(content));
+                }
+
+                cacheXml = GetCacheXMLTemplate();
+                fileNames = new IntPtr[datFiles.Length];
+                files = (DataFileUnmanaged*)Marshal.AllocHGlobal(sizeof(DataFileUnmanaged) * (datFiles.Length + 1));
+                for (int i = 0; i < datFiles.Length; i++)
+                {
+                    fileNames[i] = Marshal.StringToHGlobalUni(datFiles[i].FullName);
+                    files[i].full_file_name = (char*)fileNames[i];
+                }
+                fileList.datafile_count = (uint)datFiles.Length;
+                fileList.files = files;
+                tagDatFiles = (FileStructUnmanaged*)&fileList;
+                UpdateCacheXML(cacheXml, &tagDatFiles);
+                cacheXml.Save(Path.Combine(m_cacheFolder, ResourcesDepository.GetString("CacheXmlFilename")));
+
+                waitClient.SetPercentage(100);
+            }
+            catch (Exception ex)
+            {
+                Log.UpdateDevLog("Error in CacheWorker::RecreateCache " + ex.Message);
+                return false;
+            }
+            finally
+            {
+                if (fileNames != null)
+                    foreach (IntPtr fileName in fileNames)
+                        Marshal.FreeHGlobal(fileName);
+                Marshal.FreeHGlobal((IntPtr)files);
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// True when a listed item has the file's tag and a span that meets the file's span.
+        /// </summary>
+        private bool IsInRecreateList(List<NewReportItem> recreateList, string fileName)
+        {
+            FileParameters parameters = new FileParameters();
+            parameters.m_name = fileName;
+            if (!Utilities.GetDatesForFile(parameters))
+                return false;
+
+            string tag = GetTag(XmlFunctions.GetFilename(fileName));
+            for (int i = 0; i < recreateList.Count; i++)
+            {
+                if (recreateList[i]._tag == tag && IsIntervalsIntersected(recreateList[i]._start, recreateList[i]._finish, parameters.m_startDate, parameters.m_finishDate))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// In and out totals of a decrypted report: the sums of the two numbers after the time stamp
+        /// of each "time-stamp in out" line.
+        /// </summary>
+        private static string[] CountPassages(string content)
+        {
+            int countIn = 0, countOut = 0;
+            string[] fields = null;
+
+            foreach (string line in content.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                fields = line.Split(' ');
+                if (fields.Length == 3 && StatisticsThread.IsReportContentValid(fields[0]))
+                {
+                    countIn += Convert.ToInt32(fields[1]);
+                    countOut += Convert.ToInt32(fields[2]);
+                }
+            }
+
+            return new string[] { countIn.ToString(), countOut.ToString() };
+        }
+
+        /// <summary>
         /// Adds spans for files listed in the cache XML but no longer among the .dat files, and for
         /// .dat files the XML does not list. Spans are then hour-rounded, merged per tag and
         /// widened.
@@ -298,7 +459,7 @@ namespace PeopleCounterFunctions
             for (i = 0; i < xmlFiles.Count; i++)
             {
                 currentXmlFilePath = xmlFiles[i]["Path"].InnerText;
-                DateTime xmlFileLastModTime = DateStringConverter.DateStringConverter.GetDateTime(xmlFiles[i]["ModificationDate"].InnerText);
+                DateTime xmlFileLastModTime = DateStringConverter.GetDateTime(xmlFiles[i]["ModificationDate"].InnerText);
 
                 for (j = 0; j < filesList.Count; j++)
                 {
@@ -394,7 +555,7 @@ namespace PeopleCounterFunctions
             Utilities.GetDatesForFile(currentParameters);
 
             // The tag is read from the name without the folder.
-            tag = GetTag(XmlFunctions.XmlFunctions.GetFilename(fileName));
+            tag = GetTag(XmlFunctions.GetFilename(fileName));
 
             item = new NewReportItem();
             item._start = currentParameters.m_startDate;
@@ -499,7 +660,7 @@ namespace PeopleCounterFunctions
             passwordsBF = b.Encrypt(passwordsBF);
 
             DateTime now = DateTime.Now;
-            cacheDate = DateStringConverter.DateStringConverter.GetCurrentFormattedTime(now);
+            cacheDate = DateStringConverter.GetCurrentFormattedTime(now);
 
             cacheDate = string.Format("<Cache><CacheDate>{0}</CacheDate><CachePasswords>{1}</CachePasswords><OriginalFiles></OriginalFiles></Cache>", cacheDate, passwordsBF);
 
@@ -536,7 +697,7 @@ namespace PeopleCounterFunctions
                 // Escaping keeps characters such as & and < in paths from breaking the XML. Dates
                 // use the same converter that CreateNewReportsList parses with.
                 fileNodeInnerXml = string.Format("<Path>{0}</Path><CreationDate>{1}</CreationDate><ModificationDate>{2}</ModificationDate>",
-                                                                SecurityElement.Escape(curFileName), DateStringConverter.DateStringConverter.GetCurrentFormattedTime(creationTime), DateStringConverter.DateStringConverter.GetCurrentFormattedTime(lastModTime));
+                                                                SecurityElement.Escape(curFileName), DateStringConverter.GetCurrentFormattedTime(creationTime), DateStringConverter.GetCurrentFormattedTime(lastModTime));
                 tempNode.InnerXml = fileNodeInnerXml;
 
                 cacheXml["Cache"]["OriginalFiles"].AppendChild(tempNode);

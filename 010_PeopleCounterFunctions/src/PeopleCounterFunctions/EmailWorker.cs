@@ -216,6 +216,54 @@ namespace PeopleCounterFunctions
 
 
         /// <summary>
+        /// Fetches up to numberOfMails mails, saves their base64 attachments into the report folder
+        /// and deletes the mails on the server. Returns true while mail is left on the server.
+        /// </summary>
+        private static bool ProcessBatchOfMails(MailboxParameters connectionParameters, int numberOfMails)
+        {
+            PopHandler popHandler = null;
+            string[] mailList = null;
+            string[] attachments = null;
+            int count;
+
+            try
+            {
+                popHandler = new PopHandler(connectionParameters.popServer, connectionParameters.secureConnection ? 995 : 110, connectionParameters.username,
+                    connectionParameters.password, connectionParameters.secureConnection, connectionParameters.timeout);
+                mailList = popHandler.GetList();
+                if (mailList == null)
+                    return false;
+
+                count = Math.Min(numberOfMails, mailList.Length);
+                for (int i = 0; i < count; i++)
+                {
+                    attachments = FilterArray(popHandler.GetMail(i).Source.Replace("\r", "").Split('\n'));
+                    // Pairs of name and base64 data.
+                    for (int j = 0; j + 1 < attachments.Length; j += 2)
+                    {
+                        File.WriteAllBytes(Path.Combine(connectionParameters.reportFolder, Path.GetFileName(Decode(attachments[j]))),
+                            Convert.FromBase64String(attachments[j + 1]));
+                    }
+                }
+                // Deleting from the end keeps the lower indices valid.
+                for (int i = count - 1; i >= 0; i--)
+                    popHandler.DeleteMail(i);
+
+                return mailList.Length > count;
+            }
+            catch (Exception ex)
+            {
+                Log.UpdateDevLog("Error in EmailWorker::ProcessBatchOfMails " + ex.Message);
+                return false;
+            }
+            finally
+            {
+                if (popHandler != null)
+                    popHandler.Disconnect();
+            }
+        }
+
+        /// <summary>
         /// Reflection on SmtpClient's non-public fields: if exactly one field named "localHostName"
         /// or "clientDomain" exists, its value becomes "1". Nothing changes when none or both are
         /// found, and errors are only logged.

@@ -246,10 +246,10 @@ namespace PeopleCounterFunctions
                 body = "Please see the attachment.";
 
                 if (EmailWorker.SendEmail(to, subject, body, reportPaths))
-                    Log.UpdateDevLog(LoggingRecord.eMailSent);
+                    Log.UpdateDevLog(LoggingRecord.EMAIL_TIME);
                 else
                 {
-                    Log.UpdateDevLog(LoggingRecord.eMailSendError); success = false;
+                    Log.UpdateDevLog(LoggingRecord.EMAIL_FAILED_TIME); success = false;
                 }
             }
 
@@ -265,6 +265,46 @@ namespace PeopleCounterFunctions
         public static void WaitForEmailThread()
         {
             emailThread.Join();
+        }
+
+        private static DateTime lastReportCheckTime = DateTime.MinValue;
+        private static bool lastReportCheckFinished = true;
+
+        /// <summary>
+        /// Records when incoming reports were last checked; finished is false while the check runs.
+        /// </summary>
+        public static void SetLastReportCheckTime(DateTime checkTime, bool finished)
+        {
+            lastReportCheckTime = checkTime;
+            lastReportCheckFinished = finished;
+        }
+
+        /// <summary>
+        /// True when a check did not finish, or, with manual times set, when one of today's times
+        /// has passed since the last check, otherwise when the interval hours have passed since it.
+        /// </summary>
+        public static bool IsItTimeToReceiveReports()
+        {
+            ReloadReportParametersIfNeeded();
+
+            if (!lastReportCheckFinished)
+                return true;
+
+            DateTime now = DateTime.Now;
+            if (reportParams.popCheckManually)
+            {
+                if (reportParams.popManualCheckTimes == null)
+                    return false;
+                foreach (XmlFunctions.HourMinute checkTime in reportParams.popManualCheckTimes)
+                {
+                    DateTime time = now.Date.AddHours(checkTime.hour).AddMinutes(checkTime.minute);
+                    if (time > lastReportCheckTime && time <= now)
+                        return true;
+                }
+                return false;
+            }
+
+            return now - lastReportCheckTime >= TimeSpan.FromHours(reportParams.popCheckInterval);
         }
 
         public static bool DoNeed2RevieveReports

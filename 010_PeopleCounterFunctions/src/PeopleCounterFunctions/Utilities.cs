@@ -15,8 +15,6 @@ using System.Security.Permissions;
 using Microsoft.Win32;
 using Blowfish_NET;
 
-using XmlLibrary;
-using ThumbnailImages;
 
 
 namespace PeopleCounterFunctions
@@ -130,7 +128,7 @@ namespace PeopleCounterFunctions
            // An empty settings file yields null, the same result as a missing DecodeKeys node.
            if ((enc = File.ReadAllText(ResourcesDepository.GetString("SettingsFile"))) == null || enc == "")
                return null;
-           BlowfishSimple crypter = new BlowfishSimple("SETTINGS_PASSWORD_PLACEHOLDER");
+           BlowfishSimple crypter = new BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
            string dec;
            dec = crypter.Decrypt(enc);
 
@@ -154,7 +152,7 @@ namespace PeopleCounterFunctions
                return null;
            }
 
-           BlowfishSimple decoder = new BlowfishSimple("SETTINGS_PASSWORD_PLACEHOLDER");
+           BlowfishSimple decoder = new BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
 
            // StringSplitOptions.None keeps empty entries. A trailing ";" yields an empty last
            // item, and that item is still passed to Decrypt.
@@ -393,7 +391,7 @@ namespace PeopleCounterFunctions
             {
                 entrances = new List<Entrance>();
                 enc = File.ReadAllText(ResourcesDepository.GetString("SettingsFile"));
-                crypter = new BlowfishSimple("SETTINGS_PASSWORD_PLACEHOLDER");
+                crypter = new BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
                 dec = crypter.Decrypt(enc);
 
                 XmlDoc = new XmlDocument();
@@ -478,7 +476,7 @@ namespace PeopleCounterFunctions
             nodeList = null;
             str = File.ReadAllText(ResourcesDepository.GetString("SettingsFile"));
 
-            decr = new BlowfishSimple("SETTINGS_PASSWORD_PLACEHOLDER");
+            decr = new BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
             sResultString = decr.Decrypt(str);
 
             XmlDoc = new XmlDocument();
@@ -521,7 +519,7 @@ namespace PeopleCounterFunctions
                 return false;
             }
 
-            BlowfishSimple crypter = new BlowfishSimple("SETTINGS_PASSWORD_PLACEHOLDER");
+            BlowfishSimple crypter = new BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
             string dec;
             XmlNodeList nodeList;
             XmlDocument XmlDoc;
@@ -1107,7 +1105,7 @@ namespace PeopleCounterFunctions
         }
 
         [System.Security.Permissions.FileIOPermission(System.Security.Permissions.SecurityAction.Demand, Unrestricted = true)]
-        [System.Security.Permissions.ServiceControllerPermission(System.Security.Permissions.SecurityAction.Demand, Unrestricted = true)]
+        [System.ServiceProcess.ServiceControllerPermission(System.Security.Permissions.SecurityAction.Demand, Unrestricted = true)]
         public static bool IsPeopleCounterServiceRunning()
         {
             ServiceController selController = null;

@@ -8,7 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Logger;
 
 namespace PeopleCounterFunctions
 {
@@ -656,6 +655,55 @@ namespace PeopleCounterFunctions
 			SetNumberOfPeopleOverPeriod(0);
 			SetNumberOfPeopleOverPeriodOut(0);
 			Monitor.Exit (this);
+		}
+
+		/// <summary>
+		/// Builds the report of one entrance (numbered from 1) for startDate..endDate (today when no
+		/// period is set): the interval header, then one "time-stamp in out" line per record of the
+		/// day statistics, start stamps as they are; nCountIn and nCountOut get the totals.
+		/// </summary>
+		void GenerateReportMethod(bool flag, string entranceNo)
+		{
+			int entranceIdx = Convert.ToInt32(entranceNo) - 1;
+			StringBuilder report = new StringBuilder();
+
+			if (startDate == null)
+			{
+				startDate = DateTime.Now.Date;
+				endDate = DateTime.Now;
+			}
+			report.Append(GetIntervalInfo(entranceIdx, startDate, endDate) + "\r\n");
+			nCountIn = AppendReportLines(report, m_dayReportIn, entranceIdx, false);
+			UpdateReportPercent(50);
+			nCountOut = AppendReportLines(report, m_dayReportOut, entranceIdx, true);
+			UpdateReportPercent(100);
+			reportContent = report.ToString();
+		}
+
+		/// <summary>
+		/// Day statistics lines are a 19-character time stamp, optionally followed by a space and the
+		/// number of people counted then. Returns the number of people in the period.
+		/// </summary>
+		int AppendReportLines(StringBuilder report, string[] dayReport, int entranceIdx, bool outgoing)
+		{
+			int count = 0;
+			if (dayReport == null || entranceIdx >= dayReport.Length || dayReport[entranceIdx] == null)
+				return 0;
+			foreach (string line in dayReport[entranceIdx].Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				DateTime time = DateStringConverter.GetDateTime(line.Substring(0, 19));
+				if (time < (DateTime)startDate || time > (DateTime)endDate)
+					continue;
+				if (line.Length == 19)
+				{
+					report.Append(line + "\r\n");
+					continue;
+				}
+				int people = Convert.ToInt32(line.Substring(20));
+				count += people;
+				report.Append(line.Substring(0, 19) + (outgoing ? " 0 " + people : " " + people + " 0") + "\r\n");
+			}
+			return count;
 		}
 
 		/// <summary>

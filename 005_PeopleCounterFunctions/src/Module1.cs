@@ -1,0 +1,83 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// The module-level functions of the mixed-mode library, as the decompiled code calls them.
+/// </summary>
+internal static unsafe class Module1
+{
+	internal static double fabs(double value)
+	{
+		return Math.Abs(value);
+	}
+
+	/// <summary>
+	/// Video files are named after their start time, so name order puts the oldest first.
+	/// </summary>
+	internal static void SortVideoFiles(string[] files)
+	{
+		Array.Sort(files, StringComparer.OrdinalIgnoreCase);
+	}
+
+	/// <summary>
+	/// A MemberFilter: true when the member's name is one of the criteria.
+	/// </summary>
+	internal static bool Filter(MemberInfo member, object criteria)
+	{
+		return Array.IndexOf((object[])criteria, member.Name) != -1;
+	}
+
+	internal static int GrdCloseHandle(void* hGrd)
+	{
+		return Guardant.GrdApi.GrdCloseHandle(hGrd);
+	}
+
+	internal static int GrdCleanup()
+	{
+		return Guardant.GrdApi.GrdCleanup();
+	}
+}
+
+namespace CalibrationParamsReadWriter
+{
+	internal static unsafe class Wrapper
+	{
+		internal static int GrdLogout(void* hGrd, int mode)
+		{
+			return Guardant.GrdApi.GrdLogout(hGrd, mode);
+		}
+	}
+}
+
+/// <summary>
+/// The counting engine's model parameters, filled by Utilities.LoadPCountParameters.
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+internal unsafe struct PCountModelParams
+{
+	public float OFPointStep, OFWinSize, OFVectorThresholdMin, OFVectorThresholdMax;
+	public float MinObjFlow, AbsMinObjFlow, MaxObjFlow;
+	public float YOffset1, YOffset2, XOffset1, XOffset2;
+	public float MotionThreshold, Width, Height;
+	public fixed bool IgnorableCells[1000];
+}
+
+/// <summary>
+/// The report files of one tag as a native list: FileStructUnmanaged is seen through
+/// FileListUnmanaged.
+/// </summary>
+internal struct FileStructUnmanaged
+{
+}
+
+internal unsafe struct FileListUnmanaged
+{
+	public uint datafile_count;
+	public DataFileUnmanaged* files;
+}
+
+internal unsafe struct DataFileUnmanaged
+{
+	public char* full_file_name;
+}

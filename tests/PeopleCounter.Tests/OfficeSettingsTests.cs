@@ -1,0 +1,29 @@
+using PeopleCounterFunctions;
+using Xunit;
+
+namespace PeopleCounter.Tests
+{
+    public class OfficeSettingsTests : TestFolder
+    {
+        [Fact]
+        public void GraphicsSettingsAreCreatedWithDefaultsAndKeepWhatIsSaved()
+        {
+            OfficeSettings settings = OfficeSettings.Create();
+            Assert.Equal(OfficeSettings.DataAccessType.DB, settings.DataAccess);
+            Assert.Equal("Arial", settings.Title.Family);
+
+            settings.DataAccess = OfficeSettings.DataAccessType.Cache;
+            settings.ReportFolder = "elsewhere";
+            settings.Title = new OfficeSettings.Font("Courier", 20, false, true, true);
+            Assert.True(settings.Save());
+            settings.ReportFolder = "unsaved";
+
+            settings = OfficeSettings.Create();
+            Assert.Equal(OfficeSettings.DataAccessType.Cache, settings.DataAccess);
+            Assert.Equal("elsewhere", settings.ReportFolder);
+            Assert.Equal(new OfficeSettings.Font("Courier", 20, false, true, true), settings.Title);
+            settings.Dispose();
+            Assert.Throws<System.ObjectDisposedException>(() => settings.ReportFolder);
+        }
+    }
+}
