@@ -552,6 +552,13 @@ namespace PeopleCounterConfigureOffice
             }
         }
 
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            PeopleCounterFunctions.XmlFunctions.RecreateSettings();
+            this.LoadSettings();
+            this.UpdateEnabledProperty();
+        }
+
         private bool LoadSettings()
         {
             string[] allPasswors = null;

@@ -19,6 +19,11 @@ namespace PeopleCounter.Tests
             return (T)form.GetType().GetField(name, Private).GetValue(form);
         }
 
+        public static T Call<T>(Form form, string method, params object[] args)
+        {
+            return (T)form.GetType().GetMethod(method, Private).Invoke(form, args);
+        }
+
         /// <summary>
         /// Calls the handler and returns the texts of the message boxes it showed, each closed with
         /// the given answer.

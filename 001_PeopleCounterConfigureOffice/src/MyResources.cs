@@ -1,0 +1,22 @@
+namespace PeopleCounterConfigureOffice
+{
+    using System.Reflection;
+    using System.Resources;
+    using System.Threading;
+
+    public class MyResources
+    {
+        private static ResourceManager resourceManager = null;
+
+        /// <summary>
+        /// Creates the manager on first use and looks the name up in the current thread's culture.
+        /// </summary>
+        public static string GetString(string name)
+        {
+            if (resourceManager == null)
+                resourceManager = new ResourceManager("PeopleCounterConfigureOffice.Resources", Assembly.GetExecutingAssembly());
+
+            return resourceManager.GetString(name, Thread.CurrentThread.CurrentCulture);
+        }
+    }
+}
