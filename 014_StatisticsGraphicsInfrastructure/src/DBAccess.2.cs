@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
 
 namespace StatisticsGraphicsInfrastructure
 {
@@ -122,6 +123,52 @@ namespace StatisticsGraphicsInfrastructure
 
             // Reached only for axisXType values with no case above.
             throw new ArgumentException();
+        }
+
+        /// <summary>
+        /// One item per hour key: the Sum, Avg, Min or Max over the hour's passages of their counts.
+        /// A 0 entry in the mask makes a passage count the weighted sum of its height classes, as
+        /// in the Year branch of GroupPassages.
+        /// </summary>
+        private IEnumerable<QueryGroupingItem> SelectAgregationFunc(IQueryable<IGrouping<int, Passage>> groups, axisYType yType, ArrayList HeightsMask)
+        {
+            ParameterExpression gr = Expression.Parameter(typeof(IGrouping<int, Passage>), "gr");
+            var item = Expression.MemberInit(Expression.New(typeof(QueryGroupingItem)),
+                Expression.Bind(typeof(QueryGroupingItem).GetProperty("Key"), Expression.Property(gr, "Key")),
+                Expression.Bind(typeof(QueryGroupingItem).GetProperty("Incoming"), Aggregate(gr, yType, PassageCount("Incoming", "I", HeightsMask))),
+                Expression.Bind(typeof(QueryGroupingItem).GetProperty("Outgoing"), Aggregate(gr, yType, PassageCount("Outgoing", "O", HeightsMask))));
+            // ToList runs the query while its session is still open.
+            return groups.Select(Expression.Lambda<Func<IGrouping<int, Passage>, QueryGroupingItem>>(item, gr)).ToList();
+        }
+
+        private static Expression Aggregate(ParameterExpression gr, axisYType yType, Expression<Func<Passage, int>> count)
+        {
+            string name = (yType == axisYType.Avg) ? "Average" : yType.ToString();
+            MethodInfo method = typeof(Enumerable).GetMethods().Single(m => m.Name == name && m.GetGenericArguments().Length == 1
+                && m.GetParameters().Length == 2 && m.GetParameters()[1].ParameterType == typeof(Func<,>).MakeGenericType(m.GetGenericArguments()[0], typeof(int)));
+            return Expression.Convert(Expression.Call(method.MakeGenericMethod(typeof(Passage)), gr, count), typeof(double));
+        }
+
+        /// <summary>
+        /// The passage's total, or, with a 0 in the mask, Σ class × mask entry over the 27 height
+        /// classes 80-85, 86-90 ... 211-215 of the given direction ("I" or "O").
+        /// </summary>
+        private static Expression<Func<Passage, int>> PassageCount(string total, string direction, ArrayList HeightsMask)
+        {
+            ParameterExpression p = Expression.Parameter(typeof(Passage), "p");
+            if (!HeightsMask.Contains(0))
+                return Expression.Lambda<Func<Passage, int>>(Expression.Property(p, total), p);
+
+            Expression sum = null;
+            int begin = 80;
+            for (int i = 0; i < 27; i++)
+            {
+                int end = (begin == 80) ? begin + 5 : begin + 4;
+                Expression band = Expression.Multiply(Expression.Property(Expression.Property(p, "Heights"), direction + begin + "_" + end), Expression.Constant((int)HeightsMask[i]));
+                sum = (sum == null) ? band : Expression.Add(sum, band);
+                begin = end + 1;
+            }
+            return Expression.Lambda<Func<Passage, int>>(sum, p);
         }
     }
 }

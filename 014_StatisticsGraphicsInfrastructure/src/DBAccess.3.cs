@@ -230,9 +230,9 @@ namespace StatisticsGraphicsInfrastructure
 		private QueryParametersOutput FillQueryParametersOutput(GraphVariants gv, List<double> incomings, List<double> outgoings)
 		{
 			QueryParametersOutput qpo = new QueryParametersOutput();
-			// For the Sexes variant the two series are swapped, so the first series holds outgoing
+			// For the exit-only variant the two series are swapped, so the first series holds outgoing
 			// counts.
-			if (gv != GraphVariants.Sexes)
+			if (gv != GraphVariants.EXIT_GRAPH)
 			{
 				qpo.m_firstResults.AddRange(incomings);
 				qpo.m_secondResults.AddRange(outgoings);
@@ -282,7 +282,7 @@ namespace StatisticsGraphicsInfrastructure
 			string aggregationFunc = "";
 			switch (p.YType)
 			{
-				case axisYType.Amount:
+				case axisYType.Sum:
 					aggregationFunc = "SUM";
 					break;
 				case axisYType.Max:
@@ -312,7 +312,7 @@ namespace StatisticsGraphicsInfrastructure
 			string aggregationFunc = "";
 			switch (p.YType)
 			{
-				case axisYType.Amount:
+				case axisYType.Sum:
 					aggregationFunc = "SUM";
 					break;
 				case axisYType.Max:
@@ -441,8 +441,8 @@ namespace StatisticsGraphicsInfrastructure
 		        QueryGroupingItem item = new QueryGroupingItem
 		        {
 		            Key = (int)head[0],
-		            Incoming = (head[1] is double) ? (double)head[1] : (int)head[1],
-		            Outgoing = (trail[1] is double) ? (double)trail[1] : (int)trail[1]
+		            Incoming = Convert.ToDouble(head[1]),
+		            Outgoing = Convert.ToDouble(trail[1])
 		        };
                 lQuery.Add(item);
 		    }
@@ -509,9 +509,9 @@ namespace StatisticsGraphicsInfrastructure
 						sqlString += " + ";
 
 					if (begin == 80)
-						sqlString += "Sum( distinct O" + begin + "_" + (begin + 5) + ")";
+						sqlString += "Sum( O" + begin + "_" + (begin + 5) + ")";
 					else
-						sqlString += "Sum( distinct O" + begin + "_" + (begin + 4) + ")";
+						sqlString += "Sum( O" + begin + "_" + (begin + 4) + ")";
 					first = true;
 				}
 				if (begin == 80)
@@ -539,7 +539,7 @@ namespace StatisticsGraphicsInfrastructure
 					sqlString.Append(" and datepart(day, Time) in " + q.m_daysList.ToSqlInArgumentString());
 
 				if (!q.DaysOfWeekAll)
-                    sqlString.Append(" and datepart(dw, Time)  in " + ToDotNetFormatArrayListOfDaysOfWeek(q.m_dowsList).ToSqlInArgumentString());
+                    sqlString.Append(" and datepart(dw, Time) - 1 in " + ToDotNetFormatArrayListOfDaysOfWeek(q.m_dowsList).ToSqlInArgumentString());
 
 				if (!q.MonthAll)
 					sqlString.Append(" and datepart(month, Time) in " + q.m_monthsList.ToSqlInArgumentString());
@@ -586,9 +586,9 @@ namespace StatisticsGraphicsInfrastructure
 						sqlString.Insert(0, "( select datepart(day, dateadd(day, datediff(day, 0, Time), 0)) as " +
 						                     "gr, Sum(Incoming) as ins, Sum(Outgoing) as outs from " + table);
 						break;
-                    case axisXType.DayOfWeek:
+                    case axisXType.Dow:
 						sqlString.Append(" group by dateadd(day, datediff(day, 0, Time), 0) ) as DTable");
-						sqlString.Insert(0, "( select datepart(dw, dateadd(day, datediff(day, 0, Time), 0)) as " +
+						sqlString.Insert(0, "( select datepart(dw, dateadd(day, datediff(day, 0, Time), 0)) - 1 as " +
 						                     "gr, Sum(Incoming) as ins, Sum(Outgoing) as outs from " + table);
 						break;
 					case axisXType.Month:
@@ -619,9 +619,9 @@ namespace StatisticsGraphicsInfrastructure
                                              " as outs from " +
                                              "Passage, Heights ");
 						break;
-					case axisXType.DayOfWeek:
-						sqlString.Append(" group by dw ) as DTable");
-						sqlString.Insert(0, "( select distinct datepart(dw, dateadd(day, datediff(day, 0, Time), 0)) as " +
+					case axisXType.Dow:
+						sqlString.Append(" group by dateadd(day, datediff(day, 0, Time), 0) ) as DTable");
+						sqlString.Insert(0, "( select distinct datepart(dw, dateadd(day, datediff(day, 0, Time), 0)) - 1 as " +
                                              "gr," + GetSumStringForIncoming(q.m_heightsList) +
                                              " as ins," + GetSumStringForOutgoing(q.m_heightsList) +
                                              " as outs from " +
@@ -654,7 +654,7 @@ namespace StatisticsGraphicsInfrastructure
 			string aggregationFunc;
             switch (q.YType)
 			{
-				case axisYType.Amount:
+				case axisYType.Sum:
 					aggregationFunc = "Sum";
 					break;
 				case axisYType.Max:
@@ -705,7 +705,7 @@ namespace StatisticsGraphicsInfrastructure
 						return AddZeros(groups, q.m_hoursList);
 					else
 						return AddZeros(groups, 0, 24);
-                case axisXType.DayOfWeek:
+                case axisXType.Dow:
                     IEnumerable<QueryGroupingItem> dowsGroups;
                     if (q.DaysOfWeekAll)
                         dowsGroups = AddZeros(groups, 0, 7);

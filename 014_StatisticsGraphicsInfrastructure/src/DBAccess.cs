@@ -32,7 +32,7 @@ namespace StatisticsGraphicsInfrastructure
                 .Where(p => p.Time >= startDate && p.Time < finishDate);
             var passagesWithZerosForWholePeriod = ConstructPassagesWithZerosForWholePeriod(startDate, finishDate);
             // Hourly steps skip grouping and merge the raw passages with the zero hours directly.
-            if (stepv != StepVariants.StepHour)
+            if (stepv != StepVariants.HOUR)
             {
                 var group = passages.GroupBy(PassageGroupings.GraphGrouping(stepv));
                 var groups = group.Select(gr => new GroupingItem
@@ -100,14 +100,14 @@ namespace StatisticsGraphicsInfrastructure
             IEnumerable<QueryGroupingItem> queryResult;
             switch (input.XType)
             {
-                case axisXType.Hours:
-                case axisXType.Years:
+                case axisXType.Hour:
+                case axisXType.Year:
                     queryResult = PerformQueryByHourOrYear(entrance, input);
                     break;
-                case axisXType.Days:
-                case axisXType.DaysOfTheWeek:
-                case axisXType.Months:
-                case axisXType.Quarters:
+                case axisXType.Day:
+                case axisXType.Dow:
+                case axisXType.Month:
+                case axisXType.Quarter:
                     queryResult = PerformQueryByDayDowMonthOrQuarter(entrance, input);
                     break;
                 default:

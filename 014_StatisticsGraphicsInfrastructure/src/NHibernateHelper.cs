@@ -64,19 +64,19 @@ namespace StatisticsGraphicsInfrastructure
     {
        switch(stepv)
        {
-         case StepVariants.Day:
+         case StepVariants.DAY:
             return  p => p.Date;
 
-          case StepVariants.Week:
+          case StepVariants.WEEK:
             return    p => p.YearWeek;
 
-          case StepVariants.Month:
+          case StepVariants.MONTH:
             return   p => p.YearMonth;
 
-          case StepVariants.Quarter:
+          case StepVariants.QUARTER:
             return   p => p.YearQuarter;
 
-          case StepVariants.Year:
+          case StepVariants.YEAR:
             return   p => p.JanuaryFirst;
 
           // Any step value not listed here throws.
@@ -99,7 +99,7 @@ namespace StatisticsGraphicsInfrastructure
         case axisXType.Day:
             return p => p.Day;
 
-        case axisXType.WeekDay:
+        case axisXType.Dow:
             return p => p.DayOfWeek;
 
         case axisXType.Month:

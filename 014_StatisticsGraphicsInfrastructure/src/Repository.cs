@@ -75,7 +75,7 @@ namespace StatisticsGraphicsInfrastructure
         public IQueryable<T> GetEntities()
         {
             var session = NHibernateHelper.OpenSession();
-            return session.Linq<T>(); 
+            return session.Query<T>(); 
         }
 
         public ISession GetSession()

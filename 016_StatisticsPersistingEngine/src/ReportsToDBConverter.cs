@@ -187,7 +187,7 @@ namespace StatisticsPersistingEngine
                             // The building name is the text between the last backslash and the
                             // first "__". A path with no "__" gives a negative length, and
                             // Substring throws.
-                            int index = countFilePath[j].LastIndexOf("\\") + 1;
+                            int index = countFilePath[j].LastIndexOf(Path.DirectorySeparatorChar) + 1;
 
                             int endIndex = countFilePath[j].IndexOf("__");
 
@@ -232,7 +232,7 @@ namespace StatisticsPersistingEngine
 
                         {
 
-                            int index = buildingFilePath1.LastIndexOf("\\") + 1;
+                            int index = buildingFilePath1.LastIndexOf(Path.DirectorySeparatorChar) + 1;
 
                             int endIndex = buildingFilePath1.IndexOf("__");
 
@@ -324,13 +324,14 @@ namespace StatisticsPersistingEngine
 
                 {
 
-                    String newFileName = cacheWork.CacheFolder + "\\" + Path.GetFileName(countCountFilePath1);
+                    String newFileName = Path.Combine(cacheWork.CacheFolder, Path.GetFileName(countCountFilePath1));
 
                     String oldFileName = Path.GetFullPath(countCountFilePath1);
 
                     // Each count file is moved, not copied, so it leaves the input folder even if
-                    // parsing later fails.
-                    File.Move(oldFileName, cacheWork.CacheFolder + "\\" + Path.GetFileName(countCountFilePath1));
+                    // parsing later fails. It replaces the copy the cache builder made of it.
+                    File.Delete(newFileName);
+                    File.Move(oldFileName, newFileName);
 
                 }
 
@@ -374,16 +375,16 @@ namespace StatisticsPersistingEngine
 
                         // A .dat.count file holds the incoming total on its first line and the
                         // outgoing total on its second. When more lines follow, the third line
-                        // carries 27 space-separated bucket counts, so splitter[0] through
-                        // splitter[26] must all exist, or the parse throws and the whole import
-                        // stops.
+                        // carries the 27 space-separated incoming bucket counts and the fourth the
+                        // 27 outgoing ones, so splitter[0] through splitter[26] must all exist, or
+                        // the parse throws and the whole import stops.
                         if (sr.Peek() >= 0)
 
                         {
 
                             String dataStr = sr.ReadLine();
 
-                            sr.ReadLine();
+                            String dataStrOut = sr.ReadLine();
 
                             var splitter = dataStr.Split(' ');
 
@@ -445,10 +446,7 @@ namespace StatisticsPersistingEngine
 
 
 
-                            // This re-splits the same line already read, so every outgoing height
-                            // bucket receives the same value as its incoming counterpart. The line
-                            // read just before it is thrown away.
-                            splitter = dataStr.Split(' ');
+                            splitter = dataStrOut.Split(' ');
 
 
 
@@ -516,7 +514,7 @@ namespace StatisticsPersistingEngine
 
 
 
-                    int idx = countCountFilePath[i].LastIndexOf("\\") + 1;
+                    int idx = countCountFilePath[i].LastIndexOf(Path.DirectorySeparatorChar) + 1;
 
                     int endIdx = countCountFilePath[i].IndexOf("__");
 

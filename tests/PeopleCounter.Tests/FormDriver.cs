@@ -25,10 +25,19 @@ namespace PeopleCounter.Tests
         }
 
         /// <summary>
-        /// Calls the handler and returns the texts of the message boxes it showed, each closed with
-        /// the given answer.
+        /// Calls the form's own handler as its control would.
         /// </summary>
         public static List<string> Click(Form form, string handler, DialogResult answer = DialogResult.OK, object args = null)
+        {
+            MethodInfo method = form.GetType().GetMethod(handler, Private);
+            return ClosingMessageBoxes(() => method.Invoke(form, new object[] { form, args ?? EventArgs.Empty }), answer);
+        }
+
+        /// <summary>
+        /// Runs the action and returns the texts of the message boxes it showed, each closed with
+        /// the given answer.
+        /// </summary>
+        public static List<string> ClosingMessageBoxes(Action action, DialogResult answer = DialogResult.OK)
         {
             List<string> shown = new List<string>();
             Timer timer = new Timer { Interval = 50 };
@@ -44,8 +53,7 @@ namespace PeopleCounter.Tests
             timer.Start();
             try
             {
-                MethodInfo method = form.GetType().GetMethod(handler, Private);
-                method.Invoke(form, new object[] { form, args ?? EventArgs.Empty });
+                action();
             }
             finally
             {

@@ -1,4 +1,4 @@
-using Iesi.Collections.Generic;
+using System.Collections.Generic;
 
 namespace StatisticsGraphicsInfrastructure.Mappings
 {
@@ -16,7 +16,7 @@ namespace StatisticsGraphicsInfrastructure.Mappings
         public Entrance()
         {
               // Starts with an empty set so passages can be added before the entrance is saved.
-              Passages = new HashedSet<Passage>();
+              Passages = new HashSet<Passage>();
         }
     }
 }

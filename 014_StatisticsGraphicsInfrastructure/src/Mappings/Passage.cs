@@ -81,9 +81,8 @@ namespace StatisticsGraphicsInfrastructure.Mappings
         
         public virtual DateTime YearQuarter
         {
-            // This gives the quarter number as the month, not the quarter's first month. For
-            // example, August 2010 gives 2010-03-01.
-            get { return new DateTime(Time.Year, (Time.Month-1)/3+1, 1); }
+            // The first day of the quarter: for example, August 2010 gives 2010-07-01.
+            get { return new DateTime(Time.Year, (Time.Month-1)/3*3+1, 1); }
             set { }
         }
 
@@ -141,4 +140,22 @@ namespace StatisticsGraphicsInfrastructure.Mappings
         #endregion Comparable interface implementation
     }
 
+    public static class DateTimeExtensions
+    {
+        /// <summary>
+        /// 1 for January to March, up to 4 for October to December.
+        /// </summary>
+        public static int Quarter(this DateTime time)
+        {
+            return (time.Month - 1) / 3 + 1;
+        }
+
+        /// <summary>
+        /// Midnight of the Monday on or before the time.
+        /// </summary>
+        public static DateTime Monday(this DateTime time)
+        {
+            return time.Date.AddDays(-(((int)time.DayOfWeek + 6) % 7));
+        }
+    }
 }
