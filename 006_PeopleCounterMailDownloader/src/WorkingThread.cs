@@ -70,7 +70,7 @@ namespace PeopleCounterMailDownloader
 			string[] reports = null;
 
 			ReportWorker.SetLastReportCheckTime(DateTime.Now, false);
-			os = OfficeSettingsFactory.Create();
+			os = OfficeSettings.Create();
 
 			mboxParams = MailboxParameters.LoadParameters();
 			try
@@ -83,7 +83,7 @@ namespace PeopleCounterMailDownloader
 
 					ReportsToDBConverter.ConvertReportsToDB(mboxParams.reportFolder);
 
-					if (os.DataAccess == OfficeSettings.DataAccessType.PC)
+					if (os.DataAccess == OfficeSettings.DataAccessType.DB)
 					{
 						foreach (string fileName in reports)
 						{

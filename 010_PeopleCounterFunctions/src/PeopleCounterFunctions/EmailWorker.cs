@@ -537,20 +537,22 @@ namespace PeopleCounterFunctions
         {
             PopHandler popHandler = null;
 
-            if (connectionParameters.secureConnection)
-            {
-                popHandler = new PopHandler(connectionParameters.popServer, 995, connectionParameters.username, connectionParameters.password,
-                connectionParameters.secureConnection, connectionParameters.timeout);
-            }
-            else
-            {
-                popHandler = new PopHandler(connectionParameters.popServer, 110, connectionParameters.username, connectionParameters.password,
-                connectionParameters.secureConnection, connectionParameters.timeout);
-            }
             try
             {
                 try
                 {
+                    // The handler connects and logs on in its constructor, so a wrong server or
+                    // password fails here.
+                    if (connectionParameters.secureConnection)
+                    {
+                        popHandler = new PopHandler(connectionParameters.popServer, 995, connectionParameters.username, connectionParameters.password,
+                        connectionParameters.secureConnection, connectionParameters.timeout);
+                    }
+                    else
+                    {
+                        popHandler = new PopHandler(connectionParameters.popServer, 110, connectionParameters.username, connectionParameters.password,
+                        connectionParameters.secureConnection, connectionParameters.timeout);
+                    }
                     popHandler.GetList();
                 }
                 catch (Exception)

@@ -39,7 +39,7 @@ namespace PeopleCounterFunctions
 		string dayStatisticsIn;
 		string dayStatisticsOut;
 		public int m_camIndex;
-		static bool ignoreUnsuccessfulOpening;
+		public static bool ignoreUnsuccessfulOpening;
 
 		// following data should be shared by both multicam and single cam counters
 		string[] m_dayReportIn, m_dayReportOut;
