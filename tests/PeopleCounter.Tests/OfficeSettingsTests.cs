@@ -8,6 +8,8 @@ namespace PeopleCounter.Tests
         [Fact]
         public void GraphicsSettingsAreCreatedWithDefaultsAndKeepWhatIsSaved()
         {
+            // The process keeps one instance; one made in an earlier test's program folder goes first.
+            OfficeSettings.Create().Dispose();
             OfficeSettings settings = OfficeSettings.Create();
             Assert.Equal(OfficeSettings.DataAccessType.DB, settings.DataAccess);
             Assert.Equal("Arial", settings.Title.Family);
