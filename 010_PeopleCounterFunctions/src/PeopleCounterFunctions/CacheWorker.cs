@@ -391,18 +391,10 @@ namespace PeopleCounterFunctions
         /// </summary>
         private bool IsInRecreateList(List<NewReportItem> recreateList, string fileName)
         {
-            FileParameters parameters = new FileParameters();
-            parameters.m_name = fileName;
-            if (!Utilities.GetDatesForFile(parameters))
-                return false;
+            List<NewReportItem> file = new List<NewReportItem>();
+            AddNewReportItem(ref file, fileName);
 
-            string tag = GetTag(XmlFunctions.GetFilename(fileName));
-            for (int i = 0; i < recreateList.Count; i++)
-            {
-                if (recreateList[i]._tag == tag && IsIntervalsIntersected(recreateList[i]._start, recreateList[i]._finish, parameters.m_startDate, parameters.m_finishDate))
-                    return true;
-            }
-            return false;
+            return IsContainIntersect(file[0], recreateList) != -1;
         }
 
         /// <summary>
