@@ -79,3 +79,61 @@ CREATE TABLE IF NOT EXISTS Service (
   Id serial PRIMARY KEY,
   LastLoadTime timestamp
 );
+-- Membership tables of the web page (the ASP.NET provider tables 002's model describes).
+CREATE TABLE IF NOT EXISTS Applications (
+  ApplicationName varchar(235) NOT NULL,
+  ApplicationId uuid PRIMARY KEY,
+  Description varchar(256)
+);
+CREATE TABLE IF NOT EXISTS Users (
+  ApplicationId uuid NOT NULL REFERENCES Applications(ApplicationId),
+  UserId uuid PRIMARY KEY,
+  UserName varchar(50) NOT NULL,
+  IsAnonymous boolean NOT NULL,
+  LastActivityDate timestamp NOT NULL
+);
+CREATE TABLE IF NOT EXISTS Memberships (
+  ApplicationId uuid NOT NULL REFERENCES Applications(ApplicationId),
+  UserId uuid PRIMARY KEY REFERENCES Users(UserId),
+  Password varchar(128) NOT NULL,
+  PasswordFormat int NOT NULL,
+  PasswordSalt varchar(128) NOT NULL,
+  Email varchar(256) NOT NULL,
+  PasswordQuestion varchar(256),
+  PasswordAnswer varchar(128),
+  IsApproved boolean NOT NULL,
+  IsLockedOut boolean NOT NULL,
+  CreateDate timestamp NOT NULL,
+  LastLoginDate timestamp NOT NULL,
+  LastPasswordChangedDate timestamp NOT NULL,
+  LastLockoutDate timestamp NOT NULL,
+  FailedPasswordAttemptCount int NOT NULL,
+  FailedPasswordAttemptWindowStart timestamp NOT NULL,
+  FailedPasswordAnswerAttemptCount int NOT NULL,
+  FailedPasswordAnswerAttemptWindowsStart timestamp NOT NULL,
+  Comment varchar(256)
+);
+CREATE TABLE IF NOT EXISTS Roles (
+  ApplicationId uuid NOT NULL REFERENCES Applications(ApplicationId),
+  RoleId uuid PRIMARY KEY,
+  RoleName varchar(256) NOT NULL,
+  Description varchar(256)
+);
+CREATE TABLE IF NOT EXISTS UsersInRoles (
+  UserId uuid NOT NULL REFERENCES Users(UserId),
+  RoleId uuid NOT NULL REFERENCES Roles(RoleId),
+  PRIMARY KEY (UserId, RoleId)
+);
+CREATE TABLE IF NOT EXISTS Profiles (
+  UserId uuid PRIMARY KEY REFERENCES Users(UserId),
+  PropertyNames text NOT NULL,
+  PropertyValueStrings text NOT NULL,
+  PropertyValueBinary bytea NOT NULL,
+  LastUpdatedDate timestamp NOT NULL
+);
+-- The shops each user of the web page may see (an Administrator sees every shop).
+CREATE TABLE IF NOT EXISTS UsersInShops (
+  UserId uuid NOT NULL REFERENCES Users(UserId),
+  ShopID int NOT NULL REFERENCES Shop(ID),
+  PRIMARY KEY (UserId, ShopID)
+);

@@ -67,7 +67,7 @@ namespace PeopleCounter.Tests
 
         public static void ClearDatabase()
         {
-            new Repository<Passage>().GetSession().CreateSQLQuery("TRUNCATE Heights, Passage, Entrance, Shop, Service RESTART IDENTITY").ExecuteUpdate();
+            new Repository<Passage>().GetSession().CreateSQLQuery("TRUNCATE Heights, Passage, Entrance, UsersInShops, Shop, Service RESTART IDENTITY").ExecuteUpdate();
         }
 
         public static Passage[] Passages(string shop, int channel)
