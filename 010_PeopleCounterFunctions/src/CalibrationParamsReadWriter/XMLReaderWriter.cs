@@ -9,7 +9,7 @@ namespace CalibrationParamsReadWriter
     {
         public override float ReadFloatParam(string paramName, int cameraIndex)
         {
-            float floatVal = Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex));
+            float floatVal = Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex), CultureManager.GetCultureOfXml());
             return floatVal;
         }
 
@@ -18,14 +18,14 @@ namespace CalibrationParamsReadWriter
         ///</summary>
         public float ReadFloatParamCheckless(string paramName, int cameraIndex)
         {
-            float floatVal = Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex));
+            float floatVal = Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex), CultureManager.GetCultureOfXml());
             return floatVal;
         }
 
         public override void WriteFloatParam(string paramName, int cameraIndex, float paramValue)
         {
             float floatVal = paramValue;
-            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, floatVal.ToString());
+            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, floatVal.ToString(CultureManager.GetCultureOfXml()));
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace CalibrationParamsReadWriter
         public void WriteFloatParamCheckless(string paramName, int cameraIndex, float paramValue)
         {
             float floatVal = paramValue;
-            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, floatVal.ToString());
+            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, floatVal.ToString(CultureManager.GetCultureOfXml()));
         }
 
         public override void EndReadWriting()

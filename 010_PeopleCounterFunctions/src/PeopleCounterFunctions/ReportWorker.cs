@@ -260,6 +260,15 @@ namespace PeopleCounterFunctions
         public static void SendEmailAndCopyReport(object reportPath, ValueType curTime, ValueType finishTime)
         {
             numberOfReportThreads += 1;
+            ReloadReportParametersIfNeeded();
+            string[] reportPaths = (string[])reportPath;
+
+            if (reportParams.sharedEnabled)
+                Log.UpdateAdmLog(CopyReportToSharedFolder(reportPaths) ? LoggingRecord.SHARED_FOLDER_REPORT_TIME : LoggingRecord.SHARED_FOLDER_REPORT_FAILED_TIME);
+
+            // SendEmailMethod mails the reports when e-mail is enabled and ends the report thread counted above.
+            emailThread = new Thread(SendEmailMethod);
+            emailThread.Start(new object[] { reportPaths });
         }
 
         public static void WaitForEmailThread()

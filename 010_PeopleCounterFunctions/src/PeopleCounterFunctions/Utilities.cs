@@ -414,8 +414,7 @@ namespace PeopleCounterFunctions
                     entrance.url = XmlFunctions.GetCameraXMLParameter("/Description/URLID", i);
                     entrance.login = XmlFunctions.GetCameraXMLParameter("/Description/Login", i);
                     entrance.pass = XmlFunctions.GetCameraXMLParameter("/Description/Password", i);
-                    // cameraID is filled from the Login node, the same source as login.
-                    entrance.cameraID = XmlFunctions.GetCameraXMLParameter("/Description/Login", i);
+                    entrance.cameraID = XmlFunctions.GetCameraXMLParameter("/Description/CameraID", i);
 
                     entrance.videoSurvEnabled = Convert.ToBoolean(XmlFunctions.GetCameraXMLParameter("/VideoSurveillance/Enabled", i));
                     entrance.firstVideoHour = Convert.ToInt32(XmlFunctions.GetCameraXMLParameter("/VideoSurveillance/FirstHour", i));
