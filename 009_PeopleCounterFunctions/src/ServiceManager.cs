@@ -1,5 +1,6 @@
 using System;
 using System.ServiceProcess;
+using ServiceController = MonoServices.ServiceController;
 
 namespace PeopleCounterFunctions
 {

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.ServiceProcess;
+using ServiceController = MonoServices.ServiceController;
 using System.Xml;
 using System.Diagnostics;
 using System.Security;
