@@ -50,7 +50,7 @@ namespace StatisticBrowserRole.Controllers
             }
             else if (timeInterval.Equals("ThisWeek"))
             {
-                daysInBetween = (int)DateTime.Now.DayOfWeek;
+                daysInBetween = ((int)DateTime.Now.DayOfWeek + 6) % 7 + 1;
                 resultDate = DateTime.Now.Subtract(TimeSpan.FromDays(daysInBetween - 1));
                 startDate = new DateTime(resultDate.Year, resultDate.Month, resultDate.Day, 0, 0, 0);
                 endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59);
@@ -72,9 +72,9 @@ namespace StatisticBrowserRole.Controllers
             }
             else if (timeStep.Equals("Week"))
             {
-                daysInBetween = (int)startDate.DayOfWeek;
+                daysInBetween = ((int)startDate.DayOfWeek + 6) % 7 + 1;
                 startDate = startDate.AddDays(-daysInBetween + 1);
-                daysInBetween = (int)endDate.DayOfWeek;
+                daysInBetween = ((int)endDate.DayOfWeek + 6) % 7 + 1;
                 endDate = endDate.AddDays(-daysInBetween + 1).AddDays(6);
             }
             else if (timeStep.Equals("Month"))
@@ -92,7 +92,7 @@ namespace StatisticBrowserRole.Controllers
             DateTime startDate = DateTime.Now;
             DateTime endDate = DateTime.Now;
 
-            GetIntervalBorders(collection["TimeInterval"], collection[keys.First(s => s.Contains("StartDate"))], collection[keys.First(s => s.Contains("EndDate"))], collection["TimeStamp"], ref startDate, ref endDate);
+            GetIntervalBorders(collection["TimeInterval"], collection[keys.First(s => s.Contains("StartDate"))], collection[keys.First(s => s.Contains("EndDate"))], collection["TimeStep"], ref startDate, ref endDate);
 
             String shopFieldName = keys.First(s => s.Contains("ShopId"));
             String shopId = collection[shopFieldName];
@@ -296,7 +296,7 @@ namespace StatisticBrowserRole.Controllers
             }
             else if (step.Equals("Week"))
             {
-                int daysInBetween = (int)startDate.DayOfWeek;
+                int daysInBetween = ((int)startDate.DayOfWeek + 6) % 7 + 1;
                 startDate = startDate.AddDays(-daysInBetween + 1);
                 DateTime end = startDate.AddDays(6);
                 endDate = new DateTime(end.Year, end.Month, end.Day, 23, 59, 59);
