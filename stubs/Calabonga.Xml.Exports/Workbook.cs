@@ -91,16 +91,16 @@ namespace Calabonga.Xml.Exports
 
         internal void Write(XmlWriter xml)
         {
-            xml.WriteStartElement("Worksheet", Workbook.Ss);
+            xml.WriteStartElement("", "Worksheet", Workbook.Ss);
             xml.WriteAttributeString("ss", "Name", Workbook.Ss, Name);
-            xml.WriteStartElement("Table", Workbook.Ss);
+            xml.WriteStartElement("", "Table", Workbook.Ss);
             foreach (KeyValuePair<int, SortedDictionary<int, Cell>> row in rows)
             {
-                xml.WriteStartElement("Row", Workbook.Ss);
+                xml.WriteStartElement("", "Row", Workbook.Ss);
                 xml.WriteAttributeString("ss", "Index", Workbook.Ss, (row.Key + 1).ToString(CultureInfo.InvariantCulture));
                 foreach (Cell cell in row.Value.Values)
                 {
-                    xml.WriteStartElement("Cell", Workbook.Ss);
+                    xml.WriteStartElement("", "Cell", Workbook.Ss);
                     xml.WriteAttributeString("ss", "Index", Workbook.Ss, (cell.Index != 0 ? cell.Index : cell.Column + 1).ToString(CultureInfo.InvariantCulture));
                     if (!String.IsNullOrEmpty(cell.StyleId))
                     {
@@ -120,7 +120,7 @@ namespace Calabonga.Xml.Exports
                     }
                     if (cell.Value != null)
                     {
-                        xml.WriteStartElement("Data", Workbook.Ss);
+                        xml.WriteStartElement("", "Data", Workbook.Ss);
                         xml.WriteAttributeString("ss", "Type", Workbook.Ss, TypeOf(cell.Value));
                         xml.WriteString(cell.Value is DateTime ? ((DateTime)cell.Value).ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture) : Convert.ToString(cell.Value, CultureInfo.InvariantCulture));
                         xml.WriteEndElement();
@@ -185,7 +185,7 @@ namespace Calabonga.Xml.Exports
             {
                 xml.WriteStartDocument();
                 xml.WriteProcessingInstruction("mso-application", "progid=\"Excel.Sheet\"");
-                xml.WriteStartElement("Workbook", Ss);
+                xml.WriteStartElement("", "Workbook", Ss);
                 xml.WriteAttributeString("xmlns", "o", null, O);
                 xml.WriteAttributeString("xmlns", "x", null, X);
                 xml.WriteAttributeString("xmlns", "ss", null, Ss);
@@ -211,12 +211,12 @@ namespace Calabonga.Xml.Exports
                 }
                 xml.WriteEndElement();
 
-                xml.WriteStartElement("Styles", Ss);
+                xml.WriteStartElement("", "Styles", Ss);
                 foreach (Style style in styles)
                 {
-                    xml.WriteStartElement("Style", Ss);
+                    xml.WriteStartElement("", "Style", Ss);
                     xml.WriteAttributeString("ss", "ID", Ss, style.UniqueName);
-                    xml.WriteStartElement("Font", Ss);
+                    xml.WriteStartElement("", "Font", Ss);
                     if (style.Font.Bold)
                     {
                         xml.WriteAttributeString("ss", "Bold", Ss, "1");

@@ -15,7 +15,7 @@
   <table>
     <% foreach (Passage passage in passages) { Entrance entrance = entrances.First(e => e.ID == passage.EntranceID); %>
     <tr>
-      <td><%: entrance.Name ?? entrance.Channel.ToString() %></td>
+      <td><%: entrance.Channel %> <%: entrance.Name %></td>
       <td><%: passage.Time.ToString(step == "Hour" ? "dd.MM.yyyy HH:mm" : step == "Month" ? "MMMM yyyy" : "dd.MM.yyyy") %></td>
       <td>
         <% if (people != "Outgoing") { %><div><span style="display: inline-block; background: green; height: 10px; width: <%: passage.Incoming * 400 / most %>px"></span> <%: passage.Incoming %></div><% } %>

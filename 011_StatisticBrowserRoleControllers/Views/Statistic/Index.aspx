@@ -20,7 +20,7 @@
       <select name="EntranceList">
         <option value="All"><%: ViewRes.StatisticStrings.All %></option>
         <% foreach (Entrance entrance in (Entrance[])ViewData["Entrances"]) { %>
-        <option value="<%: entrance.ID %>" <%: entrance.ID.ToString() == (String)ViewData["EntranceId"] ? "selected" : "" %>><%: entrance.Name ?? entrance.Channel.ToString() %></option>
+        <option value="<%: entrance.ID %>" <%: entrance.ID.ToString() == (String)ViewData["EntranceId"] ? "selected" : "" %>><%: entrance.Channel %> <%: entrance.Name %></option>
         <% } %>
       </select>
     </p>

@@ -14,7 +14,7 @@
   </tr>
   <% foreach (Passage passage in (List<Passage>)ViewData["Passages"]) { Entrance entrance = entrances.First(e => e.ID == passage.EntranceID); %>
   <tr>
-    <td><%: entrance.Name ?? entrance.Channel.ToString() %></td>
+    <td><%: entrance.Channel %> <%: entrance.Name %></td>
     <td><%: passage.Time.ToString(step == "Hour" ? "dd.MM.yyyy HH:mm" : step == "Month" ? "MMMM yyyy" : "dd.MM.yyyy") %></td>
     <% if (people != "Outgoing") { %><td><%: passage.Incoming %></td><% } %>
     <% if (people != "Incoming") { %><td><%: passage.Outgoing %></td><% } %>
