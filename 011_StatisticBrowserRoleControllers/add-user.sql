@@ -1,7 +1,7 @@
 -- Adds a user of the statistics web page with his password, his role (Administrator sees every shop;
 -- empty: none) and the shops he may see (names separated by commas; empty: none). Run with psql:
 --   psql ... -v name=NAME -v password=PASSWORD -v role=Administrator -v shops= -f add-user.sql
--- The password is kept as base64(SHA-256(salt + UTF-8 password)) with PasswordFormat 1 (see the README).
+-- The password is kept as base64(SHA-256(salt + UTF-8 password)), the salt in base64 (see the README).
 \set ON_ERROR_STOP on
 INSERT INTO Applications (ApplicationName, ApplicationId) SELECT '/', gen_random_uuid() WHERE NOT EXISTS (SELECT 1 FROM Applications);
 INSERT INTO Users (ApplicationId, UserId, UserName, IsAnonymous, LastActivityDate)

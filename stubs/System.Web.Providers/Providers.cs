@@ -1,8 +1,8 @@
 // Stand-in for the ASP.NET membership and role providers (System.Web.Providers, not served) whose
 // tables the web page's database holds: a plain provider pair that reads Users, Memberships, Roles and
 // UsersInRoles through Npgsql (connection string named by connectionStringName). A password is kept
-// with PasswordFormat 0 as it is, otherwise as base64(SHA-256(salt bytes + UTF-8 password bytes))
-// with the salt in base64. Only sign-in and role look-ups work; the other members are not supported.
+// as base64(SHA-256(salt bytes + UTF-8 password bytes)) with the salt in base64. Only sign-in and role
+// look-ups work; the other members are not supported.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -58,11 +58,10 @@ namespace System.Web.Providers
 
         public override bool ValidateUser(string username, string password)
         {
-            foreach (object[] row in Tables.Read(connectionString, "SELECT m.Password, m.PasswordFormat, m.PasswordSalt FROM Users u JOIN Memberships m ON m.UserId = u.UserId " +
+            foreach (object[] row in Tables.Read(connectionString, "SELECT m.Password, m.PasswordSalt FROM Users u JOIN Memberships m ON m.UserId = u.UserId " +
                 "WHERE u.UserName = @p0 AND m.IsApproved AND NOT m.IsLockedOut", username ?? ""))
             {
-                string given = (int)row[1] == 0 ? password : Hash((string)row[2], password ?? "");
-                if (given == (string)row[0])
+                if (Hash((string)row[1], password ?? "") == (string)row[0])
                 {
                     return true;
                 }
