@@ -22,7 +22,7 @@ namespace StatisticsGraphicsInfrastructure
         /// Groups passages by the x-axis choice and returns one Incoming/Outgoing pair per key.
         /// Only Year and Hour are handled; any other axisXType throws ArgumentException.
         /// </summary>
-        private IEnumerable<QueryGroupingItem> GroupPassages(IQueryable<Passage> filteredHours, axisXType xType, axisYType yType, ArrayList HeightsMask)
+        internal IEnumerable<QueryGroupingItem> GroupPassages(IQueryable<Passage> filteredHours, axisXType xType, axisYType yType, ArrayList HeightsMask)
         {
             switch (xType)
             {

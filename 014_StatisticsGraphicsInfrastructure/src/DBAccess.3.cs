@@ -227,7 +227,7 @@ namespace StatisticsGraphicsInfrastructure
 
 		}
 
-		private QueryParametersOutput FillQueryParametersOutput(GraphVariants gv, List<double> incomings, List<double> outgoings)
+		internal QueryParametersOutput FillQueryParametersOutput(GraphVariants gv, List<double> incomings, List<double> outgoings)
 		{
 			QueryParametersOutput qpo = new QueryParametersOutput();
 			// For the exit-only variant the two series are swapped, so the first series holds outgoing
@@ -679,7 +679,7 @@ namespace StatisticsGraphicsInfrastructure
 				sqlString.Insert(0, "select gr, " + aggregationFunc + "(outs) from ");
 		}
 
-		private IEnumerable<QueryGroupingItem> AddZerosToQueryResult(IEnumerable<QueryGroupingItem> groups,
+		internal IEnumerable<QueryGroupingItem> AddZerosToQueryResult(IEnumerable<QueryGroupingItem> groups,
 		                                                                        QueryParametersInput q)
 		{
             // Fills in periods that have no data with zero items so that charts show a continuous

@@ -73,7 +73,7 @@ namespace StatisticsGraphicsInfrastructure
         /// <summary>
         /// Sums the in and out counts of every passage that falls in one period key.
         /// </summary>
-        private static GroupingItem ToGroupingItem(IGrouping<DateTime, Passage> gr)
+        internal static GroupingItem ToGroupingItem(IGrouping<DateTime, Passage> gr)
         {
           return new GroupingItem { Key = gr.Key, 
                                     Incoming = gr.Sum(p => p.Incoming), 

@@ -64,7 +64,7 @@ namespace StatisticsGraphicsInfrastructure
             return output;
         }
 
-        private IEnumerable<Passage> AddZerosToPassageList(IList<Passage> hours,
+        internal IEnumerable<Passage> AddZerosToPassageList(IList<Passage> hours,
             IEnumerable<Passage> hoursWithZeros)
         {
             // Union keeps the first of two items that PassageComparer treats as equal. Recorded
@@ -74,7 +74,7 @@ namespace StatisticsGraphicsInfrastructure
             return union.OrderBy(p => p.Time);
         }
 
-        private IEnumerable<GroupingItem> AddZerosToGroupsList(IList<GroupingItem> groups,
+        internal IEnumerable<GroupingItem> AddZerosToGroupsList(IList<GroupingItem> groups,
             IEnumerable<GroupingItem> groupsWithZeros)
         {
             // Recorded groups come first, so their sums replace the zero groups that share a key.
@@ -83,7 +83,7 @@ namespace StatisticsGraphicsInfrastructure
             return union.OrderBy(p => p.Key);
         }
 
-        private IList<Passage> ConstructPassagesWithZerosForWholePeriod(DateTime start, DateTime finish)
+        internal IList<Passage> ConstructPassagesWithZerosForWholePeriod(DateTime start, DateTime finish)
         {
             var output = new List<Passage>();
             // Emits one zero-count slot per hour in [start, finish); finish itself is excluded.
