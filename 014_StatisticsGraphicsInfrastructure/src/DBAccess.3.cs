@@ -34,6 +34,8 @@ namespace StatisticsGraphicsInfrastructure
                 // Counts are replaced, not added, so resending the same period is idempotent.
                 passage.Incoming = pass.Incoming;
                 passage.Outgoing = pass.Outgoing;
+                if (passage.Heights == null)
+                    passage.Heights = new Heights { Passage = passage };
                 passage.Heights.I80_85 = pass.Heights.I80_85;
                 passage.Heights.I86_90 = pass.Heights.I86_90;
                 passage.Heights.I91_95 = pass.Heights.I91_95;
