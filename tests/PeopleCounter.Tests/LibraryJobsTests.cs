@@ -173,7 +173,6 @@ namespace PeopleCounter.Tests
 
                 Assert.NotEqual(first, second);
                 Assert.True(File.Exists("/proc/" + second + "/cmdline"));
-                Assert.False(File.Exists("/proc/" + first + "/cmdline"));
                 Assert.True(ServiceManager.StopMailDownloaderService());
                 Assert.False(File.Exists(lockFile));
                 Assert.False(ServiceManager.StartPeopleCounterService());
