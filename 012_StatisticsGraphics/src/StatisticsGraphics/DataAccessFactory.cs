@@ -1,9 +1,8 @@
-using Blowfish.Encryption;
 using StatisticsGraphicsBusiness;
 using StatisticsGraphicsInfrastructureSettings;
-using Logger;
 using PeopleCounterFunctions;
-using PopEngine;
+using StatisticsGraphicsInfrastructure;
+using System;
 
 
 namespace StatisticsGraphics
@@ -15,6 +14,29 @@ namespace StatisticsGraphics
         /// The field is static, so all callers share one IDataAccess; it starts null.
         /// </summary>
         private static IDataAccess dbAccess = null;
+
+        /// <summary>
+        /// The shared IDataAccess of the source chosen in the graphics settings: DBAccess for DB,
+        /// the report cache for Cache. Choosing the other source gives a new one of the other kind.
+        /// Throws when that source is turned off in the data access settings.
+        /// </summary>
+        public static IDataAccess Create()
+        {
+            DataAccessSettings settings = DataAccessSettings.Deserialize();
+            FilePermissions.FixDataAccessSettingsPermissions();
+            bool isDB = OfficeSettings.Create().DataAccess == OfficeSettings.DataAccessType.DB;
+
+            if (dbAccess == null || (dbAccess is DBAccess) != isDB)
+            {
+                if (!(isDB ? settings.IsDBEnabled : settings.IsCacheEnabled))
+                    throw new ApplicationException(ResourcesDepository.GetString("ChooseValidDataSource"));
+                if (isDB)
+                    dbAccess = new DBAccess();
+                else
+                    throw new ApplicationException(ResourcesDepository.GetString("NoDataAvailable"));
+            }
+            return dbAccess;
+        }
 
     }
 

@@ -7,6 +7,7 @@ using System.Drawing;
 
 using StatisticsGraphicsBusiness;
 using ZedGraph;
+using Label = System.Windows.Forms.Label;
 using PeopleCounterFunctions;
 
 namespace StatisticsGraphics
@@ -81,9 +82,9 @@ namespace StatisticsGraphics
                 // IntervalType values, because the index is cast directly.
                 comboBoxInterval.SelectedIndex = (Int32)ivType;
 
-                // The chosen-days group is only editable for the CHOSEN_DAYS interval, so the Add
+                // The chosen-days group is only editable for the Custom interval, so the Add
                 // and Clear buttons cannot change the list otherwise.
-                if (ivType == IntervalType.CHOSEN_DAYS)
+                if (ivType == IntervalType.Custom)
                 {
                     gbChosenDays.Enabled = true;
                 }

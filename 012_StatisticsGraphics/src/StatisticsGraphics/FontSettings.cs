@@ -128,7 +128,7 @@ namespace StatisticsGraphics
 
             // This runs whether or not the dialog was accepted, so Cancel also writes the current
             // values.
-            OfficeSettings os = PeopleCounterFunctions.OfficeSettingsFactory.Create();
+            OfficeSettings os = PeopleCounterFunctions.OfficeSettings.Create();
 
             try
             {

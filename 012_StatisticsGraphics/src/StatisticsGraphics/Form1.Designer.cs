@@ -30,6 +30,7 @@ namespace StatisticsGraphics
         private MenuStrip menuStrip1;
         private ToolStripMenuItem fileToolStripMenuItem;
         private ToolStripMenuItem createNewGraphToolStripMenuItem;
+        private ToolStripMenuItem chooseLocationToolStripMenuItem;
         private ToolStripMenuItem exitToolStripMenuItem;
         private ToolStripMenuItem windowToolStripMenuItem;
         private ToolStripMenuItem tileHorizontalToolStripMenuItem;
@@ -100,6 +101,7 @@ namespace StatisticsGraphics
             this.fileToolStripMenuItem = new ToolStripMenuItem();
             this.createNewqueryToolStripMenuItem = new ToolStripMenuItem();
             this.createNewGraphToolStripMenuItem = new ToolStripMenuItem();
+            this.chooseLocationToolStripMenuItem = new ToolStripMenuItem();
             this.exitToolStripMenuItem = new ToolStripMenuItem();
             this.windowToolStripMenuItem = new ToolStripMenuItem();
             this.cascadeToolStripMenuItem = new ToolStripMenuItem();
@@ -134,6 +136,7 @@ namespace StatisticsGraphics
             {
             this.createNewqueryToolStripMenuItem,
             this.createNewGraphToolStripMenuItem,
+            this.chooseLocationToolStripMenuItem,
             this.exitToolStripMenuItem
             });
             this.fileToolStripMenuItem.MergeIndex = 1;
@@ -153,6 +156,9 @@ namespace StatisticsGraphics
             this.createNewGraphToolStripMenuItem.Name = "createNewGraphToolStripMenuItem";
             this.createNewGraphToolStripMenuItem.ShortcutKeyDisplayString = null;
             this.createNewGraphToolStripMenuItem.Click += new EventHandler(this.createNewGraphToolStripMenuItem_Click);
+            componentResourceManager.ApplyResources(this.chooseLocationToolStripMenuItem, "chooseLocationToolStripMenuItem");
+            this.chooseLocationToolStripMenuItem.Name = "chooseLocationToolStripMenuItem";
+            this.chooseLocationToolStripMenuItem.Click += new EventHandler(this.chooseLocationToolStripMenuItem_Click);
             this.exitToolStripMenuItem.AccessibleDescription = null;
             this.exitToolStripMenuItem.AccessibleName = null;
             componentResourceManager.ApplyResources(this.exitToolStripMenuItem, "exitToolStripMenuItem");
@@ -298,7 +304,7 @@ namespace StatisticsGraphics
 
             try
             {
-                officeSettings = OfficeSettingsFactory.Create();
+                officeSettings = OfficeSettings.Create();
                 officeSettings.ReportFolder = this.m_folder;
                 officeSettings.DataAccess = sourceType;
                 officeSettings.Save();
@@ -332,7 +338,7 @@ namespace StatisticsGraphics
 
         private void SaveDataLocation(OfficeSettings.DataAccessType sourceType)
         {
-            if (sourceType == OfficeSettings.DataAccessType.Online)
+            if (sourceType == OfficeSettings.DataAccessType.DB)
             {
                 this.SaveGraphicsSettingsXML(sourceType);
                 this.m_isDataSourceReady = true;
@@ -427,10 +433,6 @@ namespace StatisticsGraphics
                     cacheWorker.ClearCache(ref newReportItemList);
                     this.m_cacheFiles = null;
                 }
-                if (Directory.Exists(this.m_folder))
-                {
-                    Directory.Delete(this.m_folder, true);
-                }
             }
             catch (Exception ex1)
             {
@@ -473,7 +475,7 @@ namespace StatisticsGraphics
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
-            if (!(bool)flag)
+            if (!(bool)objArray[1])
             {
                 ((IWaitClient)m_WaitForm).SetLabelText(MyResources.GetString("RecreateCacheText"));
                 m_WaitForm.SetCancelButtonVisible(true);
@@ -488,6 +490,23 @@ namespace StatisticsGraphics
             }
             this.m_WaitForm.CloseWaitForm();
             this.ValidateCacheFiles();
+        }
+
+        /// <summary>
+        /// Thread body of LoadCache: state is { the list of reports to recache, the result }. An up
+        /// to date cache gives its files; otherwise the list says what to rebuild.
+        /// </summary>
+        private void IsCacheUpToDate(object state)
+        {
+            object[] objArray = (object[])state;
+            List<CacheWorker.NewReportItem> newReportItemList = (List<CacheWorker.NewReportItem>)objArray[0];
+            CacheWorker cacheWorker = new CacheWorker(this.m_folder);
+            bool isUpToDate = cacheWorker.IsCacheUpToDate(ref newReportItemList, (IWaitClient)this.m_WaitForm);
+            if (isUpToDate)
+            {
+                this.m_cacheFiles = cacheWorker.GetDatCacheFilesArray();
+            }
+            objArray[1] = isUpToDate;
         }
 
         private bool IsDataSourceReady()
@@ -551,9 +570,9 @@ namespace StatisticsGraphics
 
             try
             {
-                officeSettings = OfficeSettingsFactory.Create();
+                officeSettings = OfficeSettings.Create();
                 this.m_folder = officeSettings.ReportFolder;
-                if (officeSettings.DataAccess == OfficeSettings.DataAccessType.Shared)
+                if (officeSettings.DataAccess == OfficeSettings.DataAccessType.Cache)
                 {
                     if (!this.CheckLocationSettings())
                     {
@@ -564,7 +583,7 @@ namespace StatisticsGraphics
                         this.LoadCache();
                     }
                 }
-                else if (officeSettings.DataAccess == OfficeSettings.DataAccessType.Online)
+                else if (officeSettings.DataAccess == OfficeSettings.DataAccessType.DB)
                 {
                     this.m_isDataSourceReady = true;
                 }

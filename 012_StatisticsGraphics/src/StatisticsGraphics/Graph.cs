@@ -4,16 +4,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using PeopleCounterSetupNew;
-using PopEngine;
-using Converter;
 using StatisticsGraphicsBusiness;
-using ThumbnailImages;
 using ZedGraph;
 using System.Text;
 using PeopleCounterFunctions;
-using PopEngine.Properties;
-using CultureManager;
 
 namespace   StatisticsGraphics
 {
@@ -83,7 +77,7 @@ namespace   StatisticsGraphics
 
         void contextMenuStrip_Opened(object sender, EventArgs e)
         {
-            UtilFunctions.OnContextMenuOpened(sender, e,zedGraphControlStatistics);
+            Program.LocalizeContextMenu(sender, e,zedGraphControlStatistics);
         }
         
         //is called by graph(every mouse move)
@@ -124,7 +118,7 @@ namespace   StatisticsGraphics
         }
         void ShowLabels(Object sender, EventArgs e)
         {
-            UtilFunctions.ToggleLabels(sender, e, zedGraphControlStatistics, ref m_isLabels, m_IsLine, m_offset);
+            Program.ToggleValueLabels(sender, e, zedGraphControlStatistics, ref m_isLabels, m_IsLine, m_offset);
         }
 
         void CopyImage(Object sender, EventArgs e)
@@ -256,7 +250,7 @@ namespace   StatisticsGraphics
                 for (i = 0; i < quantity; i++) {
                     labels[i] = currentDate.ToString(format);
                     // Advances by the sequence's own step, for example one hour for
-                    // StepVariants.m60, so the labels match the points.
+                    // StepVariants.HOUR, so the labels match the points.
                     currentDate = CountsSequence.GetNewDate(currentDate, currentStep);
                 }
             }
@@ -423,7 +417,7 @@ namespace   StatisticsGraphics
                 if (m_isLabels == true) {
 
                     for (i = 0; i < myPane.CurveList.Count; i++) {
-                        UtilFunctions.AddLineLabels(myPane, (LineItem)myPane.CurveList[i], ref m_offset);
+                        Program.ShowPointLabels(myPane, (LineItem)myPane.CurveList[i], ref m_offset);
                     }
                 }
             }
@@ -471,13 +465,13 @@ namespace   StatisticsGraphics
             string finish = null;
             csFirst = m_countersSeqList[0];
 
-            if (UtilFunctions.IsDaySplitByHours(csFirst)) {
+            if (Program.IsDaySplitByHours(csFirst)) {
                 strRet = csFirst.m_startDate.ToString("d MMMM yyyy");
             }
-            else if (UtilFunctions.IsMonthSplitByWeeksOrDays(csFirst)) {
+            else if (Program.IsMonthSplitByWeeksOrDays(csFirst)) {
                 strRet = csFirst.m_startDate.ToString("MMMM yyyy");
             }
-            else if (UtilFunctions.IsYearSplitByQuartersOrMonths(csFirst)) {
+            else if (Program.IsYearSplitByQuartersOrMonths(csFirst)) {
                 strRet = csFirst.m_startDate.ToString("MMMM yyyy") + " - " + csFirst.m_finishDate.ToString("MMMM yyyy");
             }
             else {
@@ -506,20 +500,20 @@ namespace   StatisticsGraphics
             string strRet;
             csFirst = m_countersSeqList[0];
 
-            if (UtilFunctions.IsDaySplitByHours(csFirst)) {
+            if (Program.IsDaySplitByHours(csFirst)) {
                 strRet = "HH:mm";
             }
-            else if (UtilFunctions.IsMonthSplitByWeeksOrDays(csFirst)) {
+            else if (Program.IsMonthSplitByWeeksOrDays(csFirst)) {
                 strRet = "dd.MM";
             }
-            else if (UtilFunctions.IsYearSplitByQuartersOrMonths(csFirst)) {
+            else if (Program.IsYearSplitByQuartersOrMonths(csFirst)) {
                 strRet = "MM.yyyy";
             }
-            else if ((csFirst.m_stepv == StepVariants.d) ||
-                     (csFirst.m_stepv == StepVariants.w) ||
-                     (csFirst.m_stepv == StepVariants.mon) ||
-                     (csFirst.m_stepv == StepVariants.q) ||
-                     (csFirst.m_stepv == StepVariants.y)
+            else if ((csFirst.m_stepv == StepVariants.DAY) ||
+                     (csFirst.m_stepv == StepVariants.WEEK) ||
+                     (csFirst.m_stepv == StepVariants.MONTH) ||
+                     (csFirst.m_stepv == StepVariants.QUARTER) ||
+                     (csFirst.m_stepv == StepVariants.YEAR)
              )
                 strRet = "dd.MM.yyyy";
             else
@@ -640,6 +634,25 @@ namespace   StatisticsGraphics
             return sb.ToString();
         }
 
+        /// <summary>
+        /// Caption of the time column: the title of the chart's X axis.
+        /// </summary>
+        private string GetTimeUnit(List<CountsSequence> seqList) {
+            return MyResources.GetString("DateText");
+        }
+
+        /// <summary>
+        /// Time of point i as the chart's X axis labels it (see ConvertToLabels).
+        /// </summary>
+        private string GetTimeStamp(List<CountsSequence> seqList, int i) {
+            if (!AreDatesSame(seqList))
+                return (i + 1).ToString();
+            DateTime date = seqList[0].m_startDate;
+            for (int j = 0; j < i; j++)
+                date = CountsSequence.GetNewDate(date, seqList[0].m_stepv);
+            return date.ToString(GetLabelFormat());
+        }
+
         private void saveDataToolStripMenuItem_Click(object sender, EventArgs e) {
             string strFileName = null;
             saveFileDialogGraphics.Filter = MyResources.GetString("CSVFilter");
@@ -690,7 +703,7 @@ namespace   StatisticsGraphics
                 for (j = 0; j < m_graphParameters.m_tags.Count; j++) {
                     strTag = m_graphParameters.m_tags[j];
                     if (m_graphParameters.m_periodOfInterest.m_dateList.Count == 0) {
-                        if (m_graphParameters.m_graphv != GraphVariants.OnlyOut) {
+                        if (m_graphParameters.m_graphv != GraphVariants.EXIT_GRAPH) {
 
                             DateTime finishDate = m_graphParameters.m_periodOfInterest.GetFinishDate();
                             DateTime startDate = m_graphParameters.m_periodOfInterest.GetStartDate();
@@ -699,7 +712,7 @@ namespace   StatisticsGraphics
                             csCurrent.Label = GetPlainLabel(strTag, true);
                             m_countersSeqList.Add(csCurrent);
                         }
-                        if (m_graphParameters.m_graphv != GraphVariants.OnlyIn) {
+                        if (m_graphParameters.m_graphv != GraphVariants.ENTER_GRAPH) {
 
                             DateTime finishDate = m_graphParameters.m_periodOfInterest.GetFinishDate();
                             DateTime startDate = m_graphParameters.m_periodOfInterest.GetStartDate();
@@ -713,20 +726,20 @@ namespace   StatisticsGraphics
                         for (i = 0; i < m_graphParameters.m_periodOfInterest.m_dateList.Count; i++) {
                             DateTime dtFinish;
                             DateTime dtStart;
-                            if (m_graphParameters.m_graphv != GraphVariants.OnlyOut) {
+                            if (m_graphParameters.m_graphv != GraphVariants.EXIT_GRAPH) {
                                 // For example, a listed day of 5 March gives a window from 5 March
                                 // to 6 March.
                                 dtFinish = m_graphParameters.m_periodOfInterest.m_dateList[i].AddDays(1);
                                 dtStart = m_graphParameters.m_periodOfInterest.m_dateList[i];
-                                csCurrent = da.GetGraphData(strTag, true, dtStart, dtFinish, StepVariants.m60);
+                                csCurrent = da.GetGraphData(strTag, true, dtStart, dtFinish, StepVariants.HOUR);
                                 csCurrent.Label = GetPlainLabel(strTag, true);
                                 m_countersSeqList.Add(csCurrent);
                             }
-                            if (m_graphParameters.m_graphv != GraphVariants.OnlyIn) {
+                            if (m_graphParameters.m_graphv != GraphVariants.ENTER_GRAPH) {
 
                                 dtFinish = m_graphParameters.m_periodOfInterest.m_dateList[i].AddDays(1);
                                 dtStart = m_graphParameters.m_periodOfInterest.m_dateList[i];
-                                csCurrent = da.GetGraphData(strTag, false, dtStart, dtFinish, StepVariants.m60);
+                                csCurrent = da.GetGraphData(strTag, false, dtStart, dtFinish, StepVariants.HOUR);
                                 csCurrent.Label = GetPlainLabel(strTag, false);
                                 m_countersSeqList.Add(csCurrent);
                             }
@@ -791,7 +804,7 @@ namespace   StatisticsGraphics
         public static void SetFonts(GraphPane myPane) {
             Exception ex=null;
             try {
-                UtilFunctions.SetPaneFonts(myPane);
+                Program.ApplyGraphFonts(myPane);
             }
             catch (Exception e) {
                 ex=e;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using PeopleCounterFunctions;
-using Microsoft.Practices.Unity;
 using StatisticsGraphicsBusiness;
 using Font = PeopleCounterFunctions.OfficeSettings.Font;
 using ZedGraph;

@@ -20,7 +20,7 @@ namespace StatisticsGraphics
         /// </summary>
         internal static bool IsDaySplitByHours(CountsSequence seq)
         {
-            if (seq.m_stepv == StepVariants.Hour &&
+            if (seq.m_stepv == StepVariants.HOUR &&
                     seq.m_startDate.Year == seq.m_finishDate.Year &&
                     seq.m_startDate.Month == seq.m_finishDate.Month)
             {
@@ -39,8 +39,8 @@ namespace StatisticsGraphics
         /// </summary>
         internal static bool IsMonthSplitByWeeksOrDays(CountsSequence seq)
         {
-            if ((seq.m_stepv == StepVariants.Week) ||
-                    (seq.m_stepv == StepVariants.Day))
+            if ((seq.m_stepv == StepVariants.WEEK) ||
+                    (seq.m_stepv == StepVariants.DAY))
             {
                 if (seq.m_startDate.Year == seq.m_finishDate.Year)
                 {
@@ -58,8 +58,8 @@ namespace StatisticsGraphics
         /// </summary>
         internal static bool IsYearSplitByQuartersOrMonths(CountsSequence seq)
         {
-            if ((seq.m_stepv == StepVariants.Month) ||
-                    (seq.m_stepv == StepVariants.Quarter))
+            if ((seq.m_stepv == StepVariants.MONTH) ||
+                    (seq.m_stepv == StepVariants.QUARTER))
             {
                 if ((seq.m_startDate.AddYears(1)).CompareTo(seq.m_finishDate) == 0)
                 {
@@ -87,7 +87,7 @@ namespace StatisticsGraphics
             FreeNative(developerNativeLogSettings);
             PeopleCounterFunctions.OfficeSettings officeSettings = null;
 
-            officeSettings = PeopleCounterFunctions.OfficeSettingsFactory.Create();
+            officeSettings = PeopleCounterFunctions.OfficeSettings.Create();
             // The graphics settings are recreated before their file permissions are fixed.
             officeSettings.RecreateGraphicsSettings();
             PeopleCounterFunctions.FilePermissions.FixGraphicsSettingsPermissions();
@@ -215,7 +215,7 @@ namespace StatisticsGraphics
             PeopleCounterFunctions.OfficeSettings officeSettings = null;
             // A fresh settings object is created on every call, so later edits to the saved fonts
             // are picked up.
-            officeSettings = PeopleCounterFunctions.OfficeSettingsFactory.Create();
+            officeSettings = PeopleCounterFunctions.OfficeSettings.Create();
             PeopleCounterFunctions.OfficeSettings.Font font = officeSettings.Title;
             ApplyFont(myPane.Title.FontSpec, font);
             PeopleCounterFunctions.OfficeSettings.Font xLabels = officeSettings.XLabels;

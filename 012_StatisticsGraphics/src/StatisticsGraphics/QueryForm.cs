@@ -5,10 +5,10 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using CultureManager;
 using PeopleCounterFunctions;
 using StatisticsGraphicsBusiness;
 using ZedGraph;
+using Label = System.Windows.Forms.Label;
 
 namespace StatisticsGraphics
 {
@@ -138,12 +138,12 @@ namespace StatisticsGraphics
 		#region show labels or not
         public void contextMenuStrip_Opened(object sender, EventArgs e)
         {
-            GraphLabelsHelper.ContextMenuStrip_Opened(sender, e, zedGraphControlStatistics);
+            Program.LocalizeContextMenu(sender, e, zedGraphControlStatistics);
         }
 
         public void ShowLabels(object sender, EventArgs e)
         {
-            GraphLabelsHelper.ShowLabels_Menu(sender, e, zedGraphControlStatistics, ref m_isLabels, m_IsLine, m_offset);
+            Program.ToggleValueLabels(sender, e, zedGraphControlStatistics, ref m_isLabels, m_IsLine, m_offset);
         }
 
         public void ShowLines(object sender, EventArgs e)
@@ -1500,7 +1500,7 @@ namespace StatisticsGraphics
 				if (graphPane.CurveList.Count != 0 && m_isLabels && m_IsLine == flag)
 				{
 					for (temp = 0; temp < graphPane.CurveList.Count; ++temp)
-						GraphLabelsHelper.AddTagVicinity(graphPane, (LineItem)graphPane.CurveList[temp], ref m_offset);
+						Program.ShowPointLabels(graphPane, (LineItem)graphPane.CurveList[temp], ref m_offset);
 				}
 		}
 
@@ -1572,20 +1572,20 @@ namespace StatisticsGraphics
 			// Enter and Etwo draw the first results as an Enter series, and Exit draws the same
 			// first results as an Exit series. Etwo adds a second Exit series from sResults.
 			// GetColor is called once per curve drawn.
-			if (graphv == GraphVariants.Enter || graphv == GraphVariants.Etwo)
+			if (graphv == GraphVariants.ENTER_GRAPH || graphv == GraphVariants.ENTER_EXIT_GRAPH)
 			{
 				Color c1 = colorWorker.GetColor();
 				DrawNewCurve(pointPairList, graphPane, GetLegendENTER(queryName), c1);
 				dgvTable.Rows[index].HeaderCell.Value = GetLegendENTER(queryName);
 			}
-			else if (graphv == GraphVariants.Exit)
+			else if (graphv == GraphVariants.EXIT_GRAPH)
 			{
 				Color c1 = colorWorker.GetColor();
 				DrawNewCurve(pointPairList, graphPane, GetLegendEXIT(queryName), c1);
 				dgvTable.Rows[index].HeaderCell.Value = GetLegendEXIT(queryName);
 			}
 
-			if (graphv == GraphVariants.Etwo)
+			if (graphv == GraphVariants.ENTER_EXIT_GRAPH)
 			{
 				PointPairList secondPointPairList = GeneratePointPairList(sResults);
 				Color c1 = colorWorker.GetColor();
@@ -1958,13 +1958,13 @@ namespace StatisticsGraphics
 		#region radiobuttons
 		private void SetRBY(axisYType _y)
 		{
-			if (_y == axisYType.avg)
+			if (_y == axisYType.Avg)
 				averageRadioButton.Checked = (true);
-			else if (_y == axisYType.sum)
+			else if (_y == axisYType.Sum)
 				sumRadioButton.Checked = (true);
-			else if (_y == axisYType.min)
+			else if (_y == axisYType.Min)
 				minRadioButton.Checked = (true);
-			else if (_y == axisYType.max)
+			else if (_y == axisYType.Max)
 				maxRadioButton.Checked = (true);
 		}
 
@@ -2175,7 +2175,7 @@ namespace StatisticsGraphics
 			{
 				builder.Append(labels[j]);
 				
-				if (q.m_graphv != GraphVariants.Etwo)
+				if (q.m_graphv != GraphVariants.ENTER_EXIT_GRAPH)
 					for (int k = 0; k < q.Output.Count; ++k)
 					{
 						builder.Append(separator);
