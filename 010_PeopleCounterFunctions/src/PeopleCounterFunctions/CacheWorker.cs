@@ -387,14 +387,16 @@ namespace PeopleCounterFunctions
         }
 
         /// <summary>
-        /// True when a listed item has the file's tag and a span that meets the file's span.
+        /// True when a listed item has the file's tag and a span that meets the file's span, and
+        /// for every file when the list is empty: IsCacheUpToDate empties it when the whole cache
+        /// has to be built again.
         /// </summary>
         private bool IsInRecreateList(List<NewReportItem> recreateList, string fileName)
         {
             List<NewReportItem> file = new List<NewReportItem>();
             AddNewReportItem(ref file, fileName);
 
-            return IsContainIntersect(file[0], recreateList) != -1;
+            return recreateList.Count == 0 || IsContainIntersect(file[0], recreateList) != -1;
         }
 
         /// <summary>
