@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Windows.Forms;
-using System.Drawing.Drawing2D;
-using System.Drawing;
 
 using StatisticsGraphicsBusiness;
-using ZedGraph;
-using Label = System.Windows.Forms.Label;
 using PeopleCounterFunctions;
 
 namespace StatisticsGraphics

@@ -1,11 +1,4 @@
 using System;
-using System.Data;
-using System.Drawing;
-using System.Windows.Forms;
-using PeopleCounterFunctions;
-using StatisticsGraphicsBusiness;
-using Font = PeopleCounterFunctions.OfficeSettings.Font;
-using ZedGraph;
 
 namespace StatisticsGraphics
 {

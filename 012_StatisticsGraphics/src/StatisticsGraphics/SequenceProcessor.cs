@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZedGraph;
-using System.Windows.Forms;
-using PeopleCounterFunctions;
 using StatisticsGraphicsBusiness;
 
 namespace StatisticsGraphics

@@ -1,7 +1,5 @@
-using System.Data.SqlClient;
 using System.IO;
 using System.Xml.Serialization;
-using PeopleCounterFunctions;
 
 namespace StatisticsGraphicsInfrastructureSettings
 {
