@@ -680,7 +680,7 @@ namespace   StatisticsGraphics
         /// <summary>
         /// Loads one In and/or Out sequence per tag, depending on m_graphv. With no date list it
         /// loads one sequence over the whole period using its step. Otherwise it loads one hourly
-        /// (m60) sequence per listed day, from that day to the next. Per tag, In is always added
+        /// (HOUR) sequence per listed day, from that day to the next. Per tag, In is always added
         /// before Out.
         /// </summary>
         public Graph(GraphParameters @params) {
