@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Windows.Forms;
-using System.Drawing.Drawing2D;
-using System.Drawing;
 
 using StatisticsGraphicsBusiness;
-using ZedGraph;
 using PeopleCounterFunctions;
 
 namespace StatisticsGraphics
@@ -81,9 +77,9 @@ namespace StatisticsGraphics
                 // IntervalType values, because the index is cast directly.
                 comboBoxInterval.SelectedIndex = (Int32)ivType;
 
-                // The chosen-days group is only editable for the CHOSEN_DAYS interval, so the Add
+                // The chosen-days group is only editable for the Custom interval, so the Add
                 // and Clear buttons cannot change the list otherwise.
-                if (ivType == IntervalType.CHOSEN_DAYS)
+                if (ivType == IntervalType.Custom)
                 {
                     gbChosenDays.Enabled = true;
                 }

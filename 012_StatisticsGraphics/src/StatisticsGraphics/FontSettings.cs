@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
 using System.Drawing;
-using System.Text;
 using System.Windows.Forms;
 using ZedGraph;
 using PeopleCounterFunctions;
@@ -128,7 +124,7 @@ namespace StatisticsGraphics
 
             // This runs whether or not the dialog was accepted, so Cancel also writes the current
             // values.
-            OfficeSettings os = PeopleCounterFunctions.OfficeSettingsFactory.Create();
+            OfficeSettings os = PeopleCounterFunctions.OfficeSettings.Create();
 
             try
             {
