@@ -3,6 +3,7 @@ using StatisticsGraphicsInfrastructureSettings;
 using PeopleCounterFunctions;
 using StatisticsGraphicsInfrastructure;
 using System;
+using System.Collections;
 
 
 namespace StatisticsGraphics
@@ -14,6 +15,25 @@ namespace StatisticsGraphics
         /// The field is static, so all callers share one IDataAccess; it starts null.
         /// </summary>
         private static IDataAccess dbAccess = null;
+
+        /// <summary>
+        /// The report cache Form1 built or found up to date; null when there is none.
+        /// </summary>
+        private static ArrayList cacheFiles = null;
+
+        /// <summary>
+        /// Form1 hands over its cache after each check or rebuild, and null when the folder
+        /// changes; the next Create() for the Cache source reads a new StatsAccess over it.
+        /// </summary>
+        public static void SetCacheFiles(ArrayList files)
+        {
+            cacheFiles = files;
+            if (dbAccess is StatsAccess)
+            {
+                ((StatsAccess)dbAccess).Dispose();
+                dbAccess = null;
+            }
+        }
 
         /// <summary>
         /// The shared IDataAccess of the source chosen in the graphics settings: DBAccess for DB,
@@ -33,7 +53,7 @@ namespace StatisticsGraphics
                 if (isDB)
                     dbAccess = new DBAccess();
                 else
-                    throw new ApplicationException(ResourcesDepository.GetString("NoDataAvailable"));
+                    dbAccess = new StatsAccess(cacheFiles);
             }
             return dbAccess;
         }

@@ -271,6 +271,7 @@ namespace StatisticsGraphics
         {
             this.m_folder = _folder;
             this.m_isDataSourceReady = false;
+            DataAccessFactory.SetCacheFiles(null);
             bool searching = true;
             while (searching)
             {
@@ -445,6 +446,7 @@ namespace StatisticsGraphics
 
         private void ValidateCacheFiles()
         {
+            DataAccessFactory.SetCacheFiles(this.m_cacheFiles);
             if (this.m_cacheFiles == null)
             {
                 this.m_isDataSourceReady = false;
