@@ -9,15 +9,15 @@ using PeopleCounterFunctions;
 namespace StatisticsGraphics
 {
     /// <summary>
-    /// Dialog for picking a date range. m_form and update must be set before it is shown, because
-    /// every close path uses m_form and Save calls update.
+    /// Dialog for picking a date range. m_form, update and the four dates must be set before it is
+    /// shown, because Load reads the dates, every close path uses m_form and Save calls update.
     /// </summary>
     public class ChangeInterval : Form
     {
         public ChangeInterval()
         {
             InitializeComponent();
-            // Both calendars start on today, so saving at once gives a one-day range.
+            // Both calendars start on today, until Load shows the range and selection given.
             startCalendar.SelectionRange = new SelectionRange(DateTime.Now, DateTime.Now);
             finishCalendar.SelectionRange = new SelectionRange(DateTime.Now, DateTime.Now);
         }
@@ -122,11 +122,23 @@ namespace StatisticsGraphics
             this.Name = "ChangeInterval";
             this.ShowIcon = false;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ChangeInterval_FormClosing);
+            this.Load += new System.EventHandler(this.ChangeInterval_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
 
         #region Обработчики событий
+
+        /// <summary>
+        /// The calendars offer the days of m_start..m_finish and start on the current selection.
+        /// </summary>
+        private void ChangeInterval_Load(object sender, EventArgs e)
+        {
+            startCalendar.SelectionRange = new SelectionRange(((DateTime)m_curStart).Date, ((DateTime)m_curStart).Date);
+            finishCalendar.SelectionRange = new SelectionRange(((DateTime)m_curFinish).Date, ((DateTime)m_curFinish).Date);
+            startCalendar.MinDate = finishCalendar.MinDate = ((DateTime)m_start).Date;
+            startCalendar.MaxDate = finishCalendar.MaxDate = ((DateTime)m_finish).Date;
+        }
 
         private void cancelButton_Click(object sender, EventArgs e)
         {
@@ -137,7 +149,8 @@ namespace StatisticsGraphics
         private void saveButton_Click(object sender, EventArgs e)
         {
             m_curStart = startCalendar.SelectionStart;
-            m_curFinish = finishCalendar.SelectionStart;
+            // The finish day is included up to its last second.
+            m_curFinish = finishCalendar.SelectionStart.Date.AddDays(1).AddSeconds(-1);
 
             // Equal dates pass, so the same day for start and finish is a valid range. On failure
             // the dialog stays open.

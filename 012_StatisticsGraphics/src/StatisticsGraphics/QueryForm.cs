@@ -1686,6 +1686,8 @@ namespace StatisticsGraphics
 			{
 				m_tempv = q.m_graphv;
 				dataAccess = DataAccessFactory.Create();
+				// A query run again starts from no output, so its earlier results are not added to.
+				q.Output.Clear();
 
 				// One output is added per tag, in tag order. VisualizeResult later pairs Output[i]
 				// with m_selectedTags[i], so this order must be kept.
@@ -1943,7 +1945,7 @@ namespace StatisticsGraphics
 			// SelectedIndexChanged, which indexes m_queries with the new position. If m_queries
 			// already has a slot for this count, that slot is overwritten rather than appended.
 			QueryParameters q = new QueryParameters();
-			q.m_name = (string)variantsComboBox.Items[variantsComboBox.SelectedIndex];
+			q.m_name = MyResources.GetString("QueryText") + m_queriesCount;
 			SaveParameters(q);
 
 			if (m_queries.Count != m_queriesCount)
@@ -2002,11 +2004,12 @@ namespace StatisticsGraphics
 		{
 			try{
 				int temp=0;
-				// Looks for the item whose text equals the combo's SelectedText. If nothing
-				// matches, the controls are saved into query 0.
+				// Looks for the item whose text equals the combo's text: the query the controls
+				// show (still the previous one where the commit comes before the index change). If
+				// nothing matches, the controls are saved into query 0.
 				for (int i = 0; i < variantsComboBox.Items.Count; ++i)
 				{
-					if (variantsComboBox.SelectedText == (string)(variantsComboBox.Items[i]))
+					if (variantsComboBox.Text == (string)(variantsComboBox.Items[i]))
 					{
 						temp = i;
 						break;
@@ -2165,7 +2168,7 @@ namespace StatisticsGraphics
 			
 			builder = null;
 
-			labels = GetLabels(q);
+			labels = GetReducedLabels(q);
 			builder = new StringBuilder();
 			
 			// There is one line per X position, with the count taken from the first output, so

@@ -8,6 +8,21 @@ using System.Windows.Forms;
 namespace StatisticsGraphics
 {
 	/// <summary>
+	/// The dimension a TimeInterval picks values for.
+	/// </summary>
+	public enum TimeType { year, month, day, dow, hour, height }
+
+	/// <summary>
+	/// Module-level flags of the C++/CLI code TimeInterval comes from: the guards of its "all"
+	/// cascade.
+	/// </summary>
+	internal static class Module1
+	{
+		internal static bool bg;
+		internal static bool bf;
+	}
+
+	/// <summary>
 	/// Picks values for one statistics dimension. Item 0 of the list is always the "all" entry, so
 	/// list index i maps to selection index i - 1.
 	/// </summary>
