@@ -115,8 +115,8 @@ namespace StatisticsGraphics
 		#region checkers
 
 		/// <summary>
-		/// Returns false as soon as a direct child is checked. Otherwise the value comes from
-		/// descending into each child in turn. A node with no children gives true.
+		/// Returns false as soon as a node below rootNode is checked. A node with no children gives
+		/// true.
 		/// </summary>
 		private bool isAllNodesUnchecked(TreeNode rootNode)
 		{
@@ -129,6 +129,8 @@ namespace StatisticsGraphics
 					break;
 				}
 				flag = isAllNodesUnchecked(node);
+				if (!flag)
+					break;
 			}
 			return flag;
 		}
@@ -1990,6 +1992,9 @@ namespace StatisticsGraphics
 		private void variantsComboBox_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			QueryParameters q = null;
+			// Removing the selected item raises this with no selection.
+			if (variantsComboBox.SelectedIndex == -1)
+				return;
 			q = (QueryParameters)m_queries[variantsComboBox.SelectedIndex];
 			LoadParameters(q);
 		}
