@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using StatisticsGraphicsBusiness;
+using ZedGraph;
 
 namespace StatisticsGraphics
 {
@@ -15,6 +16,9 @@ namespace StatisticsGraphics
 		private void DecorateGUI()
 		{
 			UpdateTreeView();
+			// The chart's captions, as removeButton_Click gives its fresh pane.
+			zedGraphControlStatistics.GraphPane = new GraphPane(zedGraphControlStatistics.GraphPane.Rect, null,
+				MyResources.GetString("DateText"), MyResources.GetString("PeopleCountText"));
 
 			DateTime start = DateTime.Today;
 			DateTime finish = DateTime.Today;
