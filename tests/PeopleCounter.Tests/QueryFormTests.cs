@@ -165,6 +165,21 @@ namespace PeopleCounter.Tests
         }
 
         [Fact]
+        public void AddedQueryKeepsItsNameWhenTheOneBeforeIsRemoved()
+        {
+            Tick("ShopA-1");
+            Assert.Empty(Execute());
+            FormDriver.Click(form, "addButton_Click");
+            Control<ComboBox>("variantsComboBox").SelectedIndex = 0;
+
+            FormDriver.Click(form, "removeButton_Click");
+
+            string name = MyResources.GetString("QueryText") + 2;
+            Assert.Equal(new[] { name }, Control<ComboBox>("variantsComboBox").Items.Cast<string>());
+            Assert.StartsWith(name + " ", Pane.CurveList.Single().Label.Text);
+        }
+
+        [Fact]
         public void RenamedQueryShowsItsNameInTheListTheLegendAndTheSavedData()
         {
             Form parent = new Form { IsMdiContainer = true };
