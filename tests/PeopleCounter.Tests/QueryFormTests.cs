@@ -197,8 +197,6 @@ namespace PeopleCounter.Tests
             FormDriver.Click(rename, "saveButton_Click");
             Assert.True(parent.Enabled);
             Assert.Equal("Entrances", Control<ComboBox>("variantsComboBox").Items[0]);
-
-            Assert.Empty(Execute());
             Assert.Equal(new[] { "Entrances ShopA-1 " + MyResources.GetString("EnterText"), "Entrances ShopA-2 " + MyResources.GetString("EnterText") },
                 Pane.CurveList.Select(c => c.Label.Text));
 

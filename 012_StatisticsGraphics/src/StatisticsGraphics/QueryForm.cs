@@ -2369,6 +2369,9 @@ namespace StatisticsGraphics
 			{
 				variantsComboBox.Items[variantsComboBox.SelectedIndex] = (str);
 				((QueryParameters)m_queries[variantsComboBox.SelectedIndex]).m_name = str;
+				// The legend and the table rows carry the name, so they are drawn again.
+				VisualizeResults(zedGraphControlStatistics.GraphPane);
+				zedGraphControlStatistics.Refresh();
 			}
 		}
 
