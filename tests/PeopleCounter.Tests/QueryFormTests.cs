@@ -148,14 +148,20 @@ namespace PeopleCounter.Tests
             Assert.Equal(new double[] { 24, 0 }, Ys(Pane.CurveList[0], 10, 15));
             Assert.Equal(new double[] { 0, 10 }, Ys(Pane.CurveList[1], 10, 15));
 
+            // As Mono's list does when the user picks an item: the index changes, then the commit.
             queries.SelectedIndex = 0;
+            FormDriver.Click(form, "variantsComboBox_SelectionChangeCommitted");
             Assert.Equal(MyResources.GetString("AllText"), Control<TextBox>("dowsTextBox").Text);
             Assert.True(Control<RadioButton>("sumRadioButton").Checked);
             Assert.Equal(new[] { "ShopA-1" }, form.m_selectedTags);
             queries.SelectedIndex = 1;
+            FormDriver.Click(form, "variantsComboBox_SelectionChangeCommitted");
             Assert.Equal(TimeInterval.intToWeek(2), Control<TextBox>("dowsTextBox").Text);
             Assert.True(Control<RadioButton>("maxRadioButton").Checked);
             Assert.Equal(new[] { "ShopB-1" }, form.m_selectedTags);
+            queries.SelectedIndex = 0;
+            Assert.True(Control<RadioButton>("sumRadioButton").Checked);
+            queries.SelectedIndex = 1;
 
             FormDriver.Click(form, "removeButton_Click");
 

@@ -2009,12 +2009,11 @@ namespace StatisticsGraphics
 		{
 			try{
 				int temp=0;
-				// Looks for the item whose text equals the combo's text: the query the controls
-				// show (still the previous one where the commit comes before the index change). If
-				// nothing matches, the controls are saved into query 0.
+				// Looks for the item whose text equals the combo's SelectedText. If nothing
+				// matches, the controls are saved into query 0.
 				for (int i = 0; i < variantsComboBox.Items.Count; ++i)
 				{
-					if (variantsComboBox.Text == (string)(variantsComboBox.Items[i]))
+					if (variantsComboBox.SelectedText == (string)(variantsComboBox.Items[i]))
 					{
 						temp = i;
 						break;
