@@ -305,6 +305,18 @@ namespace PeopleCounter.Tests
         }
 
         [Fact]
+        public void PanelButtonCollapsesTheLeftPanelAndOpensItAgain()
+        {
+            SplitContainer split = Control<SplitContainer>("splitContainer1");
+            Button button = Control<Button>("panelButton");
+
+            FormDriver.Click(form, "panelButton_Click");
+            Assert.Equal(new object[] { button.Width, ">" }, new object[] { split.SplitterDistance, button.Text });
+            FormDriver.Click(form, "panelButton_Click");
+            Assert.Equal(new object[] { 280, "<" }, new object[] { split.SplitterDistance, button.Text });
+        }
+
+        [Fact]
         public void ExecuteWithNoCounterOrAnEmptiedFilterShowsAllTagsUnchecked()
         {
             Tick();
