@@ -115,8 +115,8 @@ namespace StatisticsGraphics
 		#region checkers
 
 		/// <summary>
-		/// Returns false as soon as a direct child is checked. Otherwise the value comes from
-		/// descending into each child in turn. A node with no children gives true.
+		/// Returns false as soon as a node below rootNode is checked. A node with no children gives
+		/// true.
 		/// </summary>
 		private bool isAllNodesUnchecked(TreeNode rootNode)
 		{
@@ -129,6 +129,8 @@ namespace StatisticsGraphics
 					break;
 				}
 				flag = isAllNodesUnchecked(node);
+				if (!flag)
+					break;
 			}
 			return flag;
 		}
@@ -1686,6 +1688,8 @@ namespace StatisticsGraphics
 			{
 				m_tempv = q.m_graphv;
 				dataAccess = DataAccessFactory.Create();
+				// A query run again starts from no output, so its earlier results are not added to.
+				q.Output.Clear();
 
 				// One output is added per tag, in tag order. VisualizeResult later pairs Output[i]
 				// with m_selectedTags[i], so this order must be kept.
@@ -1943,7 +1947,7 @@ namespace StatisticsGraphics
 			// SelectedIndexChanged, which indexes m_queries with the new position. If m_queries
 			// already has a slot for this count, that slot is overwritten rather than appended.
 			QueryParameters q = new QueryParameters();
-			q.m_name = (string)variantsComboBox.Items[variantsComboBox.SelectedIndex];
+			q.m_name = MyResources.GetString("QueryText") + m_queriesCount;
 			SaveParameters(q);
 
 			if (m_queries.Count != m_queriesCount)
@@ -1988,6 +1992,9 @@ namespace StatisticsGraphics
 		private void variantsComboBox_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			QueryParameters q = null;
+			// Removing the selected item raises this with no selection.
+			if (variantsComboBox.SelectedIndex == -1)
+				return;
 			q = (QueryParameters)m_queries[variantsComboBox.SelectedIndex];
 			LoadParameters(q);
 		}
@@ -2165,7 +2172,7 @@ namespace StatisticsGraphics
 			
 			builder = null;
 
-			labels = GetLabels(q);
+			labels = GetReducedLabels(q);
 			builder = new StringBuilder();
 			
 			// There is one line per X position, with the count taken from the first output, so
@@ -2361,6 +2368,9 @@ namespace StatisticsGraphics
 			{
 				variantsComboBox.Items[variantsComboBox.SelectedIndex] = (str);
 				((QueryParameters)m_queries[variantsComboBox.SelectedIndex]).m_name = str;
+				// The legend and the table rows carry the name, so they are drawn again.
+				VisualizeResults(zedGraphControlStatistics.GraphPane);
+				zedGraphControlStatistics.Refresh();
 			}
 		}
 
