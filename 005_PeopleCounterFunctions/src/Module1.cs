@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.MemoryMappedFiles;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
@@ -36,6 +39,62 @@ internal static unsafe class Module1
 	internal static int GrdCleanup()
 	{
 		return Guardant.GrdApi.GrdCleanup();
+	}
+
+	// The kernel32 file mapping calls of FileMap, over a memory-mapped file: handles are numbers
+	// kept here, a view is known by its address.
+	static readonly Dictionary<int, MemoryMappedFile> mappings = new Dictionary<int, MemoryMappedFile>();
+	static readonly Dictionary<int, MemoryMappedViewAccessor> views = new Dictionary<int, MemoryMappedViewAccessor>();
+	static int lastHandle;
+
+	internal static int CreateFileMapping(string path, long size)
+	{
+		FileInfo file = new FileInfo(path);
+		MemoryMappedFile mapping = MemoryMappedFile.CreateFromFile(path, FileMode.OpenOrCreate, null, Math.Max(size, file.Exists ? file.Length : 0));
+		lock (mappings)
+		{
+			mappings[++lastHandle] = mapping;
+			return lastHandle;
+		}
+	}
+
+	internal static long MapViewOfFile(int fileHandle)
+	{
+		MemoryMappedViewAccessor view;
+		lock (mappings)
+			view = mappings[fileHandle].CreateViewAccessor();
+		byte* address = null;
+		view.SafeMemoryMappedViewHandle.AcquirePointer(ref address);
+		lock (mappings)
+			views[(int)(long)address] = view;
+		return (long)address;
+	}
+
+	internal static int UnmapViewOfFile(int address)
+	{
+		MemoryMappedViewAccessor view;
+		lock (mappings)
+		{
+			if (!views.TryGetValue(address, out view))
+				return 0;
+			views.Remove(address);
+		}
+		view.SafeMemoryMappedViewHandle.ReleasePointer();
+		view.Dispose();
+		return 1;
+	}
+
+	internal static int CloseHandle(int handle)
+	{
+		MemoryMappedFile mapping;
+		lock (mappings)
+		{
+			if (!mappings.TryGetValue(handle, out mapping))
+				return 0;
+			mappings.Remove(handle);
+		}
+		mapping.Dispose();
+		return 1;
 	}
 }
 

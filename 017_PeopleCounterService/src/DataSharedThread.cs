@@ -133,7 +133,8 @@ namespace PeopleCounterService
                 finally
                 {
                     // clear GUI stuff in the main thread
-                    iExit();
+                    if (iExit != null)
+                        iExit();
                 }
             }
         }

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-using ThumbnailImages;
 using PeopleCounterFunctions;
 
 
@@ -15,7 +14,7 @@ namespace PeopleCounterService
     /// Clients subscribe for events. When number of people changes, this class
     /// notifies all subscribed clients by invoking delegate
     /// </summary>
-    public class StatisticsServer : MarshalByRefObject,
+    public partial class StatisticsServer : MarshalByRefObject,
         IDisposable
     {
         protected bool handlersUpdatted; //flag to indicate that we can't delete registered delegate
@@ -911,7 +910,7 @@ namespace PeopleCounterService
             ApplicationException error = null;
             try
             {
-                single = new StatisticsServer();
+                single = singleton = new StatisticsServer();
             }
             catch(ApplicationException e)
             {

@@ -1,0 +1,87 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization.Formatters;
+using System.ServiceProcess;
+using System.Threading;
+using PeopleCounterFunctions;
+
+namespace PeopleCounterService
+{
+	/// <summary>
+	/// The service PeopleCounterService: publishes the statistics server over remoting on
+	/// 127.0.0.1, runs its working loop and one counting engine per entrance of the settings.
+	/// </summary>
+	public class CounterService : ServiceBase
+	{
+		private StatisticsServer server = null;
+		private TcpChannel channel = null;
+		private Thread workThread = null;
+		private List<CountingEngine> engines = null;
+
+		//--------------------------------------------------------------------------
+		public CounterService()
+		{
+			ServiceName = ResourcesDepository.GetString( "PeopleCounterServiceName" );
+			CanPauseAndContinue = false;
+			CanShutdown = false;
+			CanStop = true;
+		}
+
+		//--------------------------------------------------------------------------
+		public void StartWorking()
+		{
+			server = StatisticsServer.Create();
+
+			// Delegates of the clients come in as arguments, so full deserialization is needed
+			Hashtable properties = new Hashtable();
+			properties["port"] = Convert.ToInt32( ResourcesDepository.GetString( "RemotingPort" ) );
+			properties["bindTo"] = "127.0.0.1";
+			properties["machineName"] = "127.0.0.1";
+			BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
+			provider.TypeFilterLevel = TypeFilterLevel.Full;
+			channel = new TcpChannel( properties, new BinaryClientFormatterSinkProvider(), provider );
+			ChannelServices.RegisterChannel( channel, false );
+			RemotingServices.Marshal( server, StatisticsServer.ObjectUri );
+
+			workThread = new Thread( server.SafeStartWorking );
+			CultureManager.SetCurrentThreadCulture( workThread );
+			workThread.Start();
+
+			engines = new List<CountingEngine>();
+			for( int i = 0; i < Utilities.GetNumberOfEntrances(); i++ )
+			{
+				engines.Add( new CountingEngine( server, i ) );
+				engines[i].Start();
+			}
+		}
+
+		//--------------------------------------------------------------------------
+		public void StopWorking()
+		{
+			foreach( CountingEngine engine in engines )
+				engine.Stop();
+			server.StopWorking();
+			workThread.Join();
+			RemotingServices.Disconnect( server );
+			ChannelServices.UnregisterChannel( channel );
+		}
+
+		//--------------------------------------------------------------------------
+		protected override void OnStart(string[] args)
+		{
+			base.OnStart( args );
+			StartWorking();
+		}
+
+		//--------------------------------------------------------------------------
+		protected override void OnStop()
+		{
+			base.OnStop();
+			StopWorking();
+		}
+	}
+}
