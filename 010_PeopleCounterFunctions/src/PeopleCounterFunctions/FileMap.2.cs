@@ -27,6 +27,17 @@ namespace PeopleCounterFunctions
 			Dispose(false);
 		}
 
+		// a read or write on another thread leaves the view before it is unmapped
+		private void UnmapWhenUnused()
+		{
+			if (shMem != 0 && mutex.WaitOne(1000, false))
+			{
+				Module1.UnmapViewOfFile((int)shMem);
+				shMem = 0;
+				mutex.ReleaseMutex();
+			}
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Write(byte[] data1, byte[] data2, uint[] dims, byte elementSize, ref DataSharedStatus status)
 		{
@@ -44,7 +55,8 @@ namespace PeopleCounterFunctions
 				status = length < size ? DataSharedStatus.ArrayTooSmall : DataSharedStatus.ArrayTooBig;
 				return false;
 			}
-			if (!mutex.WaitOne(1000, false))
+			Mutex held = mutex;
+			if (!held.WaitOne(1000, false))
 			{
 				status = DataSharedStatus.DataLockTimeout;
 				return false;
@@ -52,6 +64,11 @@ namespace PeopleCounterFunctions
 			try
 			{
 				byte* ptr = (byte*)shMem;
+				if (ptr == null)
+				{
+					status = DataSharedStatus.OperationFailed;
+					return false;
+				}
 				ptr[1] = (byte)dims.Length;
 				for (int i = 0; i < dims.Length; i++)
 					*(uint*)(ptr + 2 + 4 * i) = dims[i];
@@ -65,7 +82,7 @@ namespace PeopleCounterFunctions
 			}
 			finally
 			{
-				mutex.ReleaseMutex();
+				held.ReleaseMutex();
 			}
 		}
 
@@ -76,7 +93,8 @@ namespace PeopleCounterFunctions
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Read(byte[] data1, byte[] data2, uint[] dims, ref byte elementSize, ref DataSharedStatus status)
 		{
-			if (!mutex.WaitOne(1000, false))
+			Mutex held = mutex;
+			if (!held.WaitOne(1000, false))
 			{
 				status = DataSharedStatus.DataLockTimeout;
 				return false;
@@ -84,6 +102,11 @@ namespace PeopleCounterFunctions
 			try
 			{
 				byte* ptr = (byte*)shMem;
+				if (ptr == null)
+				{
+					status = DataSharedStatus.OperationFailed;
+					return false;
+				}
 				int count = ptr[1];
 				if (dims.Length != count)
 				{
@@ -112,13 +135,14 @@ namespace PeopleCounterFunctions
 			}
 			finally
 			{
-				mutex.ReleaseMutex();
+				held.ReleaseMutex();
 			}
 		}
 
 		public unsafe uint[] GetMatrixSizes(ref DataSharedStatus status)
 		{
-			if (!mutex.WaitOne(1000, false))
+			Mutex held = mutex;
+			if (!held.WaitOne(1000, false))
 			{
 				status = DataSharedStatus.DataLockTimeout;
 				return null;
@@ -126,6 +150,11 @@ namespace PeopleCounterFunctions
 			try
 			{
 				byte* ptr = (byte*)shMem;
+				if (ptr == null)
+				{
+					status = DataSharedStatus.OperationFailed;
+					return null;
+				}
 				uint[] dims = new uint[ptr[1]];
 				for (int i = 0; i < dims.Length; i++)
 					dims[i] = *(uint*)(ptr + 2 + 4 * i);
@@ -134,26 +163,27 @@ namespace PeopleCounterFunctions
 			}
 			finally
 			{
-				mutex.ReleaseMutex();
+				held.ReleaseMutex();
 			}
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsDataNew(ref DataSharedStatus status)
 		{
-			if (!mutex.WaitOne(1000, false))
+			Mutex held = mutex;
+			if (!held.WaitOne(1000, false))
 			{
 				status = DataSharedStatus.DataLockTimeout;
 				return false;
 			}
 			try
 			{
-				status = DataSharedStatus.OperationSuccess;
-				return ((byte*)shMem)[0] != 0;
+				status = shMem != 0 ? DataSharedStatus.OperationSuccess : DataSharedStatus.OperationFailed;
+				return shMem != 0 && ((byte*)shMem)[0] != 0;
 			}
 			finally
 			{
-				mutex.ReleaseMutex();
+				held.ReleaseMutex();
 			}
 		}
 	}

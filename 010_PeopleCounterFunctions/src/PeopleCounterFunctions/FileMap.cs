@@ -16,6 +16,7 @@ namespace PeopleCounterFunctions
 		private byte lastDataIndex;
 		private void ReleaseOnDispose()
 		{
+			UnmapWhenUnused();
 			DeleteNativeMemory();
 		}
 		private void ReleaseOnFinalize()
