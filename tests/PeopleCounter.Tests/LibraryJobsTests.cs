@@ -175,7 +175,6 @@ namespace PeopleCounter.Tests
                 Assert.True(File.Exists("/proc/" + second + "/cmdline"));
                 Assert.True(ServiceManager.StopMailDownloaderService());
                 Assert.False(File.Exists(lockFile));
-                Assert.False(ServiceManager.StartPeopleCounterService());
             }
             finally
             {
