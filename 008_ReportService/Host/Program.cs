@@ -17,7 +17,7 @@ namespace ReportServiceHost
         public static ServiceHost Open(string address)
         {
             ServiceHost host = new ServiceHost(typeof(ReportService.ixnoRiaReportService), new Uri(address));
-            host.AddServiceEndpoint(typeof(ReportService.IvCountReportService), new BasicHttpBinding(), "");
+            host.AddServiceEndpoint(typeof(ReportService.IvCountReportService), new BasicHttpBinding { HostNameComparisonMode = HostNameComparisonMode.Exact }, "");
             host.Description.Behaviors.Add(new ServiceMetadataBehavior { HttpGetEnabled = true });
             host.Open();
             return host;

@@ -16,7 +16,8 @@ namespace StatisticsGraphicsInfrastructure
 		/// <summary>
 		/// A passage is identified by its time and entrance, so a second report for the same slot
 		/// overwrites the stored one instead of adding a row. Values are copied onto the loaded
-		/// entity so that it keeps its identity and its link to the existing Heights row. A new
+		/// entity so that it keeps its identity and its link to the existing Heights row (a stored
+		/// passage without one gets a new Heights row). A new
 		/// passage is added together with whatever Heights object it carries.
 		/// </summary>
 		[CLSCompliant(false)]

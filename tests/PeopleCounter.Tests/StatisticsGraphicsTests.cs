@@ -146,9 +146,7 @@ namespace PeopleCounter.Tests
                 Assert.Equal(shared, OfficeSettings.Create().ReportFolder);
                 Assert.True(IsReady(form));
                 Assert.Equal(2, form.m_cacheFiles.Count);
-                IDataAccess cache = null;
-                try { cache = DataAccessFactory.Create(); } catch (ApplicationException) { }
-                Assert.False(cache is DBAccess);
+                Assert.IsType<StatsAccess>(DataAccessFactory.Create());
 
                 FormDriver.Click(form, "chooseLocationToolStripMenuItem_Click");
                 location = form.MdiChildren.Single(f => f is SharedForms.StatisticLocation);

@@ -303,8 +303,8 @@ namespace PeopleCounterFunctions
         }
 
         /// <summary>
-        /// Rebuilds the cache for the listed tags and spans. Each report .dat file of a listed tag
-        /// whose span meets a listed span is decrypted into the cache folder, with its in/out totals
+        /// Rebuilds the cache for the listed tags and spans (every report when the list is empty). Each
+        /// report .dat file of a listed tag whose span meets a listed span is decrypted into the cache folder, with its in/out totals
         /// in a ".count" side file: the report's own .dat.count where the reports folder has one,
         /// otherwise the sums of the in and out columns of its "time-stamp in out" lines. The cache
         /// XML then lists every report file of the folder. Returns false when stopped or on error.
