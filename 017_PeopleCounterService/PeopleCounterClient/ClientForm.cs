@@ -44,8 +44,6 @@ namespace PeopleCounterClient
 			}
 			entrances.Items.AddRange(receiver.GetEntrancesNames());
 			entrances.Items.Add("All entrances");
-			entrances.SelectedIndex = 0;
-			resolutions.SelectedIndex = 0;
 			// the number of entrances selects all of them
 			entrances.SelectedIndexChanged += delegate { receiver.SetCamIndex(entrances.SelectedIndex); };
 			resolutions.SelectedIndexChanged += delegate
@@ -53,6 +51,9 @@ namespace PeopleCounterClient
 				int width = resolutions.SelectedIndex == 0 ? 320 : 160;
 				receiver.SetDesiredResolution(width, width * 3 / 4);
 			};
+			// the first choices are sent too: the service keeps those of the previous client
+			entrances.SelectedIndex = 0;
+			resolutions.SelectedIndex = 0;
 		}
 
 		private bool UpdateCounter(int counter, int counterOut)
