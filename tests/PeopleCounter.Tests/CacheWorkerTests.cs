@@ -50,6 +50,18 @@ namespace PeopleCounter.Tests
         }
 
         [Fact]
+        public void CacheOfReportsNoPasswordOpensIsNotBuilt()
+        {
+            SetDecodeKeys("current");
+            WriteReport("Shop-1__20090101_100000__20090101_110000.dat", "other");
+            CacheWorker cache = new CacheWorker("reports");
+            List<CacheWorker.NewReportItem> recreate = new List<CacheWorker.NewReportItem>();
+
+            FormDriver.ClosingMessageBoxes(() => Assert.False(cache.RecreateCache(ref recreate, new FakeWaitClient())), System.Windows.Forms.DialogResult.Ignore);
+            Assert.False(cache.IsCacheUpToDate(ref recreate, new FakeWaitClient()));
+        }
+
+        [Fact]
         public void CacheForDatabaseFillingTakesTheReportsOwnCountFile()
         {
             SetDecodeKeys("current");

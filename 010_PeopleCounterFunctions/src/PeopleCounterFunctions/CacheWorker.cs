@@ -307,7 +307,8 @@ namespace PeopleCounterFunctions
         /// report .dat file of a listed tag whose span meets a listed span is decrypted into the cache folder, with its in/out totals
         /// in a ".count" side file: the report's own .dat.count where the reports folder has one,
         /// otherwise the sums of the in and out columns of its "time-stamp in out" lines. The cache
-        /// XML then lists every report file of the folder. Returns false when stopped or on error.
+        /// XML then lists every report file of the folder. Returns false when stopped, on error or when
+        /// no report could be opened.
         /// </summary>
         public unsafe bool RecreateCache(ref List<NewReportItem> recreateList, IWaitClient waitClient)
         {
@@ -353,6 +354,10 @@ namespace PeopleCounterFunctions
                     else
                         File.WriteAllLines(cachePath + ".count", CountPassages(content));
                 }
+
+                // No report could be opened: an empty cache would read as up to date at the next start.
+                if (Directory.GetFiles(m_cacheFolder, "*.dat").Length == 0)
+                    return false;
 
                 cacheXml = GetCacheXMLTemplate();
                 fileNames = new IntPtr[datFiles.Length];

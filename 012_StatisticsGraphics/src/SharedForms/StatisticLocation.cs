@@ -48,6 +48,7 @@ namespace SharedForms
             OfficeSettings officeSettings = OfficeSettings.Create();
             this.onlineRadioButton.Checked = officeSettings != null && officeSettings.DataAccess == OfficeSettings.DataAccessType.DB;
             this.sharedRadioButton.Checked = !this.onlineRadioButton.Checked;
+            this.folderTextBox.Enabled = this.browseButton.Enabled = this.sharedRadioButton.Checked;
             this.AcceptButton = this.okButton;
             this.CancelButton = this.cancelButton;
             this.Controls.AddRange(new Control[] { this.sharedRadioButton, this.folderTextBox, this.browseButton, this.onlineRadioButton, this.okButton, this.cancelButton });
