@@ -38,6 +38,26 @@ namespace PeopleCounterFunctions
 			}
 		}
 
+		/// <summary>
+		/// Takes the given mutex and returns the view, or null, with the status set and the mutex
+		/// released, when the mutex is not had within a second or the map has no view.
+		/// </summary>
+		private unsafe byte* Enter(Mutex held, ref DataSharedStatus status)
+		{
+			if (!held.WaitOne(1000, false))
+			{
+				status = DataSharedStatus.DataLockTimeout;
+				return null;
+			}
+			if (shMem == 0)
+			{
+				held.ReleaseMutex();
+				status = DataSharedStatus.OperationFailed;
+				return null;
+			}
+			return (byte*)shMem;
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Write(byte[] data1, byte[] data2, uint[] dims, byte elementSize, ref DataSharedStatus status)
 		{
@@ -56,19 +76,11 @@ namespace PeopleCounterFunctions
 				return false;
 			}
 			Mutex held = mutex;
-			if (!held.WaitOne(1000, false))
-			{
-				status = DataSharedStatus.DataLockTimeout;
+			byte* ptr = Enter(held, ref status);
+			if (ptr == null)
 				return false;
-			}
 			try
 			{
-				byte* ptr = (byte*)shMem;
-				if (ptr == null)
-				{
-					status = DataSharedStatus.OperationFailed;
-					return false;
-				}
 				ptr[1] = (byte)dims.Length;
 				for (int i = 0; i < dims.Length; i++)
 					*(uint*)(ptr + 2 + 4 * i) = dims[i];
@@ -94,19 +106,11 @@ namespace PeopleCounterFunctions
 		public unsafe bool Read(byte[] data1, byte[] data2, uint[] dims, ref byte elementSize, ref DataSharedStatus status)
 		{
 			Mutex held = mutex;
-			if (!held.WaitOne(1000, false))
-			{
-				status = DataSharedStatus.DataLockTimeout;
+			byte* ptr = Enter(held, ref status);
+			if (ptr == null)
 				return false;
-			}
 			try
 			{
-				byte* ptr = (byte*)shMem;
-				if (ptr == null)
-				{
-					status = DataSharedStatus.OperationFailed;
-					return false;
-				}
 				int count = ptr[1];
 				if (dims.Length != count)
 				{
@@ -142,19 +146,11 @@ namespace PeopleCounterFunctions
 		public unsafe uint[] GetMatrixSizes(ref DataSharedStatus status)
 		{
 			Mutex held = mutex;
-			if (!held.WaitOne(1000, false))
-			{
-				status = DataSharedStatus.DataLockTimeout;
+			byte* ptr = Enter(held, ref status);
+			if (ptr == null)
 				return null;
-			}
 			try
 			{
-				byte* ptr = (byte*)shMem;
-				if (ptr == null)
-				{
-					status = DataSharedStatus.OperationFailed;
-					return null;
-				}
 				uint[] dims = new uint[ptr[1]];
 				for (int i = 0; i < dims.Length; i++)
 					dims[i] = *(uint*)(ptr + 2 + 4 * i);
@@ -171,15 +167,13 @@ namespace PeopleCounterFunctions
 		public unsafe bool IsDataNew(ref DataSharedStatus status)
 		{
 			Mutex held = mutex;
-			if (!held.WaitOne(1000, false))
-			{
-				status = DataSharedStatus.DataLockTimeout;
+			byte* ptr = Enter(held, ref status);
+			if (ptr == null)
 				return false;
-			}
 			try
 			{
-				status = shMem != 0 ? DataSharedStatus.OperationSuccess : DataSharedStatus.OperationFailed;
-				return shMem != 0 && ((byte*)shMem)[0] != 0;
+				status = DataSharedStatus.OperationSuccess;
+				return ptr[0] != 0;
 			}
 			finally
 			{
