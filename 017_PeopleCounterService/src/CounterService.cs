@@ -1,10 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
-using System.Runtime.Serialization.Formatters;
 using System.ServiceProcess;
 using System.Threading;
 using PeopleCounterFunctions;
@@ -36,14 +34,7 @@ namespace PeopleCounterService
 		{
 			server = StatisticsServer.Create();
 
-			// Delegates of the clients come in as arguments, so full deserialization is needed
-			Hashtable properties = new Hashtable();
-			properties["port"] = Convert.ToInt32( ResourcesDepository.GetString( "RemotingPort" ) );
-			properties["bindTo"] = "127.0.0.1";
-			properties["machineName"] = "127.0.0.1";
-			BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-			provider.TypeFilterLevel = TypeFilterLevel.Full;
-			channel = new TcpChannel( properties, new BinaryClientFormatterSinkProvider(), provider );
+			channel = StatisticsServer.CreateChannel( Convert.ToInt32( ResourcesDepository.GetString( "RemotingPort" ) ) );
 			ChannelServices.RegisterChannel( channel, false );
 			RemotingServices.Marshal( server, StatisticsServer.ObjectUri );
 
@@ -52,7 +43,8 @@ namespace PeopleCounterService
 			workThread.Start();
 
 			engines = new List<CountingEngine>();
-			for( int i = 0; i < Utilities.GetNumberOfEntrances(); i++ )
+			int numberOfEntrances = Utilities.GetNumberOfEntrances();
+			for( int i = 0; i < numberOfEntrances; i++ )
 			{
 				engines.Add( new CountingEngine( server, i ) );
 				engines[i].Start();

@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
 using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
-using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using System.Windows.Forms;
 using PeopleCounterFunctions;
@@ -43,13 +40,7 @@ namespace PeopleCounterService
                 if (ChannelServices.GetChannel("tcp") == null)
                 {
                     // the service calls back through this channel
-                    Hashtable properties = new Hashtable();
-                    properties["port"] = 0;
-                    properties["bindTo"] = "127.0.0.1";
-                    properties["machineName"] = "127.0.0.1";
-                    BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-                    provider.TypeFilterLevel = TypeFilterLevel.Full;
-                    ChannelServices.RegisterChannel(new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), provider), false);
+                    ChannelServices.RegisterChannel(StatisticsServer.CreateChannel(0), false);
                 }
                 statisticsServer = (StatisticsServer)Activator.GetObject(typeof(StatisticsServer),
                     "tcp://127.0.0.1:" + ResourcesDepository.GetString("RemotingPort") + "/" + StatisticsServer.ObjectUri);

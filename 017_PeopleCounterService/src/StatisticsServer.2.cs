@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization.Formatters;
 
 using PeopleCounterFunctions;
 
@@ -45,6 +49,21 @@ namespace PeopleCounterService
             height = 240;
             dataShare = new FileMap(VideoMapName, MaxFrameSize);
             testShare = new FileMap(TestMapName, 16);
+        }
+
+        /// <summary>
+        /// a TCP channel on 127.0.0.1 at the port (0: any free one); the service and its clients
+        /// pass each other delegates, so it deserializes fully
+        /// </summary>
+        public static TcpChannel CreateChannel(int port)
+        {
+            Hashtable properties = new Hashtable();
+            properties["port"] = port;
+            properties["bindTo"] = "127.0.0.1";
+            properties["machineName"] = "127.0.0.1";
+            BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
+            provider.TypeFilterLevel = TypeFilterLevel.Full;
+            return new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), provider);
         }
 
         /// <summary>
