@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using StatisticsGraphicsBusiness;
 using ZedGraph;
@@ -184,25 +185,26 @@ namespace StatisticsGraphics
 			switch (q.m_x)
 			{
 				case axisXType.Hour:
-					return full || q.m_hoursAll ? Chosen(FullMask(24), 0) : q.m_hoursList;
+					return full || q.m_hoursAll ? Range(0, 24) : q.m_hoursList;
 				case axisXType.Day:
-					return full || q.m_daysAll ? Chosen(FullMask(31), 1) : q.m_daysList;
+					return full || q.m_daysAll ? Range(1, 31) : q.m_daysList;
 				case axisXType.Dow:
-					return full || q.m_dowsAll ? Chosen(FullMask(7), 1) : q.m_dowsList;
+					return full || q.m_dowsAll ? Range(1, 7) : q.m_dowsList;
 				case axisXType.Month:
-					return full || q.m_monthsAll ? Chosen(FullMask(12), 1) : q.m_monthsList;
+					return full || q.m_monthsAll ? Range(1, 12) : q.m_monthsList;
 				case axisXType.Quarter:
-					return Chosen(FullMask(4), 1);
+					return Range(1, 4);
 				default:
 					return full ? q.m_years : q.m_yearsList;
 			}
 		}
 
-		private static ArrayList FullMask(int count)
+		/// <summary>
+		/// count values from first on.
+		/// </summary>
+		private static ArrayList Range(int first, int count)
 		{
-			ArrayList mask = new ArrayList();
-			FillAll(mask, count);
-			return mask;
+			return new ArrayList(Enumerable.Range(first, count).ToList());
 		}
 
 		private string[] KeysToLabels(axisXType x, ArrayList keys)
