@@ -150,12 +150,14 @@ namespace PeopleCounter.Tests
         public void VideoHousekeepingKeepsTheNewestFilesUnderTheLimit()
         {
             Directory.CreateDirectory("video");
-            foreach (string name in new[] { "20090103_100000__entrance0.avi", "20090101_100000__entrance0.avi", "20090102_100000__entrance0.avi", "20090101_090000__entrance1.avi" })
+            foreach (string name in new[] { "20090103_100000__entrance0.avi", "20090101_100000__entrance0.avi", "20090102_100000__entrance0.avi", "20090101_090000__entrance1.avi",
+                "20090101_080000__entrance10.avi", "20090102_080000__entrance10.avi", "20090103_080000__entrance10.avi" })
                 File.WriteAllBytes(Path.Combine("video", name), new byte[1024 * 1024]);
 
             Assert.True(Utilities.DeleteFilesExeedingLimit(Path.Combine(Folder, "video"), 2, 0));
 
-            Assert.Equal(new[] { "20090101_090000__entrance1.avi", "20090102_100000__entrance0.avi", "20090103_100000__entrance0.avi" },
+            Assert.Equal(new[] { "20090101_080000__entrance10.avi", "20090101_090000__entrance1.avi", "20090102_080000__entrance10.avi",
+                "20090102_100000__entrance0.avi", "20090103_080000__entrance10.avi", "20090103_100000__entrance0.avi" },
                 Directory.GetFiles("video").Select(Path.GetFileName).OrderBy(n => n).ToArray());
         }
 

@@ -701,7 +701,7 @@ namespace PeopleCounterFunctions
             int videoSize;
 
             info = new System.IO.DirectoryInfo(path);
-            fMask = String.Format("*{0}.avi", camIdx);
+            fMask = String.Format("*__entrance{0}.avi", camIdx);
             files = info.GetFiles(fMask);
 
             videoSize = 0;
