@@ -65,6 +65,17 @@ namespace PeopleCounter.Tests
             return FormDriver.Control<ZedGraphControl>(graph, "zedGraphControlStatistics").GraphPane;
         }
 
+        // the chart as it is drawn, as PNG
+        static byte[] Picture(Graph graph)
+        {
+            using (MemoryStream png = new MemoryStream())
+            using (System.Drawing.Image image = Pane(graph).GetImage())
+            {
+                image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                return png.ToArray();
+            }
+        }
+
         static double[] Values(Graph graph, int curve)
         {
             CurveItem item = Pane(graph).CurveList[curve];
@@ -231,8 +242,10 @@ namespace PeopleCounter.Tests
             FormDriver.Call<object>(graph, "ShowLines", new ToolStripMenuItem { Checked = false }, EventArgs.Empty);
             Assert.IsType<LineItem>(Pane(graph).CurveList[0]);
             Assert.Equal(24, Pane(graph).GraphObjList.Count);
+            byte[] labelled = Picture(graph);
             FormDriver.Call<object>(graph, "ShowLabels", new ToolStripMenuItem { Checked = true }, EventArgs.Empty);
             Assert.Empty(Pane(graph).GraphObjList);
+            Assert.NotEqual(labelled, Picture(graph));
             Assert.Equal("12", FormDriver.Call<string>(graph, "MouseHintHandler", chart, Pane(graph), Pane(graph).CurveList[0], 10));
 
             typeof(ZedGraphControl).GetMethod("contextMenuStrip1_Opening", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)

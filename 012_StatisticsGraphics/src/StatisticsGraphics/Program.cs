@@ -189,7 +189,7 @@ namespace StatisticsGraphics
                 // X is a + 1 because ordinal points are placed at 1, 2, 3, and so on. The label
                 // sits just above the value.
                 tObj = new TextObj(d.ToString("f2"), a + 1, pt.Y + offset, CoordType.AxisXYScale, AlignH.Left, AlignV.Center);
-                tObj.ZOrder = ZOrder.H_BehindAll;
+                tObj.ZOrder = ZOrder.A_InFront;
                 tObj.FontSpec.Border.IsVisible = false;
                 tObj.FontSpec.Fill.IsVisible = false;
                 // Rotated labels stand upright so they do not overlap on crowded axes.
