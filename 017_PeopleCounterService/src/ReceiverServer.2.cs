@@ -46,7 +46,7 @@ namespace PeopleCounterService
                     "tcp://127.0.0.1:" + ResourcesDepository.GetString("RemotingPort") + "/" + StatisticsServer.ObjectUri);
 
                 // a creator without a frame delegate (an API client) gets the counters only
-                localConnection = updateFrame != null && ConnectLocally();
+                localConnection = ConnectLocally();
                 statisticsServer.RegisterNewEventHandler(updateFrame != null ? new UpdateVideoDelegate(UpdateVideoMethod) : null,
                     new UpdateCounterDelegate(UpdateCounterMethod), m_camIndex);
                 if (localConnection)
@@ -71,15 +71,18 @@ namespace PeopleCounterService
             }
         }
 
-        // writes a random key into the test map and asks the service whether it reads it there
+        // a client with a frame delegate writes a random key into the test map; every client asks
+        // the service whether it reads its key there, so the service keeps no earlier client's
+        // answer (an empty key, which the map never holds, is not read)
         private bool ConnectLocally()
         {
             byte[] key = Guid.NewGuid().ToByteArray();
             DataSharedStatus status = new DataSharedStatus();
             using (FileMap testShare = new FileMap(StatisticsServer.TestMapName, key.Length))
             {
-                if (!testShare.Write(key, new UInt32[] { (UInt32)key.Length }, 1, ref status) ||
-                    !statisticsServer.SetLocalConnection(key))
+                if (updateFrame == null || !testShare.Write(key, new UInt32[] { (UInt32)key.Length }, 1, ref status))
+                    key = new byte[0];
+                if (!statisticsServer.SetLocalConnection(key))
                 {
                     return false;
                 }

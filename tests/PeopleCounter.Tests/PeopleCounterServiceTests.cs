@@ -257,6 +257,36 @@ namespace PeopleCounter.Tests
         }
 
         [Fact]
+        public void ApiClientAfterALocalVideoClientKeepsItsCountersPastTheUnreadFrameLimit()
+        {
+            FieldInfo maxUnread = typeof(StatisticsServer).GetField("maxNumFailedLocalAttempts", Hidden);
+            maxUnread.SetValue(null, 5);
+            try
+            {
+                ReceiverServer local = Connect(0);
+                WaitFor(() => LastFrame() != null);
+                local.Disconnect();
+                ReceiverServer api = new ReceiverServer(form, null, (i, o) => { lock (counters) counters.Add(new[] { i, o }); return true; }, 0, null, null, null, null);
+                clients.Add(api);
+                Assert.True(api.ConnectToStatisticsServerAPI());
+
+                // more than 5 frames at four a second
+                Pause(3000);
+                counters.Clear();
+                WaitFor(() => LastCounters() != null);
+                Assert.True(Server.IsUpdateDelegateRegistered());
+
+                frames.Clear();
+                Assert.True(Connect(1).IsLocalConnection());
+                WaitFor(() => LastFrame() != null);
+            }
+            finally
+            {
+                maxUnread.SetValue(null, 100);
+            }
+        }
+
+        [Fact]
         public void ClientThatDisconnectsIsDroppedAndTheServiceGoesOn()
         {
             ReceiverServer client = Connect(0);
