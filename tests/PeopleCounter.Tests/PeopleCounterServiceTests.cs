@@ -22,6 +22,8 @@ namespace PeopleCounter.Tests
     public class PeopleCounterServiceTests : TestFolder
     {
         const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        // writes to the shared map that the client leaves unread before the service falls back
+        static readonly FieldInfo MaxUnread = typeof(StatisticsServer).GetField("maxNumFailedLocalAttempts", Hidden);
         readonly CounterService service = new CounterService();
         readonly Form form = new Form();
         readonly List<int[]> counters = new List<int[]>();
@@ -40,6 +42,7 @@ namespace PeopleCounter.Tests
 
         public override void Dispose()
         {
+            MaxUnread.SetValue(null, 100);
             clients.ForEach(c => c.Dispose());
             if (running)
                 StopService();
@@ -186,25 +189,17 @@ namespace PeopleCounter.Tests
         [Fact]
         public void FramesLeftUnreadInTheSharedMapComeOverRemotingInstead()
         {
-            FieldInfo maxUnread = typeof(StatisticsServer).GetField("maxNumFailedLocalAttempts", Hidden);
-            maxUnread.SetValue(null, 5);
-            try
-            {
-                ReceiverServer client = Connect(0);
-                WaitFor(() => LastFrame() != null);
+            MaxUnread.SetValue(null, 5);
+            ReceiverServer client = Connect(0);
+            WaitFor(() => LastFrame() != null);
 
-                // the client stops reading the shared map
-                ((DataSharedThread)typeof(ReceiverServer).GetField("dataSharedThread", Hidden).GetValue(client)).StopWorking();
-                Pause(300);
-                int seen = frames.Count;
+            // the client stops reading the shared map
+            ((DataSharedThread)typeof(ReceiverServer).GetField("dataSharedThread", Hidden).GetValue(client)).StopWorking();
+            Pause(300);
+            int seen = frames.Count;
 
-                WaitFor(() => frames.Count > seen + 3);
-                Assert.False((bool)typeof(StatisticsServer).GetField("localConnection", Hidden).GetValue(Server));
-            }
-            finally
-            {
-                maxUnread.SetValue(null, 100);
-            }
+            WaitFor(() => frames.Count > seen + 3);
+            Assert.False((bool)typeof(StatisticsServer).GetField("localConnection", Hidden).GetValue(Server));
         }
 
         [Fact]
@@ -259,31 +254,23 @@ namespace PeopleCounter.Tests
         [Fact]
         public void ApiClientAfterALocalVideoClientKeepsItsCountersPastTheUnreadFrameLimit()
         {
-            FieldInfo maxUnread = typeof(StatisticsServer).GetField("maxNumFailedLocalAttempts", Hidden);
-            maxUnread.SetValue(null, 5);
-            try
-            {
-                ReceiverServer local = Connect(0);
-                WaitFor(() => LastFrame() != null);
-                local.Disconnect();
-                ReceiverServer api = new ReceiverServer(form, null, (i, o) => { lock (counters) counters.Add(new[] { i, o }); return true; }, 0, null, null, null, null);
-                clients.Add(api);
-                Assert.True(api.ConnectToStatisticsServerAPI());
+            MaxUnread.SetValue(null, 5);
+            ReceiverServer local = Connect(0);
+            WaitFor(() => LastFrame() != null);
+            local.Disconnect();
+            ReceiverServer api = new ReceiverServer(form, null, (i, o) => { lock (counters) counters.Add(new[] { i, o }); return true; }, 0, null, null, null, null);
+            clients.Add(api);
+            Assert.True(api.ConnectToStatisticsServerAPI());
 
-                // more than 5 frames at four a second
-                Pause(3000);
-                counters.Clear();
-                WaitFor(() => LastCounters() != null);
-                Assert.True(Server.IsUpdateDelegateRegistered());
+            // more than 5 frames at four a second
+            Pause(3000);
+            counters.Clear();
+            WaitFor(() => LastCounters() != null);
+            Assert.True(Server.IsUpdateDelegateRegistered());
 
-                frames.Clear();
-                Assert.True(Connect(1).IsLocalConnection());
-                WaitFor(() => LastFrame() != null);
-            }
-            finally
-            {
-                maxUnread.SetValue(null, 100);
-            }
+            frames.Clear();
+            Assert.True(Connect(1).IsLocalConnection());
+            WaitFor(() => LastFrame() != null);
         }
 
         [Fact]
