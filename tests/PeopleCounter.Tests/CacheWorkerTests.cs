@@ -59,6 +59,23 @@ namespace PeopleCounter.Tests
 
             FormDriver.ClosingMessageBoxes(() => Assert.False(cache.RecreateCache(ref recreate, new FakeWaitClient())), System.Windows.Forms.DialogResult.Ignore);
             Assert.False(cache.IsCacheUpToDate(ref recreate, new FakeWaitClient()));
+            Assert.Null(cache.GetDatCacheFilesArray());
+        }
+
+        [Fact]
+        public void ReportRewrittenAfterTheCacheWasBuiltIsCachedAgain()
+        {
+            SetDecodeKeys("current");
+            string report = WriteReport("Shop-1__20090101_100000__20090101_110000.dat", "current");
+            CacheWorker cache = new CacheWorker("reports");
+            List<CacheWorker.NewReportItem> recreate = new List<CacheWorker.NewReportItem>();
+            Assert.True(cache.RecreateCache(ref recreate, new FakeWaitClient()));
+
+            WriteReport("Shop-1__20090101_100000__20090101_110000.dat", "current");
+            File.SetLastWriteTime(report, File.GetLastWriteTime(report).AddMinutes(1));
+
+            Assert.False(cache.IsCacheUpToDate(ref recreate, new FakeWaitClient()));
+            Assert.Equal("shop-1", Assert.Single(recreate)._tag);
         }
 
         [Fact]
@@ -88,6 +105,12 @@ namespace PeopleCounter.Tests
             Assert.True(StatisticsThread.GetDatesArraysFromFile(new FileParameters { m_name = report }, start, finish));
             Assert.Equal(new object[] { new System.DateTime(2009, 1, 1, 10, 0, 0) }, start.ToArray());
             Assert.Equal(2, finish.Count);
+
+            // A dates file without the report's header line starts with its start stamp.
+            File.WriteAllText(report, Encrypt("current", "2009-01-01:10-00-00\r\n2009-01-01:10-30-00 5 3\r\n"));
+            start.Clear();
+            Assert.True(StatisticsThread.GetDatesArraysFromFile(new FileParameters { m_name = report }, start, finish));
+            Assert.Equal(new object[] { new System.DateTime(2009, 1, 1, 10, 0, 0) }, start.ToArray());
         }
     }
 }

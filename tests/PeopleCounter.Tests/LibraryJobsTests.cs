@@ -49,6 +49,19 @@ namespace PeopleCounter.Tests
             Assert.Contains("Subject: " + Path.GetFileName(report), mail);
             Assert.Contains("filename=" + Path.GetFileName(report), mail.Replace("\"", ""));
             Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("2009-01-01:10-00-00 5 3\r\n")), mail);
+            // The mailed report is closed again, so it can be written.
+            File.WriteAllText(report, "");
+        }
+
+        [Fact]
+        public void ReportMailWithSslAndNoAuthenticationIsNotSentInClear()
+        {
+            foreach (string[] setting in new[] { new[] { "From", "counter@localhost" }, new[] { "SMTPServer", "127.0.0.1" }, new[] { "NumberOfAttempts", "1" },
+                new[] { "Authentication", "False" }, new[] { "EnableSSL", "True" } })
+                XmlFunctions.SetXMLParameter("/CounterParameters/Reports/Email/" + setting[0], setting[1]);
+
+            // The local server offers no TLS.
+            Assert.False(EmailWorker.SendEmail("office@localhost", "report", "Please see the attachment.", null));
         }
 
         [Fact]

@@ -39,6 +39,20 @@ namespace PeopleCounter.Tests
         }
 
         [Fact]
+        public void QEncodedAttachmentNameIsDecoded()
+        {
+            File.WriteAllText("Shop_20090101_110000.time", "20090101110000");
+            DeliverMail("encoded", "Shop_20090101_110000.time");
+            string mail = Directory.GetFiles(Path.Combine(MailboxFolder, "new"))[0];
+            File.WriteAllText(mail, File.ReadAllText(mail).Replace("\"Shop_20090101_110000.time\"", "\"=?utf-8?Q?Caf=C3=A9=5F20090101=5F110000.time?=\""));
+            SetMailbox("secret");
+
+            EmailWorker.ConnectToEmailSaveAllAttachments();
+
+            Assert.Equal("20090101110000", File.ReadAllText(Path.Combine("incoming", "Caf\u00e9_20090101_110000.time")));
+        }
+
+        [Fact]
         public void MailboxTestCountsMailsOrFails()
         {
             File.WriteAllText("a.time", "x");

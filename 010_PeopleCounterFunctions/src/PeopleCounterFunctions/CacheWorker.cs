@@ -200,7 +200,8 @@ namespace PeopleCounterFunctions
 
             dataCacheFilesArray = GetDatFilesArray(m_cacheFolder);
 
-            for (i = 0; i < dataCacheFilesArray.Count; i++)
+            // Null, as from GetDatFilesArray, when the cache holds no data files.
+            for (i = 0; dataCacheFilesArray != null && i < dataCacheFilesArray.Count; i++)
             {
                 tagDatCache = (FileStruct)dataCacheFilesArray[i];
                 for (j = 0; j < tagDatCache.m_files.Count; j++)
@@ -427,9 +428,9 @@ namespace PeopleCounterFunctions
         }
 
         /// <summary>
-        /// Adds spans for files listed in the cache XML but no longer among the .dat files, and for
-        /// .dat files the XML does not list. Spans are then hour-rounded, merged per tag and
-        /// widened.
+        /// Adds spans for files listed in the cache XML but no longer among the .dat files, for
+        /// .dat files written since the XML listed them, and for .dat files the XML does not list.
+        /// Spans are then hour-rounded, merged per tag and widened.
         /// </summary>
         private void CreateNewReportsList(ref List<NewReportItem> recreateList, XmlNodeList xmlFiles, XmlDocument xml, IWaitClient waitForm)
         {
@@ -468,6 +469,9 @@ namespace PeopleCounterFunctions
                     // UpdateCacheXML.
                     if (fullFilename == currentXmlFilePath)
                     {
+                        // A file rewritten since the cache was built has its span cached again.
+                        if (DateStringConverter.GetCurrentFormattedTime(filesList[j].LastWriteTime) != DateStringConverter.GetCurrentFormattedTime(xmlFileLastModTime))
+                            AddNewReportItem(ref recreateList, fullFilename);
                         filesList.RemoveAt(j);
                         // Each .dat file is matched at most once, and what is left in filesList is
                         // still unmatched.

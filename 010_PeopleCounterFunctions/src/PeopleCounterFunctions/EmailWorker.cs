@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
@@ -24,6 +25,7 @@ namespace PeopleCounterFunctions
         public static bool SendEmail(String to, String subject, String body, string[] attachmentsPaths)
         {
             SmtpClient smtp = null;
+            MailMessage mail = null;
 
             try
             {
@@ -51,7 +53,7 @@ namespace PeopleCounterFunctions
                 {
                     return false;
                 }
-                MailMessage mail = new MailMessage(from, to, subject, body);
+                mail = new MailMessage(from, to, subject, body);
 
                 if (attachmentsPaths != null)
                 {
@@ -74,8 +76,6 @@ namespace PeopleCounterFunctions
                 {
                     smtp.Credentials = new NetworkCredential(username, password);
 
-                    // SSL is set only on the authenticated path; without authentication EnableSsl
-                    // keeps the SmtpClient default.
                     if (isSSL)
                     {
                         smtp.EnableSsl = true;
@@ -88,8 +88,9 @@ namespace PeopleCounterFunctions
                 else
                 {
                     // Without authentication the process's own Windows credentials are offered to
-                    // the server.
+                    // the server, over SSL when it is enabled.
                     smtp.Credentials = CredentialCache.DefaultNetworkCredentials;
+                    smtp.EnableSsl = isSSL;
                 }
                 DropLocalHostNameField(ref smtp);
                 // A missing or non-numeric attempt count throws and falls to the outer catch; zero
@@ -134,6 +135,18 @@ namespace PeopleCounterFunctions
                 Log.UpdateDevLog("Error in Utilities::SendEmail 3 " + ex.Message);
                 return false;
             }
+            finally
+            {
+                // Disposing the attachments closes their files (Mono's MailMessage.Dispose leaves
+                // them open).
+                if (mail != null)
+                {
+                    mail.Attachments.Dispose();
+                    mail.Dispose();
+                }
+                if (smtp != null)
+                    smtp.Dispose();
+            }
 
             return true;
         }
@@ -175,6 +188,7 @@ namespace PeopleCounterFunctions
                 else
                 {
                     smtp.Credentials = CredentialCache.DefaultNetworkCredentials;
+                    smtp.EnableSsl = ssl;
                 }
 
                 DropLocalHostNameField(ref smtp);
@@ -403,31 +417,32 @@ namespace PeopleCounterFunctions
                     }
                     else
                     {
-                        // Q text is split on "_", so each underscore yields a space and every word
-                        // is followed by one, leaving a trailing space. A word starting with "="
-                        // is read wholly as =XX hex bytes: "=C3=A9" gives bytes C3 and A9.
+                        // Q text is split on "_", so each underscore yields one space between the
+                        // words. In a word holding "=", each =XX is a hex byte and the other
+                        // characters are plain: "caf=C3=A9s" gives "caf", bytes C3 and A9, then "s".
                         string[] splitSymbols = { "_" };
-                        string[] words = m.Groups["text"].Value.Split(splitSymbols, StringSplitOptions.RemoveEmptyEntries);
+                        string[] words = m.Groups["text"].Value.Split(splitSymbols, StringSplitOptions.None);
                         StringBuilder res = new StringBuilder();
                         for (int i = 0; i < words.Length; i++)
                         {
-                            if (!words[i].StartsWith("="))
+                            if (words[i].IndexOf('=') == -1)
                             {
                                 res.Append(words[i]);
                             }
                             else
                             {
                                 char[] splitSequenceSymbols = { '=' };
-                                char[] trimSymbols = { '=' };
-                                string[] normalWords = words[i].TrimStart(trimSymbols).Split(splitSequenceSymbols);
-                                byte[] letters = new byte[normalWords.Length];
-                                for (int j = 0; j < normalWords.Length; j++)
+                                string[] normalWords = words[i].Split(splitSequenceSymbols);
+                                List<byte> letters = new List<byte>(Encoding.ASCII.GetBytes(normalWords[0]));
+                                for (int j = 1; j < normalWords.Length; j++)
                                 {
-                                    letters[j] = Convert.ToByte(normalWords[j], 16);
+                                    letters.Add(Convert.ToByte(normalWords[j].Substring(0, 2), 16));
+                                    letters.AddRange(Encoding.ASCII.GetBytes(normalWords[j].Substring(2)));
                                 }
-                                res.Append(enc.GetString(letters));
+                                res.Append(enc.GetString(letters.ToArray()));
                             }
-                            res.Append(" ");
+                            if (i + 1 < words.Length)
+                                res.Append(" ");
                         }
                         ret = res.ToString();
                     }
@@ -514,6 +529,9 @@ namespace PeopleCounterFunctions
                 {
                     // find string in quotes
                     end = lower_str.IndexOf("\"", quote_pos + 1) - 1;
+                    // A quote that is never closed gives no value.
+                    if (end < quote_pos)
+                        return "";
                     ret = str.Substring(quote_pos + 1, end - quote_pos);
                 }
                 else

@@ -254,12 +254,12 @@ namespace PeopleCounterFunctions
             }
 
             if (numberOfReportThreads > 0)
-                numberOfReportThreads -= 1;
+                Interlocked.Decrement(ref numberOfReportThreads);
         }
 
         public static void SendEmailAndCopyReport(object reportPath, ValueType curTime, ValueType finishTime)
         {
-            numberOfReportThreads += 1;
+            Interlocked.Increment(ref numberOfReportThreads);
             ReloadReportParametersIfNeeded();
             string[] reportPaths = (string[])reportPath;
 
@@ -393,7 +393,7 @@ namespace PeopleCounterFunctions
                 {
                     //Create a POP session with the POP3 server
                     popPort = secureConnection ? 995 : 110;
-                    connection = new PopHandler(popServer, popPort, username, password, secureConnection, 60);
+                    connection = new PopHandler(popServer, popPort, username, password, secureConnection, timeout);
                     //Get the email list 
                     list = connection.GetList();
                     return (list != null) ? list.Length : 0;

@@ -195,11 +195,11 @@ namespace PeopleCounterFunctions
 				{
 					break;
 				}
-				// At offset 0 there is no preceding '\n' to skip, so the substring starts at 0;
-				// its length next-offset-1 drops the character before '\n'.
+				// At offset 0 there is no preceding '\n' to skip, so the substring starts at 0
+				// and runs to the '\n', like the other lines.
 				if (offset == 0)
 				{
-					fd = str.Substring(0, next-offset-1);
+					fd = str.Substring(0, next-offset);
 				}
 				else
 				{
@@ -419,8 +419,8 @@ namespace PeopleCounterFunctions
 			BlowfishSimple encoder=null;
 
 
-			// Every return path below must call Monitor.Exit, since no finally block releases the
-			// lock.
+			// Each early return below calls Monitor.Exit itself; once both files are open, a
+			// finally block releases the lock.
 			Monitor.Enter (this);
 
 			passphrase = Utilities.GetEncodePassword(Utilities.PasswordType.DATA_PASSWORD);
@@ -465,18 +465,30 @@ namespace PeopleCounterFunctions
 			{
 				exout = e;
 				Log.UpdateDevLog("Error in StatisticsThread::SaveStatisticsMethod 2 " + exout.Message);
+				if (file != null)
+					file.Close ();
 				Monitor.Exit (this);
 				return false;
 			}
 
-			encoder=new BlowfishSimple(passphrase);
-			file.Write(encoder.Encrypt(dayStatisticsIn));
-			file.Close ();				
+			try
+			{
+				encoder=new BlowfishSimple(passphrase);
+				file.Write(encoder.Encrypt(dayStatisticsIn));
+				file.Close ();				
 
-			fileOut.Write(encoder.Encrypt(dayStatisticsOut));
-			fileOut.Close ();
-
-			Monitor.Exit (this);
+				fileOut.Write(encoder.Encrypt(dayStatisticsOut));
+				fileOut.Close ();
+			}
+			finally
+			{
+				// Reached also when encrypting or writing throws: both files are closed (closing a
+				// closed writer does nothing; a close failing again leaves the first error to be
+				// thrown) and the lock is released.
+				try { file.Close (); } catch (IOException) { }
+				try { fileOut.Close (); } catch (IOException) { }
+				Monitor.Exit (this);
+			}
 			return true;
 		}
 
