@@ -35,10 +35,10 @@ namespace ReportService
             Heights heights = new Heights();
 
             Passage passage = new Passage() { Time = new DateTime(pass.Time.Year, pass.Time.Month, pass.Time.Day, pass.Time.Hour, 0, 0), Entrance = entr, Incoming = pass.inPassages, Outgoing = pass.outPassages, Heights = heights };
-            if (pass.HeightsIn != null && pass.HeightsOut != null)
+            if (pass.HeightsIn != null || pass.HeightsOut != null)
             {
                 //Анализируем входящих и выходящих, высчитываем их по диапазонам мберов
-                foreach(int i in pass.HeightsIn)
+                foreach(int i in pass.HeightsIn ?? new int[0])
                 {
                     if (i >= 80 && i <= 85)
                     {
@@ -150,7 +150,7 @@ namespace ReportService
                     }
                 }
                 
-                foreach (int i in pass.HeightsOut)
+                foreach (int i in pass.HeightsOut ?? new int[0])
                 {
                     if (i >= 80 && i <= 85)
                     {

@@ -105,6 +105,7 @@ namespace StatisticBrowserRole.Controllers
 
         public ActionResult Index(String shopId, String entranceId, String timeInterval, DateTime startDate, DateTime endDate, String timeStep, String peopleType)
         {
+            CheckUserShop(shopId, entranceId);
             ViewData["StartDate"] = startDate;
             ViewData["EndDate"] = endDate;
             ViewData["ShopName"] = _dbProvidor.GetShop(Convert.ToInt32(shopId)).Name;
@@ -136,6 +137,7 @@ namespace StatisticBrowserRole.Controllers
         {
             DateTime startDate = DateTime.Now;
             DateTime endDate = DateTime.Now;
+            CheckUserShop(shopId, entranceId);
             GetIntervalBorders(timeInterval, startDateString, endDateString, timeStep, ref startDate, ref endDate);
             ViewData["StartDate"] = startDate;
             ViewData["EndDate"] = endDate;
@@ -153,6 +155,7 @@ namespace StatisticBrowserRole.Controllers
 
         public ActionResult Statistic(String shopId, String entranceId, DateTime startDate, DateTime endDate, String timeStep, String peopleType)
         {
+            CheckUserShop(shopId, entranceId);
             ViewData["StartDate"] = startDate;
             ViewData["EndDate"] = endDate;
             ViewData["ShopName"] = _dbProvidor.GetShop(Convert.ToInt32(shopId)).Name;
@@ -165,6 +168,23 @@ namespace StatisticBrowserRole.Controllers
             ViewData["PeopleType"] = peopleType;
             ViewData["TimeStep"] = timeStep;
             return View();
+        }
+
+        /// <summary>
+        /// A user who is no Administrator reads only the shops linked to him and their entrances.
+        /// </summary>
+        private void CheckUserShop(String shopId, String entranceId)
+        {
+            if (!User.IsInRole("Administrator"))
+            {
+                String userName = User.Identity.Name;
+                Guid userId = _dbProvidor.GetUsers().First(u => u.UserName.Equals(userName)).UserId;
+                int[] shopIds = _dbProvidor.GetShops(userId).Select(s => s.ID).ToArray();
+                if (!shopIds.Contains(Convert.ToInt32(shopId)) || !(entranceId.Contains("All") || shopIds.Contains(_dbProvidor.GetEntrance(Convert.ToInt32(entranceId)).ShopID)))
+                {
+                    throw new HttpException(403, "The shop is not linked to this user.");
+                }
+            }
         }
 
         private DateTime ParseDate(String dateString)
@@ -237,6 +257,7 @@ namespace StatisticBrowserRole.Controllers
 
         public ActionResult Export(String shopId, String entranceId, DateTime startTime, DateTime endTime, String timeStep)
         {
+            CheckUserShop(shopId, entranceId);
             Workbook book = new Workbook();
             book.Properties.Author = "ixnoRia";
             book.Properties.Created = DateTime.Today;

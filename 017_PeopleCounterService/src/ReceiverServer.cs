@@ -284,14 +284,14 @@ namespace PeopleCounterService
 
 		public int GetIn(int camIndex)
 		{
-			// -1 marks "not connected" and cannot be confused with a count; the check runs outside
-			// the lock.
-			if(statisticsServer==null)
-				return -1;
+			// -1 marks "not connected" and cannot be confused with a count; the check runs inside
+			// the lock, so a Disconnect from another thread cannot come between it and the call.
 			Exception exception=null;
 			try
 			{
 				Monitor.Enter(this);
+				if(statisticsServer==null)
+					return -1;
 				return statisticsServer.GetIn(camIndex);
 			}
 			catch(Exception e)
@@ -308,12 +308,12 @@ namespace PeopleCounterService
 
 		public int GetOut(int camIndex)
 		{
-			if(statisticsServer==null)
-				return -1;
 			Exception exception=null;
 			try
 			{
 				Monitor.Enter(this);
+				if(statisticsServer==null)
+					return -1;
 				return statisticsServer.GetOut(camIndex);
 			}
 			catch(Exception e)
@@ -507,13 +507,13 @@ namespace PeopleCounterService
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsUpdateDelegateRegistered()
         {
-            // Reports false without locking when there is no server.
-            if (statisticsServer == null)
-                return false;
+            // Reports false when there is no server.
             Exception exception = null;
             try
             {
                 Monitor.Enter(this);
+                if (statisticsServer == null)
+                    return false;
                 return statisticsServer.IsUpdateDelegateRegistered();
             }
             catch (Exception e)
@@ -534,12 +534,12 @@ namespace PeopleCounterService
         {
             // A null image means not connected; an exception means the remote call failed and the
             // connection was dropped.
-            if(statisticsServer==null)
-                return null;
             Exception exception = null;
             try
             {
                 Monitor.Enter(this);
+                if(statisticsServer==null)
+                    return null;
                 return statisticsServer.GetCurrentImage(width, height, camIndex);
             }
             catch(Exception e)

@@ -156,5 +156,20 @@ namespace PeopleCounter.Tests
             Assert.Equal(new[] { new DateTime(2009, 1, 4), new DateTime(2009, 1, 5) }, weeks.Select(p => p.Time));
             Assert.Equal(new[] { 1, 10 }, Counts(weeks, p => p.Incoming));
         }
+
+        [Fact]
+        public void AUserReadsAndExportsNoShopOrEntranceNotLinkedToHim()
+        {
+            string shopA = ShopId("ShopA"), shopB = ShopId("ShopB");
+            string entranceB = provider.GetShopEntrances(int.Parse(shopB)).Single().ID.ToString();
+            DateTime start = new DateTime(2009, 1, 4), end = new DateTime(2009, 1, 6, 23, 59, 59);
+            StatisticController controller = Controller("user");
+
+            Assert.Equal(403, Assert.Throws<HttpException>(() => controller.Index(shopB, "All", null, start, end, "Day", "All")).GetHttpCode());
+            Assert.Equal(403, Assert.Throws<HttpException>(() => controller.Statistic(shopA, entranceB, start, end, "Day", "All")).GetHttpCode());
+            Assert.Equal(403, Assert.Throws<HttpException>(() => controller.ShowChartAjax(shopB, "All", "Custom", "04.01.2009", "06.01.2009", "Day", "All")).GetHttpCode());
+            Assert.Equal(403, Assert.Throws<HttpException>(() => controller.Export(shopB, "All", start, end, "Day")).GetHttpCode());
+            Assert.Null(controller.ViewData["Passages"]);
+        }
     }
 }
