@@ -384,9 +384,11 @@ namespace PeopleCounterConfigureOffice
 
         private void okButton_Click(object sender, EventArgs e)
         {
-            this.SaveSettings();
-            this.settingsSaved = true;
-            base.Close();
+            if (this.SaveSettings())
+            {
+                this.settingsSaved = true;
+                base.Close();
+            }
         }
 
         private void cancelButton_Click(object sender, EventArgs e)
@@ -538,7 +540,7 @@ namespace PeopleCounterConfigureOffice
                 switch (MessageBox.Show(MyResources.GetString("AskIfWantToSave"), MyResources.GetString("ClosingForm"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
                 {
                     case DialogResult.Yes:
-                        this.SaveSettings();
+                        e.Cancel = !this.SaveSettings();
                         break;
 
                     case DialogResult.Cancel:

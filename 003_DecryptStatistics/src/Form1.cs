@@ -187,8 +187,14 @@ namespace DecryptStatistics
 
 				// create file
 				File_Out = File.CreateText( replacestring );
-				File_Out.Write( DecryptedOutput );
-				File_Out.Close();
+				try
+				{
+					File_Out.Write( DecryptedOutput );
+				}
+				finally
+				{
+					File_Out.Close();
+				}
 
 				// notepad shortcut
 				procinfo = new ProcessStartInfo( "notepad" , replacestring );
@@ -258,7 +264,7 @@ namespace DecryptStatistics
 			}
 			else if ( e.Data.GetDataPresent( DataFormats.FileDrop ) )
 			{
-				test_data = e.Data.GetData( "FileNameW" );
+				test_data = e.Data.GetData( DataFormats.FileDrop );
 				// Only the first dropped file is used.
 				data = ( ( string[] ) test_data )[ 0 ];
 			}

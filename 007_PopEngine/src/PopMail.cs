@@ -223,7 +223,7 @@ namespace PopEngine
 				{
 					if(prop[i].ToLower().StartsWith("charset="))
 					{
-						returnValue = prop[i].Split('"')[1];
+						returnValue = prop[i].Substring("charset=".Length).Trim('"');
 						break;
 					}
 				}
@@ -314,7 +314,9 @@ namespace PopEngine
 			}
 			else if(encoding.ToLower() == "base64")
 			{
-				returnValue = Encoding.Default.GetBytes(enc.GetString(Convert.FromBase64String(Text)));
+				returnValue = Convert.FromBase64String(Text);
+				if(CharSet != "")
+					returnValue = Encoding.Default.GetBytes(enc.GetString(returnValue));
 			}
 			else
 			{
@@ -458,6 +460,11 @@ namespace PopEngine
 									{
 										int start = p[g].IndexOf("\"", 0);
 										int end = p[g].IndexOf("\"", start + 1);
+										if(start == -1)
+										{
+											start = p[g].IndexOf("=", 0);
+											end = p[g].Length;
+										}
 										BoundaryTypes b = ((p.Value == "multipart/mixed")?BoundaryTypes.Multipart_Mixed:BoundaryTypes.Multipart_Alternative);
 										boundaries.Add(new Boundary(p[g].Substring(start + 1, end - (start+1)), b));
 										break;
@@ -527,13 +534,16 @@ namespace PopEngine
 			for(int i=Index;i<Subject.Length;i++)
 			{
 				if(char.IsWhiteSpace(Subject, i))
+				{
 					result = i;
+					break;
+				}
 			}
 
 			if(result != -1)
 				result -= 2;
 			else
-				result = Subject.Length - 3;
+				result = Subject.Length - (Subject.EndsWith("?=") ? 2 : 3);
 
 			return result;
 		}

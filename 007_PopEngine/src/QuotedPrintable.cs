@@ -7,7 +7,7 @@ namespace PopEngine
 	/// <summary>
 	/// Quoted-printable text as PopMail reads it: Decode(string) joins the soft line breaks,
 	/// Decode(string, Encoding) turns the =XX escapes into the bytes of text in the given charset and
-	/// hands them back in Encoding.Default, as the base64 branch of MailParagraph does.
+	/// hands them back in Encoding.Default, as the base64 branch of MailParagraph does for a part that names its charset.
 	/// </summary>
 	public class QuotedPrintable
 	{

@@ -146,6 +146,20 @@ namespace PeopleCounter.Tests
             }
         }
 
+        [Fact]
+        public void OkWithoutPasswordsSaysSoAndKeepsTheDialogOpen()
+        {
+            using (Form1 form = LoadedForm())
+            {
+                FormDriver.Control<ListBox>(form, "passwordsList").SelectedIndex = 0;
+                FormDriver.Click(form, "removeButton_Click");
+                Assert.Empty(Passwords(form));
+
+                Assert.Equal(new[] { Text("NoPasswordsGiven") }, FormDriver.Click(form, "okButton_Click"));
+                Assert.False(form.IsDisposed);
+            }
+        }
+
         [Theory]
         [InlineData("08:00, 23:59", true)]
         [InlineData("", true)]
