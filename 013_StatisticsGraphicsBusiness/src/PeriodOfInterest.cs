@@ -15,8 +15,8 @@ namespace StatisticsGraphicsBusiness
     }
 
     /// <summary>
-    /// Time window shown on the graph: for non-custom types the finish is always one interval after
-    /// the start, and changing either end moves the other.
+    /// Time window shown on the graph: for types other than Custom and Heights the finish is always
+    /// one interval after the start, and changing either end moves the other.
     /// </summary>
     public class PeriodOfInterest
     {
@@ -105,7 +105,7 @@ namespace StatisticsGraphicsBusiness
         public bool SetStartDate(DateTime start)
         {
             m_startDate = start;
-            if (m_intervalType != IntervalType.Custom)
+            if (m_intervalType != IntervalType.Custom && m_intervalType != IntervalType.Heights)
             {
                 // Keeps the fixed-length window by pushing the finish one interval forward.
                 m_finishDate = ModifyDateUsingInterval(m_startDate, true);
@@ -124,7 +124,7 @@ namespace StatisticsGraphicsBusiness
         public bool SetFinishDate(DateTime finish)
         {
             m_finishDate = finish;
-            if (m_intervalType != IntervalType.Custom)
+            if (m_intervalType != IntervalType.Custom && m_intervalType != IntervalType.Heights)
             {
                 // Mirror of SetStartDate: the start is pulled back one interval from the new
                 // finish.
@@ -162,7 +162,7 @@ namespace StatisticsGraphicsBusiness
             m_dateList.Clear();
 
             //если не custom
-            if (m_intervalType != IntervalType.Custom)
+            if (m_intervalType != IntervalType.Custom && m_intervalType != IntervalType.Heights)
             {
                 // The finish is recalculated from the start, so a finish set earlier is discarded.
                 m_finishDate = ModifyDateUsingInterval(m_startDate, true);
@@ -185,8 +185,7 @@ namespace StatisticsGraphicsBusiness
                         m_stepv = StepVariants.MONTH;
                         break;
                     default:
-                        // Heights changes only the type and finish here; the step is left as it
-                        // was.
+                        // Custom and Heights do not reach here.
                         return;
                 }
             }

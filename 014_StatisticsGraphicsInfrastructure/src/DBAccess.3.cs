@@ -197,7 +197,10 @@ namespace StatisticsGraphicsInfrastructure
 		public bool GetTimeRangeOfStatistics(ref DateTime start, ref DateTime finish)
 		{
 			var passages = new Repository<Passage>().GetEntities();
-			// Both bounds cover every entrance, not one shop. The method always returns true.
+			// Both bounds cover every entrance, not one shop. With no passage stored, both stay as
+			// they were and the method returns false.
+			if (!passages.Any())
+				return false;
 			start = passages.Min(p => p.Time);
 			finish = passages.Max(p => p.Time);
 			return true;
@@ -547,8 +550,7 @@ namespace StatisticsGraphicsInfrastructure
 				if (!q.MonthAll)
 					sqlString.Append(" and datepart(month, Time) in " + q.m_monthsList.ToSqlInArgumentString());
 
-				// Year is always filtered, so m_yearsList must be non-empty or the IN list is
-				// empty.
+				// Year is always filtered, so an empty m_yearsList matches no passage.
 				sqlString.Append(" and datepart(year, Time) in " + q.m_yearsList.ToSqlInArgumentString());
 			}
 			else
@@ -616,7 +618,7 @@ namespace StatisticsGraphicsInfrastructure
 				{
 					case axisXType.Day:
 						sqlString.Append(" group by dateadd(day, datediff(day, 0, Time), 0) ) as DTable");
-                        sqlString.Insert(0, "( select distinct datepart(day, dateadd(day, datediff(day, 0, Time), 0)) as " +
+                        sqlString.Insert(0, "( select datepart(day, dateadd(day, datediff(day, 0, Time), 0)) as " +
                                              "gr," + GetSumStringForIncoming(q.m_heightsList) +
                                              " as ins," + GetSumStringForOutgoing(q.m_heightsList) +
                                              " as outs from " +
@@ -624,7 +626,7 @@ namespace StatisticsGraphicsInfrastructure
 						break;
 					case axisXType.Dow:
 						sqlString.Append(" group by dateadd(day, datediff(day, 0, Time), 0) ) as DTable");
-						sqlString.Insert(0, "( select distinct datepart(dw, dateadd(day, datediff(day, 0, Time), 0)) - 1 as " +
+						sqlString.Insert(0, "( select datepart(dw, dateadd(day, datediff(day, 0, Time), 0)) - 1 as " +
                                              "gr," + GetSumStringForIncoming(q.m_heightsList) +
                                              " as ins," + GetSumStringForOutgoing(q.m_heightsList) +
                                              " as outs from " +
@@ -632,7 +634,7 @@ namespace StatisticsGraphicsInfrastructure
 						break;
 					case axisXType.Month:
 						sqlString.Append(" group by dateadd(month, datediff(month, 0, Time), 0) ) as DTable");
-                        sqlString.Insert(0, "( select distinct datepart(month, dateadd(month, datediff(month, 0, Time), 0)) as " +
+                        sqlString.Insert(0, "( select datepart(month, dateadd(month, datediff(month, 0, Time), 0)) as " +
                                              "gr," + GetSumStringForIncoming(q.m_heightsList) +
                                              " as ins," + GetSumStringForOutgoing(q.m_heightsList) +
                                              " as outs from " +
@@ -640,7 +642,7 @@ namespace StatisticsGraphicsInfrastructure
 						break;
 					case axisXType.Quarter:
                         sqlString.Append(" group by dateadd(quarter, datediff(quarter, 0, Time), 0) ) as DTable");
-                        sqlString.Insert(0, "( select distinct datepart(quarter, dateadd(quarter, datediff(quarter, 0, Time), 0)) as " +
+                        sqlString.Insert(0, "( select datepart(quarter, dateadd(quarter, datediff(quarter, 0, Time), 0)) as " +
                                              "gr," + GetSumStringForIncoming(q.m_heightsList) +
                                              " as ins," + GetSumStringForOutgoing(q.m_heightsList) +
                                              " as outs from " +

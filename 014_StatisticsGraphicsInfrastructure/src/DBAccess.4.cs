@@ -131,47 +131,48 @@ namespace StatisticsGraphicsInfrastructure
                         "datediff(day, 0, ?1)")
                       );
 
-            RegisterFunction("DateDiffMonth",
+            RegisterFunction("DateDiffWeek",
                       new NHibernate.Dialect.Function.SQLFunctionTemplate(
                         NHibernate.NHibernateUtil.Int32,
                         "datediff(week, 0, ?1)")
                       );
 
-            RegisterFunction("DateDiffWeek",
+            RegisterFunction("DateDiffMonth",
                       new NHibernate.Dialect.Function.SQLFunctionTemplate(
                         NHibernate.NHibernateUtil.Int32,
                         "datediff(month, 0, ?1)")
                       );
 
-            RegisterFunction("DateDiffMonth",
+            RegisterFunction("DateDiffQuarter",
                       new NHibernate.Dialect.Function.SQLFunctionTemplate(
                         NHibernate.NHibernateUtil.Int32,
                         "datediff(quarter, 0, ?1)")
                       );
 
+            // dateadd of a key to 0 turns the numeric key back into the first day of its period.
             RegisterFunction("DateAddDay",
                       new NHibernate.Dialect.Function.SQLFunctionTemplate(
                         NHibernate.NHibernateUtil.DateTime,
-                        "dateadd(day, 0, ?1)")
+                        "dateadd(day, ?1, 0)")
                       );
 
 
             RegisterFunction("DateAddWeek",
                       new NHibernate.Dialect.Function.SQLFunctionTemplate(
                         NHibernate.NHibernateUtil.DateTime,
-                        "dateadd(week, 0, ?1)")
+                        "dateadd(week, ?1, 0)")
                       );
 
             RegisterFunction("DateAddMonth",
                       new NHibernate.Dialect.Function.SQLFunctionTemplate(
                         NHibernate.NHibernateUtil.DateTime,
-                        "dateadd(month, 0, ?1)")
+                        "dateadd(month, ?1, 0)")
                       );
 
-            RegisterFunction("DateAddMonth",
+            RegisterFunction("DateAddQuarter",
                       new NHibernate.Dialect.Function.SQLFunctionTemplate(
                         NHibernate.NHibernateUtil.DateTime,
-                        "dateadd(quarter, 0, ?1)")
+                        "dateadd(quarter, ?1, 0)")
                       );
       }
     }
@@ -194,8 +195,12 @@ namespace StatisticsGraphicsInfrastructure
           sb.Append(", ");
         }
         
-        // Drops the trailing ", " left after the last item.
-        sb.Remove(sb.Length-2, 2);
+        // Drops the trailing ", " left after the last item; an empty list gives "( NULL)", which
+        // matches no value.
+        if (list.Count == 0)
+          sb.Append("NULL");
+        else
+          sb.Remove(sb.Length-2, 2);
         sb.Append(")");
         
         return sb.ToString();

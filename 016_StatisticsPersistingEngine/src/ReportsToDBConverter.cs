@@ -34,10 +34,8 @@ namespace StatisticsPersistingEngine
 
             {
 
-                // The file names are expected to be numeric timestamps. The difference is taken as
-                // a long and then narrowed to int, and Convert.ToInt32 throws an OverflowException
-                // when the gap exceeds the int range.
-                return Convert.ToInt32(Convert.ToInt64(Path.GetFileNameWithoutExtension(x.ToString())) - Convert.ToInt64(Path.GetFileNameWithoutExtension(y.ToString())));
+                // The file names are expected to be numeric timestamps, compared as numbers.
+                return Convert.ToInt64(Path.GetFileNameWithoutExtension(x.ToString())).CompareTo(Convert.ToInt64(Path.GetFileNameWithoutExtension(y.ToString())));
 
             }
 
@@ -150,10 +148,10 @@ namespace StatisticsPersistingEngine
 
                     DateTimeComparer comparer = new DateTimeComparer();
 
-                    // The list is sorted with the default string ordering, so renames run in
-                    // file-path order, and a later rename file can rename a name produced by an
+                    // The list is sorted by the timestamps the file names hold, so renames run in
+                    // time order, and a later rename file can rename a name produced by an
                     // earlier one.
-                    tempFiles.Sort();
+                    tempFiles.Sort(comparer);
 
                     
 
@@ -226,8 +224,9 @@ namespace StatisticsPersistingEngine
 
 
 
-                        // This list was taken before any rename, so after one .ch file renames a
-                        // file, a later .ch file still sees the old path and File.Move throws.
+                        // The .dat.count list is read again on each rename as well.
+                        countCountFilePath = Directory.GetFiles(folderName, "*.dat.count");
+
                         foreach (String buildingFilePath1 in countCountFilePath)
 
                         {
@@ -328,10 +327,10 @@ namespace StatisticsPersistingEngine
 
                     String oldFileName = Path.GetFullPath(countCountFilePath1);
 
-                    // Each count file is moved, not copied, so it leaves the input folder even if
-                    // parsing later fails. It replaces the copy the cache builder made of it.
-                    File.Delete(newFileName);
-                    File.Move(oldFileName, newFileName);
+                    // Each count file is copied, not moved, so a failed import leaves it in the
+                    // input folder for the next run. It replaces the copy the cache builder made
+                    // of it.
+                    File.Copy(oldFileName, newFileName, true);
 
                 }
 

@@ -155,6 +155,37 @@ namespace PeopleCounter.Tests
         }
 
         [Fact]
+        public void HeightFilteredQueriesCountEachPeriodEvenWhenTwoHaveTheSameCounts()
+        {
+            foreach (DateTime monday in new[] { new DateTime(2009, 3, 2, 10, 0, 0), new DateTime(2009, 3, 9, 10, 0, 0) })
+            {
+                Passage passage = new Passage { Time = monday, Entrance = dba.ParseTag("ShopD-1"), Incoming = 3, Outgoing = 2 };
+                passage.Heights.I151_155 = 3;
+                passage.Heights.O151_155 = 2;
+                passage.Heights.Passage = passage;
+                dba.AddOrReplacePassage(passage);
+            }
+
+            QueryParametersInput q = Query(axisXType.Dow, axisYType.Sum);
+            q.HeightsAll = false;
+            for (int i = 0; i < 27; i++)
+                q.m_heightsList.Add(i == 14 ? 1 : 0);
+            QueryParametersOutput result = dba.GetQueryData("ShopD-1", q);
+            Assert.Equal(new double[] { 6, 4 }, new[] { (double)result.m_firstResults[0], (double)result.m_secondResults[0] });
+        }
+
+        [Fact]
+        public void SqlServerDialectNamesEachPeriodKeyAndItsFirstDayByTheirUnit()
+        {
+            var functions = new ExtendedMsSqlDialect().Functions;
+            string[] names = { "DateDiffDat", "DateDiffWeek", "DateDiffMonth", "DateDiffQuarter", "DateAddDay", "DateAddWeek", "DateAddMonth", "DateAddQuarter" };
+
+            Assert.Equal(new[] { "datediff(day, 0, t)", "datediff(week, 0, t)", "datediff(month, 0, t)", "datediff(quarter, 0, t)",
+                "dateadd(day, t, 0)", "dateadd(week, t, 0)", "dateadd(month, t, 0)", "dateadd(quarter, t, 0)" },
+                names.Select(name => functions.ContainsKey(name) ? functions[name].Render(new ArrayList { "t" }, null).ToString() : null));
+        }
+
+        [Fact]
         public void TimeRangeCoversAllStoredPassages()
         {
             DateTime start = DateTime.MinValue, finish = DateTime.MinValue;

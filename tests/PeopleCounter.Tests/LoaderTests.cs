@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using StatisticsGraphicsInfrastructure;
 using StatisticsGraphicsInfrastructure.Mappings;
 using Xunit;
@@ -14,9 +16,42 @@ namespace PeopleCounter.Tests
 
             Assert.Empty(ImportedReports.Import(Path.Combine(Folder, "none")));
             Assert.Empty(new Repository<Service>().GetEntities());
+            DateTime start = new DateTime(2000, 1, 1), finish = start;
+            Assert.False(new DBAccess().GetTimeRangeOfStatistics(ref start, ref finish));
+            Assert.Equal(new[] { new DateTime(2000, 1, 1), new DateTime(2000, 1, 1) }, new[] { start, finish });
 
             Assert.Single(ImportedReports.Import());
             Assert.Contains("IndexOutOfRangeException", File.ReadAllText("developer.log"));
+        }
+
+        [Fact]
+        public void ARenameOfARenamedShopCarriesItsCountFilesToTheLastName()
+        {
+            ImportedReports.ClearDatabase();
+            string folder = Path.Combine(Folder, "reports");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "ShopX-1__20090104_090000__20090104_100000.dat.count"), "2\r\n1\r\n");
+            File.WriteAllText(Path.Combine(folder, "1.ch"), "ShopX*ShopY");
+            File.WriteAllText(Path.Combine(folder, "2.ch"), "ShopY*ShopZ");
+
+            Assert.Empty(ImportedReports.Import(folder));
+            Assert.Equal(new[] { 2 }, ImportedReports.Passages("ShopZ", 1).Select(p => p.Incoming));
+        }
+
+        [Fact]
+        public void AFailedLoadLeavesItsCountFilesForTheNextRun()
+        {
+            ImportedReports.ClearDatabase();
+            string folder = Path.Combine(Folder, "reports");
+            Directory.CreateDirectory(folder);
+            string report = Path.Combine(folder, "ShopX-1__20090104_090000__20090104_100000.dat.count");
+            File.WriteAllText(report, "2\r\n");
+
+            Assert.Single(ImportedReports.Import(folder));
+            Assert.True(File.Exists(report));
+            File.WriteAllText(report, "2\r\n1\r\n");
+            Assert.Empty(ImportedReports.Import(folder));
+            Assert.Equal(new[] { 2 }, ImportedReports.Passages("ShopX", 1).Select(p => p.Incoming));
         }
     }
 }

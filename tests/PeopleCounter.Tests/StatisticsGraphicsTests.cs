@@ -391,5 +391,37 @@ namespace PeopleCounter.Tests
                 Assert.Equal(new[] { Hours(12, 5), Hours(8, 0) }, new[] { Values(graph, 0), Values(graph, 1) });
             }
         }
+
+        [Fact]
+        public void HeightsIntervalKeepsBothDatesAsTheOtherIntervalDoes()
+        {
+            PeriodOfInterest period = new PeriodOfInterest();
+
+            period.SetIntervalType(IntervalType.Heights);
+
+            Assert.True(period.SetStartDate(Day));
+            Assert.True(period.SetFinishDate(Day.AddDays(2)));
+            Assert.Equal(new[] { Day, Day.AddDays(2) }, new[] { period.GetStartDate(), period.GetFinishDate() });
+        }
+
+        [Fact]
+        public void DrawFromATurnedOffSourceSaysSoAndOpensNoGraph()
+        {
+            using (Form1 form = new Form1())
+            {
+                DefaultParameters parameters = new DefaultParameters();
+                parameters.MdiParent = form;
+                parameters.m_graphParameters.m_tags = new List<string> { "ShopA-1" };
+                DataAccessFactory.SetCacheFiles(null);
+                UseSource(OfficeSettings.DataAccessType.Cache, Folder);
+                File.WriteAllText(ResourcesDepository.GetString("DataAccessSettingsFullPath"),
+                    "<DataAccessSettings><IsCacheEnabled>false</IsCacheEnabled><IsDBEnabled>true</IsDBEnabled></DataAccessSettings>");
+
+                List<string> shown = FormDriver.Click(parameters, "buttonDraw_Click");
+
+                Assert.Equal(new[] { ResourcesDepository.GetString("DataLoadingError"), ResourcesDepository.GetString("ChooseValidDataSource") }, shown);
+                Assert.DoesNotContain(form.MdiChildren, f => f is Graph);
+            }
+        }
     }
 }

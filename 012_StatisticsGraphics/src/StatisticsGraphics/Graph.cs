@@ -767,6 +767,7 @@ namespace   StatisticsGraphics
             catch (Exception ex) {
                 MessageBox.Show(ResourcesDepository.GetString("DataLoadingError"), ResourcesDepository.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Log.UpdateDevLog("Error in Graph ctor: "+ex.Message + ". Stack trace: " + ex.StackTrace);
+                throw;
             }
 
             m_offset = 1;

@@ -27,9 +27,15 @@ namespace StatisticsGraphicsInfrastructureSettings
 
             // FileMode.Create truncates an existing file, so every save replaces the whole file.
             settinigsFile = File.Open(settingsFileName, FileMode.Create);
-            XmlSerializer x = new XmlSerializer(typeof(DataAccessSettings));
-            x.Serialize(settinigsFile, this);
-            settinigsFile.Close();
+            try
+            {
+                XmlSerializer x = new XmlSerializer(typeof(DataAccessSettings));
+                x.Serialize(settinigsFile, this);
+            }
+            finally
+            {
+                settinigsFile.Close();
+            }
         }
 
         public static DataAccessSettings Deserialize()
@@ -43,9 +49,15 @@ namespace StatisticsGraphicsInfrastructureSettings
             CheckSettingsFileExistance();
 
             settinigsFile = File.OpenRead(settingsFileName);
-            XmlSerializer x = new XmlSerializer(typeof(DataAccessSettings));
-            toReturn = (DataAccessSettings)x.Deserialize(settinigsFile);
-            settinigsFile.Close();
+            try
+            {
+                XmlSerializer x = new XmlSerializer(typeof(DataAccessSettings));
+                toReturn = (DataAccessSettings)x.Deserialize(settinigsFile);
+            }
+            finally
+            {
+                settinigsFile.Close();
+            }
 
             return toReturn;
         }
