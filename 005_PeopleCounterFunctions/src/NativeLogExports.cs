@@ -5,12 +5,10 @@ internal class NativeLogExports
 {
 	internal static unsafe void WriteAdministratorLog(System.Char* message)
 	{
-		PeopleCounterFunctions.Logger logger = null;
-		// This builds a fresh Logger on every call, so its lock is not shared with the static
-		// loggers in Log.
-		logger = new PeopleCounterFunctions.Logger(PeopleCounterFunctions.LoggerType.ADMINISTRATOR_LOG);
+		// This writes through the static administrator logger in Log, so it shares that logger's
+		// lock with every other writer of the administrator log.
 		// The string constructor copies characters up to the first null terminator, so the message
 		// must be null-terminated.
-		logger.UpdateLog(new System.String(message));
+		PeopleCounterFunctions.Log.UpdateAdmLog(new System.String(message));
 	}
 }

@@ -319,17 +319,24 @@ namespace PeopleCounterFunctions
 
         /// <summary>
         /// Saves first because Save needs the mutex, which is disposed right after. Clearing the
-        /// singleton makes the next Create build a fresh instance.
+        /// singleton makes the next Create build a fresh instance. The lock is released also when
+        /// Save throws, as it does (ObjectDisposedException) on a second Dispose.
         /// </summary>
         private void FreeResources()
         {
             Monitor.Enter(lockObject);													// Synchronized, there could be another thread invoking Create().
-            Save();
-            if (mutex != null)
-                mutex.Dispose();
-            mutex = null;
-            singleton = null;
-            Monitor.Exit(lockObject);
+            try
+            {
+                Save();
+                if (mutex != null)
+                    mutex.Dispose();
+                mutex = null;
+                singleton = null;
+            }
+            finally
+            {
+                Monitor.Exit(lockObject);
+            }
         }
 
         private String LoadGraphicsSettingsXmlRelease()

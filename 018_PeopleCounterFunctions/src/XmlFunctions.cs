@@ -14,7 +14,7 @@ namespace PeopleCounterFunctions
         /// <summary>
         /// Serializes the read-decrypt-modify-encrypt-write cycle in SetXMLParameter so two
         /// concurrent writers cannot each load the old file and overwrite the other's change.
-        /// Readers never take this lock.
+        /// Readers take it only to read the file, so they never see it half rewritten.
         /// </summary>
         static Object lockObject = new object();
 
@@ -326,7 +326,8 @@ namespace PeopleCounterFunctions
             Exception ex = null;
             try
             {
-                xmlStr = System.IO.File.ReadAllText(fileName);
+                lock (lockObject)
+                    xmlStr = System.IO.File.ReadAllText(fileName);
                 bf = new BlowfishSimple(key);
 
                 decryptedStr = bf.Decrypt(xmlStr);
@@ -858,7 +859,8 @@ namespace PeopleCounterFunctions
                 RecreateSettings();
             }
 
-            xmlStr = File.ReadAllText(ResourcesDepository.GetString("SettingsFile"));
+            lock (lockObject)
+                xmlStr = File.ReadAllText(ResourcesDepository.GetString("SettingsFile"));
             bf = new BlowfishSimple(key);
 
             decryptedStr = bf.Decrypt(xmlStr);

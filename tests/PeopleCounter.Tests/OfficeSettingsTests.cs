@@ -26,6 +26,15 @@ namespace PeopleCounter.Tests
             Assert.Equal(new OfficeSettings.Font("Courier", 20, false, true, true), settings.Title);
             settings.Dispose();
             Assert.Throws<System.ObjectDisposedException>(() => settings.ReportFolder);
+
+            // A second Dispose reports the disposed object and leaves Create free for another thread.
+            Assert.Throws<System.ObjectDisposedException>(() => settings.Dispose());
+            OfficeSettings created = null;
+            System.Threading.Thread other = new System.Threading.Thread(() => created = OfficeSettings.Create()) { IsBackground = true };
+            other.Start();
+            Assert.True(other.Join(5000));
+            Assert.Equal("elsewhere", created.ReportFolder);
+            created.Dispose();
         }
     }
 }
