@@ -66,10 +66,11 @@ namespace PeopleCounterFunctions
             try
             {
                 ServiceController sc = new ServiceController(serviceName);
-                // Only a stopped or stopping service is started; one that is running, paused or
-                // starting returns true without any action.
+                // Only a stopped or stopping service is started, a stopping one once it has
+                // stopped; one that is running, paused or starting returns true without any action.
                 if ((sc.Status == ServiceControllerStatus.Stopped) || (sc.Status == ServiceControllerStatus.StopPending))
                 {
+                    sc.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 10));
                     sc.Start();
                     sc.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 10));
                 }
