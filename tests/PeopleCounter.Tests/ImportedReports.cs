@@ -48,14 +48,6 @@ namespace PeopleCounter.Tests
             return string.Join(" ", bands);
         }
 
-        string Report(string folder, string name, string content)
-        {
-            string path = Path.Combine(Folder, folder);
-            Directory.CreateDirectory(path);
-            File.WriteAllText(Path.Combine(path, name), content);
-            return path;
-        }
-
         /// <summary>
         /// Runs DBStatisticsLoader with the folder, returning the message boxes it showed.
         /// </summary>

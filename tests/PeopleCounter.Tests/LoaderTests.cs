@@ -28,11 +28,9 @@ namespace PeopleCounter.Tests
         public void ARenameOfARenamedShopCarriesItsCountFilesToTheLastName()
         {
             ImportedReports.ClearDatabase();
-            string folder = Path.Combine(Folder, "reports");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "ShopX-1__20090104_090000__20090104_100000.dat.count"), "2\r\n1\r\n");
-            File.WriteAllText(Path.Combine(folder, "1.ch"), "ShopX*ShopY");
-            File.WriteAllText(Path.Combine(folder, "2.ch"), "ShopY*ShopZ");
+            string folder = Report("reports", "ShopX-1__20090104_090000__20090104_100000.dat.count", "2\r\n1\r\n");
+            Report("reports", "1.ch", "ShopX*ShopY");
+            Report("reports", "2.ch", "ShopY*ShopZ");
 
             Assert.Empty(ImportedReports.Import(folder));
             Assert.Equal(new[] { 2 }, ImportedReports.Passages("ShopZ", 1).Select(p => p.Incoming));
@@ -42,10 +40,8 @@ namespace PeopleCounter.Tests
         public void AFailedLoadLeavesItsCountFilesForTheNextRun()
         {
             ImportedReports.ClearDatabase();
-            string folder = Path.Combine(Folder, "reports");
-            Directory.CreateDirectory(folder);
+            string folder = Report("reports", "ShopX-1__20090104_090000__20090104_100000.dat.count", "2\r\n");
             string report = Path.Combine(folder, "ShopX-1__20090104_090000__20090104_100000.dat.count");
-            File.WriteAllText(report, "2\r\n");
 
             Assert.Single(ImportedReports.Import(folder));
             Assert.True(File.Exists(report));

@@ -32,6 +32,17 @@ namespace PeopleCounter.Tests
         }
 
         /// <summary>
+        /// Writes a file into a subfolder of the test folder and returns that subfolder.
+        /// </summary>
+        protected string Report(string folder, string name, string content)
+        {
+            string path = Path.Combine(Folder, folder);
+            Directory.CreateDirectory(path);
+            File.WriteAllText(Path.Combine(path, name), content);
+            return path;
+        }
+
+        /// <summary>
         /// The decode-password list as the configuration program stores it.
         /// </summary>
         protected static void SetDecodeKeys(params string[] passwords)
