@@ -9,7 +9,7 @@ namespace PeopleCounterConfigureOffice
 
     public partial class Form1 : Form
     {
-        private PickupFolder pfVideo;
+        private PickupFolder pfSharedFolder;
         private IContainer components;
         private GroupBox gbPasswords;
         private TextBox encryptedPasswordText;
@@ -96,7 +96,7 @@ namespace PeopleCounterConfigureOffice
             this.passwordLabel = new Label();
             this.usernameLabel = new Label();
             this.popLabel = new Label();
-            this.pfVideo = new PickupFolder();
+            this.pfSharedFolder = new PickupFolder();
             this.cancelButton = new Button();
             this.okButton = new Button();
             this.cbReportsDelivery = new CheckBox();
@@ -162,7 +162,7 @@ namespace PeopleCounterConfigureOffice
             this.reportsGroup.Controls.Add(this.checkMailTimesGroup);
             this.reportsGroup.Controls.Add(this.copyReportsToSharedFolderCheckBox);
             this.reportsGroup.Controls.Add(this.emailGroup);
-            this.reportsGroup.Controls.Add(this.pfVideo);
+            this.reportsGroup.Controls.Add(this.pfSharedFolder);
             this.reportsGroup.Name = "reportsGroup";
             this.reportsGroup.TabStop = false;
             manager.ApplyResources(this.lblAttention, "lblAttention");
@@ -183,10 +183,10 @@ namespace PeopleCounterConfigureOffice
             this.setManuallyCheckBox.UseVisualStyleBackColor = true;
             this.setManuallyCheckBox.CheckedChanged += new EventHandler(this.setManuallyCheckBox_CheckedChanged);
             manager.ApplyResources(this.checkHourstUpDown, "checkHourstUpDown");
-            this.checkHourstUpDown.Maximum = new decimal(new int[] { 0x18, 0, 0, 0 });
+            this.checkHourstUpDown.Maximum = new decimal(new int[] { 24, 0, 0, 0 });
             this.checkHourstUpDown.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
             this.checkHourstUpDown.Name = "checkHourstUpDown";
-            this.checkHourstUpDown.Value = new decimal(new int[] { 0x18, 0, 0, 0 });
+            this.checkHourstUpDown.Value = new decimal(new int[] { 24, 0, 0, 0 });
             manager.ApplyResources(this.lblCheckEmailsEvery, "lblCheckEmailsEvery");
             this.lblCheckEmailsEvery.Name = "lblCheckEmailsEvery";
             manager.ApplyResources(this.copyReportsToSharedFolderCheckBox, "copyReportsToSharedFolderCheckBox");
@@ -205,7 +205,7 @@ namespace PeopleCounterConfigureOffice
             this.emailGroup.Name = "emailGroup";
             this.emailGroup.TabStop = false;
             manager.ApplyResources(this.timeoutUpDown, "timeoutUpDown");
-            this.timeoutUpDown.Maximum = new decimal(new int[] { 0x4b0, 0, 0, 0 });
+            this.timeoutUpDown.Maximum = new decimal(new int[] { 1200, 0, 0, 0 });
             this.timeoutUpDown.Minimum = new decimal(new int[] { 10, 0, 0, 0 });
             this.timeoutUpDown.Name = "timeoutUpDown";
             this.timeoutUpDown.Value = new decimal(new int[] { 60, 0, 0, 0 });
@@ -244,10 +244,10 @@ namespace PeopleCounterConfigureOffice
             this.usernameLabel.Name = "usernameLabel";
             manager.ApplyResources(this.popLabel, "popLabel");
             this.popLabel.Name = "popLabel";
-            manager.ApplyResources(this.pfVideo, "pfVideo");
-            this.pfVideo.Header = "";
-            this.pfVideo.Name = "pfVideo";
-            this.pfVideo.SelectedPath = "";
+            manager.ApplyResources(this.pfSharedFolder, "pfSharedFolder");
+            this.pfSharedFolder.Header = "";
+            this.pfSharedFolder.Name = "pfSharedFolder";
+            this.pfSharedFolder.SelectedPath = "";
             manager.ApplyResources(this.cancelButton, "cancelButton");
             this.cancelButton.DialogResult = DialogResult.Cancel;
             this.cancelButton.Name = "cancelButton";
@@ -294,40 +294,37 @@ namespace PeopleCounterConfigureOffice
 
         private void UpdatePasswordsList()
         {
-            Blowfish_NET.BlowfishSimple simple = new Blowfish_NET.BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
-            int num4 = 0;
+            int passwordCount = 0;
             Array items = null;
             if (this.m_allPasswords != null)
             {
                 items = this.m_allPasswords.ToArray();
-                num4 = items.Length;
+                passwordCount = items.Length;
             }
             int index = 0;
-            while ((index < num4) && (index < this.passwordsList.Items.Count))
+            while ((index < passwordCount) && (index < this.passwordsList.Items.Count))
             {
-                string str = items.GetValue(index).ToString();
-                string str2 = str;
-                if (str2 == "")
+                string shownPassword = items.GetValue(index).ToString();
+                if (shownPassword == "")
                 {
-                    str2 = MyResources.GetString("EmptyPasswordVisibleString");
+                    shownPassword = MyResources.GetString("EmptyPasswordVisibleString");
                 }
-                if (this.passwordsList.Items[index] != (object)str2)
+                if (this.passwordsList.Items[index] != (object)shownPassword)
                 {
-                    this.passwordsList.Items[index] = str2;
+                    this.passwordsList.Items[index] = shownPassword;
                 }
                 index++;
             }
-            if (index < num4)
+            if (index < passwordCount)
             {
                 for (; index < items.Length; index++)
                 {
-                    string str3 = items.GetValue(index).ToString();
-                    string str4 = str3;
-                    if (str4 == "")
+                    string shownPassword = items.GetValue(index).ToString();
+                    if (shownPassword == "")
                     {
-                        str4 = MyResources.GetString("EmptyPasswordVisibleString");
+                        shownPassword = MyResources.GetString("EmptyPasswordVisibleString");
                     }
-                    this.passwordsList.Items.Add(str4);
+                    this.passwordsList.Items.Add(shownPassword);
                     this.passwordsList.SelectedIndex = this.passwordsList.Items.Count - 1;
                 }
             }
@@ -342,24 +339,22 @@ namespace PeopleCounterConfigureOffice
 
         private void UpdateEnabledProperty()
         {
-            bool flag = this.cbReportsDelivery.Checked;
-            this.reportsGroup.Enabled = flag;
+            bool reportsEnabled = this.cbReportsDelivery.Checked;
+            this.reportsGroup.Enabled = reportsEnabled;
             this.emailGroup.Enabled = this.copyReportsToSharedFolderCheckBox.Checked;
-            if (flag)
+            if (reportsEnabled)
             {
-                bool flag2 = this.setManuallyCheckBox.Checked;
-                this.lblCheckEmailsEvery.Enabled = !flag2;
-                this.checkHourstUpDown.Enabled = !flag2;
-                this.manualTimesText.Enabled = flag2;
+                bool manualSetting = this.setManuallyCheckBox.Checked;
+                this.lblCheckEmailsEvery.Enabled = !manualSetting;
+                this.checkHourstUpDown.Enabled = !manualSetting;
+                this.manualTimesText.Enabled = manualSetting;
             }
         }
 
         private void encryptButton_Click(object sender, EventArgs e)
         {
-            Blowfish_NET.BlowfishSimple simple = new Blowfish_NET.BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
-            string passwordStr = this.passwordForReportText.Text;
-            string str2 = simple.Encrypt(passwordStr);
-            this.encryptedPasswordText.Text = str2;
+            Blowfish_NET.BlowfishSimple blowfish = new Blowfish_NET.BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
+            this.encryptedPasswordText.Text = blowfish.Encrypt(this.passwordForReportText.Text);
         }
 
         private void copyReportsToSharedFolderCheckBox_CheckedChanged(object sender, EventArgs e)
@@ -377,8 +372,7 @@ namespace PeopleCounterConfigureOffice
             }
             else
             {
-                int num = numberOfMails;
-                MessageBox.Show(MyResources.GetString("NewMails") + num.ToString(), MyResources.GetString("CheckMailSucceeded"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(MyResources.GetString("NewMails") + numberOfMails.ToString(), MyResources.GetString("CheckMailSucceeded"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
 
@@ -446,7 +440,6 @@ namespace PeopleCounterConfigureOffice
 
         private bool IsTimeCorrect(string time)
         {
-            Exception exception;
             time = time.Replace(" ", "");
             time = time.Replace("\t", "");
             if (string.IsNullOrEmpty(time))
@@ -458,22 +451,21 @@ namespace PeopleCounterConfigureOffice
             {
                 return false;
             }
-            string str = time.Substring(0, index);
-            string str2 = time.Substring(index + 1);
-            int num2 = -1;
-            int num3 = -1;
+            string hourText = time.Substring(0, index);
+            string minuteText = time.Substring(index + 1);
+            int hour = -1;
+            int minute = -1;
             try
             {
-                num2 = Convert.ToInt32(str);
-                num3 = Convert.ToInt32(str2);
+                hour = Convert.ToInt32(hourText);
+                minute = Convert.ToInt32(minuteText);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                exception = exception1;
                 PeopleCounterFunctions.Log.UpdateDevLog("Error in ConfigureOffice,IsTimeCorrect " + exception.Message);
                 return false;
             }
-            return (((num2 >= 0) && (num2 <= 0x17)) && ((num3 >= 0) && (num3 <= 0x3b)));
+            return (((hour >= 0) && (hour <= 23)) && ((minute >= 0) && (minute <= 59)));
         }
 
         private bool IsManualDataCorrect(string hours)
@@ -490,11 +482,11 @@ namespace PeopleCounterConfigureOffice
                 index = length;
             }
             string time = null;
-            bool flag = true;
+            bool allCorrect = true;
             while (startIndex < length)
             {
                 time = hours.Substring(startIndex, index - startIndex);
-                flag = (flag && this.IsTimeCorrect(time)) ? true : false;
+                allCorrect = allCorrect && this.IsTimeCorrect(time);
                 startIndex = index + 1;
                 if (startIndex < length)
                 {
@@ -505,7 +497,7 @@ namespace PeopleCounterConfigureOffice
                     }
                 }
             }
-            return flag;
+            return allCorrect;
         }
 
         private void manualTimesText_Enter(object sender, EventArgs e)
@@ -564,41 +556,39 @@ namespace PeopleCounterConfigureOffice
         private bool LoadSettings()
         {
             string[] allPasswors = null;
-            bool flag;
-            bool flag2 = false;
-            bool flag3 = false;
-            string xMLParameter = "";
-            string str4 = "";
-            int num = 10;
-            int num2 = 60;
-            string str5 = "";
-            string str6 = "";
-            bool flag4 = false;
-            int num3 = 0x18;
-            bool flag5 = false;
-            string str7 = "";
+            bool reportsEnabled = false;
+            bool emailEnabled = false;
+            string sharedFolder = "";
+            string popServer = "";
+            int numberOfAttempts = 10;
+            int timeout = 60;
+            string username = "";
+            string password = "";
+            bool secureConnection = false;
+            int intervalHours = 24;
+            bool manualSetting = false;
+            string timeList = "";
             try
             {
                 allPasswors = PeopleCounterFunctions.Utilities.GetDecodePasswords();
-                flag2 = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Enabled"));
-                flag3 = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Enabled"));
-                xMLParameter = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Shared/Folder");
-                str4 = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/POPServer");
-                num = Convert.ToInt32(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/NumberOfAttempts"));
-                num2 = Convert.ToInt32(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Timeout"));
-                str5 = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Username");
-                str6 = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Password");
-                flag4 = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/SecureConnection"));
-                num3 = Convert.ToInt32(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/IntervalHours"));
-                flag5 = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/ManualSetting"));
-                str7 = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("TimeList");
+                reportsEnabled = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Enabled"));
+                emailEnabled = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Enabled"));
+                sharedFolder = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Shared/Folder");
+                popServer = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/POPServer");
+                numberOfAttempts = Convert.ToInt32(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/NumberOfAttempts"));
+                timeout = Convert.ToInt32(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Timeout"));
+                username = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Username");
+                password = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/Password");
+                secureConnection = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Email/SecureConnection"));
+                intervalHours = Convert.ToInt32(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/IntervalHours"));
+                manualSetting = Convert.ToBoolean(PeopleCounterFunctions.XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/ManualSetting"));
+                timeList = PeopleCounterFunctions.XmlFunctions.GetXMLParameter("TimeList");
             }
             catch (Exception exception)
             {
                 PeopleCounterFunctions.Log.UpdateDevLog("Error in ConfigureOffice,LoadSettings " + exception.Message);
                 MessageBox.Show(MyResources.GetString("UnableLoadSettings"), MyResources.GetString("UnableLoadFile"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                flag = false;
-                return flag;
+                return false;
             }
             this.m_allPasswords = new ArrayList();
             for (int i = 0; i < allPasswors.Length; i++)
@@ -607,18 +597,18 @@ namespace PeopleCounterConfigureOffice
             }
             this.UpdatePasswordsList();
             this.passwordsList.SelectedIndex = 0;
-            this.cbReportsDelivery.Checked = flag2;
-            this.copyReportsToSharedFolderCheckBox.Checked = flag3;
-            this.pfVideo.SelectedPath = xMLParameter;
-            this.popText.Text = str4;
-            this.nattemptsUpDown.Value = (decimal)num;
-            this.timeoutUpDown.Value = (decimal)num2;
-            this.usernameText.Text = str5;
-            this.passwordText.Text = str6;
-            this.secureConnectionCheckBox.Checked = flag4;
-            this.checkHourstUpDown.Value = (decimal)num3;
-            this.setManuallyCheckBox.Checked = flag5;
-            this.manualTimesText.Text = str7;
+            this.cbReportsDelivery.Checked = reportsEnabled;
+            this.copyReportsToSharedFolderCheckBox.Checked = emailEnabled;
+            this.pfSharedFolder.SelectedPath = sharedFolder;
+            this.popText.Text = popServer;
+            this.nattemptsUpDown.Value = numberOfAttempts;
+            this.timeoutUpDown.Value = timeout;
+            this.usernameText.Text = username;
+            this.passwordText.Text = password;
+            this.secureConnectionCheckBox.Checked = secureConnection;
+            this.checkHourstUpDown.Value = intervalHours;
+            this.setManuallyCheckBox.Checked = manualSetting;
+            this.manualTimesText.Text = timeList;
             return true;
         }
 
@@ -631,16 +621,16 @@ namespace PeopleCounterConfigureOffice
                 MessageBox.Show(MyResources.GetString("NoPasswordsGiven"), MyResources.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return false;
             }
-            Blowfish_NET.BlowfishSimple simple = new Blowfish_NET.BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
+            Blowfish_NET.BlowfishSimple blowfish = new Blowfish_NET.BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
             for (int i = 0; i < count; i++)
             {
                 if (this.passwordsList.Items[i].ToString() != MyResources.GetString("EmptyPasswordVisibleString"))
                 {
-                    passwords = passwords + simple.Encrypt(this.passwordsList.Items[i].ToString());
+                    passwords = passwords + blowfish.Encrypt(this.passwordsList.Items[i].ToString());
                 }
                 else
                 {
-                    passwords = passwords + simple.Encrypt("");
+                    passwords = passwords + blowfish.Encrypt("");
                 }
                 if (i < (count - 1))
                 {
@@ -650,24 +640,17 @@ namespace PeopleCounterConfigureOffice
             try
             {
                 PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/DecodeKeys", passwords);
-                bool flag = this.cbReportsDelivery.Checked;
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Enabled", flag.ToString());
-                bool flag2 = this.copyReportsToSharedFolderCheckBox.Checked;
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/Enabled", flag2.ToString());
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Shared/Folder", this.pfVideo.SelectedPath);
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Enabled", this.cbReportsDelivery.Checked.ToString());
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/Enabled", this.copyReportsToSharedFolderCheckBox.Checked.ToString());
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Shared/Folder", this.pfSharedFolder.SelectedPath);
                 PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/POPServer", this.popText.Text);
-                decimal num5 = this.nattemptsUpDown.Value;
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/NumberOfAttempts", num5.ToString());
-                decimal num4 = this.timeoutUpDown.Value;
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/Timeout", num4.ToString());
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/NumberOfAttempts", this.nattemptsUpDown.Value.ToString());
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/Timeout", this.timeoutUpDown.Value.ToString());
                 PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/Username", this.usernameText.Text);
                 PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/Password", this.passwordText.Text);
-                bool flag3 = this.secureConnectionCheckBox.Checked;
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/SecureConnection", flag3.ToString());
-                decimal num2 = this.checkHourstUpDown.Value;
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/IntervalHours", num2.ToString());
-                bool flag4 = this.setManuallyCheckBox.Checked;
-                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/ManualSetting", flag4.ToString());
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/Email/SecureConnection", this.secureConnectionCheckBox.Checked.ToString());
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/IntervalHours", this.checkHourstUpDown.Value.ToString());
+                PeopleCounterFunctions.XmlFunctions.SetXMLParameter("/CounterParameters/ReportsIn/ReportTimes/ManualSetting", this.setManuallyCheckBox.Checked.ToString());
                 PeopleCounterFunctions.XmlFunctions.SetXMLParameter("TimeList", this.manualTimesText.Text);
             }
             catch (Exception exception)
@@ -678,8 +661,7 @@ namespace PeopleCounterConfigureOffice
             }
             if (this.serviceRestart && (MessageBox.Show(MyResources.GetString("AskIfWantToRestartService"), MyResources.GetString("RestartService"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes))
             {
-                bool flag5 = PeopleCounterFunctions.ServiceManager.RestartMailDownloaderService();
-                if (!flag5)
+                if (!PeopleCounterFunctions.ServiceManager.RestartMailDownloaderService())
                 {
                     MessageBox.Show(MyResources.GetString("UnableRestartService"), MyResources.GetString("RestartServiceFailed"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }

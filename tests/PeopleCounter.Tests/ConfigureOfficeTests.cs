@@ -119,7 +119,7 @@ namespace PeopleCounter.Tests
                 FormDriver.Control<CheckBox>(form, "secureConnectionCheckBox").Checked = true;
                 FormDriver.Control<NumericUpDown>(form, "nattemptsUpDown").Value = 3;
                 FormDriver.Control<NumericUpDown>(form, "timeoutUpDown").Value = 30;
-                FormDriver.Control<SharedControls.PickupFolder>(form, "pfVideo").SelectedPath = "incoming";
+                FormDriver.Control<SharedControls.PickupFolder>(form, "pfSharedFolder").SelectedPath = "incoming";
                 FormDriver.Control<NumericUpDown>(form, "checkHourstUpDown").Value = 2;
                 FormDriver.Control<CheckBox>(form, "setManuallyCheckBox").Checked = false;
                 FormDriver.Control<TextBox>(form, "manualTimesText").Text = "06:30, 18:00";
@@ -139,7 +139,7 @@ namespace PeopleCounter.Tests
                 Assert.True(FormDriver.Control<CheckBox>(form, "secureConnectionCheckBox").Checked);
                 Assert.Equal(3, FormDriver.Control<NumericUpDown>(form, "nattemptsUpDown").Value);
                 Assert.Equal(30, FormDriver.Control<NumericUpDown>(form, "timeoutUpDown").Value);
-                Assert.Equal("incoming", FormDriver.Control<SharedControls.PickupFolder>(form, "pfVideo").SelectedPath);
+                Assert.Equal("incoming", FormDriver.Control<SharedControls.PickupFolder>(form, "pfSharedFolder").SelectedPath);
                 Assert.Equal(2, FormDriver.Control<NumericUpDown>(form, "checkHourstUpDown").Value);
                 Assert.False(FormDriver.Control<CheckBox>(form, "setManuallyCheckBox").Checked);
                 Assert.Equal("06:30, 18:00", FormDriver.Control<TextBox>(form, "manualTimesText").Text);
