@@ -1,4 +1,3 @@
-using System;
 #pragma warning disable 1591
 
 namespace DecryptStatistics

@@ -1,7 +1,5 @@
 using System;
-using System.Data;
 using System.IO;
-using System.Text;
 using System.Windows.Forms;
 using PeopleCounterFunctions;
 using Blowfish_NET;
@@ -46,15 +44,11 @@ namespace DecryptStatistics
 			string filename;
 			string replacestring;
 			string OutputDirectory;
-			Exception ex ;
 			string outfile;
 			int i;
-			Exception e1 ;
 			BlowfishSimple bf;
 
 			// init
-			e1 = null;
-			ex = null;
 			bf = null;
 			outfile = null;
 			filename = null;
@@ -62,10 +56,7 @@ namespace DecryptStatistics
 			OutputDirectory = null;
 			procinfo = null;
 			
-			Process procStart = null;
-			Exception e3 = null;
 			File_Out = null;
-			Exception e4 =null;
 
 			try
 			{
@@ -93,10 +84,9 @@ namespace DecryptStatistics
 				{
 					EncryptedInput = File.ReadAllText( fullfilename );
 				}
-				catch ( Exception exProc )
+				catch ( Exception exRead )
 				{
-				    e4 = exProc;
-					Log.UpdateDevLog("Error in DecryptStatistics,buttonDecrypt_Click "+ e4.Message);
+					Log.UpdateDevLog("Error in DecryptStatistics,buttonDecrypt_Click "+ exRead.Message);
 				}
 
 				// A failed read leaves the input null, so read errors and empty files both end
@@ -162,8 +152,7 @@ namespace DecryptStatistics
 				}
 				catch ( Exception exDir )
 				{
-					ex = exDir;
-					Log.UpdateDevLog("Error in DecryptStatistics,buttonDecrypt_Click 2 "+ ex.Message);
+					Log.UpdateDevLog("Error in DecryptStatistics,buttonDecrypt_Click 2 "+ exDir.Message);
 
 					MessageBox.Show(MyResources.GetString( "UnableToCreateDirectoryCheckSettings" ) ,
 									MyResources.GetString("UnableToCreateDirectory") ,
@@ -202,12 +191,11 @@ namespace DecryptStatistics
 				// try opening notepad
 				try
 				{
-					procStart = Process.Start( procinfo );
+					Process.Start( procinfo );
 				}
-				catch ( Exception exErrM )
+				catch ( Exception exNotepad )
 				{
-					e3 = exErrM;
-					Log.UpdateDevLog("Error in DecryptStatistics,buttonDecrypt_Click 3 "+ e3.Message);
+					Log.UpdateDevLog("Error in DecryptStatistics,buttonDecrypt_Click 3 "+ exNotepad.Message);
 
 					// The decrypted file is already saved at this point, so the message shows
 					// where it is.
@@ -229,11 +217,10 @@ namespace DecryptStatistics
 				MessageBox.Show( MyResources.GetString( "OutOfMemoryException" ) ,
 					MyResources.GetString( "OperationError" ) , MessageBoxButtons.OK , MessageBoxIcon.Error );
 			}
-			catch ( Exception exx )
+			catch ( Exception ex )
 			{
-				e1 = exx;
 				MessageBox.Show(MyResources.GetString( "AdditionalErrorInformation" )
-					+ e1.Message ,
+					+ ex.Message ,
 					MyResources.GetString( "OperationError" ) , MessageBoxButtons.OK , MessageBoxIcon.Error );
 			}
 		
@@ -254,7 +241,6 @@ namespace DecryptStatistics
 		private void textFile_DragDrop( object sender , DragEventArgs e )
 		{
 			string data ;
-			object test_data;
 
 			data="";
 
@@ -264,9 +250,8 @@ namespace DecryptStatistics
 			}
 			else if ( e.Data.GetDataPresent( DataFormats.FileDrop ) )
 			{
-				test_data = e.Data.GetData( DataFormats.FileDrop );
 				// Only the first dropped file is used.
-				data = ( ( string[] ) test_data )[ 0 ];
+				data = ( ( string[] ) e.Data.GetData( DataFormats.FileDrop ) )[ 0 ];
 			}
 
 			// If the drop holds neither text nor files, the field is cleared.
