@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// The module-level functions of the mixed-mode library, as the decompiled code calls them.
+/// The library's module-level functions, called by its classes.
 /// </summary>
 internal static unsafe class Module1
 {
@@ -66,7 +66,7 @@ internal static unsafe class Module1
 		byte* address = null;
 		view.SafeMemoryMappedViewHandle.AcquirePointer(ref address);
 		lock (mappings)
-			views[(int)(long)address] = view;
+			views[(int)address] = view;
 		return (long)address;
 	}
 

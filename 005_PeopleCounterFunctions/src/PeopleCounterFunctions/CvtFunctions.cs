@@ -13,9 +13,9 @@ namespace PeopleCounterFunctions
         /// <summary>
         /// An ANSI copy on the C heap; the caller releases it with the C runtime's free.
         /// </summary>
-        public static unsafe sbyte* ConvertToCharArray(string str)
+        public static unsafe sbyte* ConvertToCharArray(string text)
         {
-            return (sbyte*)Marshal.StringToHGlobalAnsi(str);
+            return (sbyte*)Marshal.StringToHGlobalAnsi(text);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Text;
-using Blowfish_NET;
 
 namespace PeopleCounterFunctions
 {
@@ -130,9 +129,9 @@ namespace PeopleCounterFunctions
                 return null;
             }
 
-            // This takes the first 19 characters, which is the length of "dd/mm/yyyy HH:mm:ss". It
+            // This takes the first 19 characters, which is the length of "yyyy-MM-dd:HH-mm-ss". It
             // assumes the decrypted text begins with a timestamp in that fixed width.
-            logRecord += decyptedAdmLog.Substring(0, "dd/mm/yyyy HH:mm:ss".Length);
+            logRecord += decyptedAdmLog.Substring(0, "yyyy-MM-dd:HH-mm-ss".Length);
 
             return logRecord;
         }
@@ -408,8 +407,8 @@ namespace PeopleCounterFunctions
 
             // mark the current time
             time = DateStringConverter.GetCurrentFormattedTime(DateTime.Now);
-            // For a record that starts "10/01/2020 08:00:00 ...", the text before the first space,
-            // "10/01/2020", is replaced by the current formatted time.
+            // For a log that starts "2020-01-10:08-00-00 : Current time", the text before the first
+            // space, "2020-01-10:08-00-00", is replaced by the current formatted time.
             admLog = time + admLog;
         }
     }
