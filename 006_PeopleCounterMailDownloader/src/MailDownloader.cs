@@ -1,7 +1,6 @@
 using System;
 using System.ServiceProcess;
 using System.Threading;
-using System.Runtime.InteropServices;
 using PeopleCounterFunctions;
 
 namespace PeopleCounterMailDownloader
@@ -18,15 +17,12 @@ namespace PeopleCounterMailDownloader
 		//--------------------------------------------------------------------------
 		public MailDownloader()
 		{
-			string sServiceName = null;
 			bool bInitialized = false;
 
 			try
 			{
 				// Get resource
-				sServiceName = MyResources.GetString( "ServiceName" );
-
-				ServiceName = sServiceName;
+				ServiceName = MyResources.GetString( "ServiceName" );
 				CanHandlePowerEvent = false;
 				CanHandleSessionChangeEvent = false;
 				CanPauseAndContinue = false;
@@ -87,11 +83,9 @@ namespace PeopleCounterMailDownloader
 		}
 
 		//--------------------------------------------------------------------------
-		[return: MarshalAs(UnmanagedType.U1)]
 		protected override Boolean OnPowerEvent( PowerBroadcastStatus powerStatus )
 		{
-			bool bRes = base.OnPowerEvent( powerStatus );
-			return bRes;
+			return base.OnPowerEvent( powerStatus );
 		}
 	}
 }

@@ -17,8 +17,7 @@ namespace PeopleCounterMailDownloader
 			if( resourceManager == null )
 				resourceManager = new ResourceManager( "PeopleCounterMailDownloader.Resources", Assembly.GetExecutingAssembly() );
 
-			string sString = resourceManager.GetString( name, Thread.CurrentThread.CurrentCulture );
-			return sString;
+			return resourceManager.GetString( name, Thread.CurrentThread.CurrentCulture );
 		}
 	}
 }
