@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using System.Net.Sockets;
 using System.IO;
 using System.Collections;
 
@@ -126,8 +125,8 @@ namespace PopEngine
 			{
 				if(MailList.Count > Index & Index > -1)
 				{
-					string[] strAppr = (string[])MailList[Index];
-					ExecuteCommand(string.Format("DELE {0}", strAppr[0]));
+					string[] listEntry = (string[])MailList[Index];
+					ExecuteCommand(string.Format("DELE {0}", listEntry[0]));
 					MailList.RemoveAt(Index);
 				}
 				else
@@ -150,11 +149,11 @@ namespace PopEngine
 			{
 				if(MailList.Count > Index & Index > -1)
 				{
-					string[] strAppr = (string[])MailList[Index];
-					WriteServer(string.Format("Retr {0}", strAppr[0]));
+					string[] listEntry = (string[])MailList[Index];
+					WriteServer(string.Format("Retr {0}", listEntry[0]));
 					State.MailStream = new MemoryStream();
 					BeginWait();
-					StartEndMailRead(int.Parse(strAppr[1]));
+					StartEndMailRead(int.Parse(listEntry[1]));
 
 					WaitToEnd();
 					result = new PopMail(State.Data.Substring(State.Data.IndexOf("\r\n")+2));
@@ -182,11 +181,11 @@ namespace PopEngine
 			{
 				if(MailList.Count > Index & Index > -1)
 				{
-					string[] strAppr = (string[])MailList[Index];
-					WriteServer(string.Format("Top {0} 0", strAppr[0]));
+					string[] listEntry = (string[])MailList[Index];
+					WriteServer(string.Format("Top {0} 0", listEntry[0]));
 					State.MailStream = new MemoryStream();
 					BeginWait();
-					StartEndMailRead(int.Parse(strAppr[1]));
+					StartEndMailRead(int.Parse(listEntry[1]));
 
 					WaitToEnd();
 					result = new PopMail(State.Data.Substring(State.Data.IndexOf("\r\n")+2));
@@ -224,15 +223,15 @@ namespace PopEngine
 				State.Data = "";
 			}
 
-			string[] tmpValue = result.Split('\n');
-			if(tmpValue.Length-3 > 0)
+			string[] lines = result.Split('\n');
+			if(lines.Length-3 > 0)
 			{
-				returnValue = new string[tmpValue.Length-3];
+				returnValue = new string[lines.Length-3];
 				MailList = new ArrayList();
 				for(int i=0;i<returnValue.Length;i++)
 				{
-					returnValue[i] = tmpValue[i+1].Split(' ')[1].Split('\r')[0];
-					MailList.Add(tmpValue[i+1].Substring(0, tmpValue[i+1].Length-1).Split(' '));
+					returnValue[i] = lines[i+1].Split(' ')[1].Split('\r')[0];
+					MailList.Add(lines[i+1].Substring(0, lines[i+1].Length-1).Split(' '));
 				}
 			}
 
