@@ -7,8 +7,8 @@ using Mono.Unix.Native;
 namespace ReportServiceHost
 {
     /// <summary>
-    /// Does the part of the missing IIS host: serves ixnoRiaReportService over basicHttpBinding, with
-    /// its metadata (?wsdl), at the address given as the first argument, until SIGTERM or Ctrl+C.
+    /// Hosts ixnoRiaReportService in place of IIS: serves it over basicHttpBinding, with its metadata
+    /// (?wsdl), at the address given as the first argument, until SIGTERM or Ctrl+C.
     /// </summary>
     public static class Program
     {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.ServiceModel;
-using StatisticsGraphicsInfrastructure;
-using StatisticsGraphicsInfrastructure.Mappings;
 
 namespace ReportService
 {
