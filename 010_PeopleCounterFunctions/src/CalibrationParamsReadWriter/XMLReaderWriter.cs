@@ -1,6 +1,5 @@
 using System;
 
-using CalibrationParamsReadWriter;
 using PeopleCounterFunctions;
 
 namespace CalibrationParamsReadWriter
@@ -9,8 +8,7 @@ namespace CalibrationParamsReadWriter
     {
         public override float ReadFloatParam(string paramName, int cameraIndex)
         {
-            float floatVal = Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex), CultureManager.GetCultureOfXml());
-            return floatVal;
+            return Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex), CultureManager.GetCultureOfXml());
         }
 
         /// <summary>
@@ -18,14 +16,12 @@ namespace CalibrationParamsReadWriter
         ///</summary>
         public float ReadFloatParamCheckless(string paramName, int cameraIndex)
         {
-            float floatVal = Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex), CultureManager.GetCultureOfXml());
-            return floatVal;
+            return Convert.ToSingle(XmlFunctions.GetCameraXMLParameter(paramName, cameraIndex), CultureManager.GetCultureOfXml());
         }
 
         public override void WriteFloatParam(string paramName, int cameraIndex, float paramValue)
         {
-            float floatVal = paramValue;
-            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, floatVal.ToString(CultureManager.GetCultureOfXml()));
+            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, paramValue.ToString(CultureManager.GetCultureOfXml()));
         }
 
         /// <summary>
@@ -33,8 +29,7 @@ namespace CalibrationParamsReadWriter
         /// </summary>
         public void WriteFloatParamCheckless(string paramName, int cameraIndex, float paramValue)
         {
-            float floatVal = paramValue;
-            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, floatVal.ToString(CultureManager.GetCultureOfXml()));
+            XmlFunctions.SetCameraXMLParameter(paramName, cameraIndex, paramValue.ToString(CultureManager.GetCultureOfXml()));
         }
 
         public override void EndReadWriting()

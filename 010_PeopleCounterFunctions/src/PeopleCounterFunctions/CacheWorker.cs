@@ -1,11 +1,8 @@
 using System;
-using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
-using System.Windows.Forms;
 using System.Security;
 using System.Runtime.InteropServices;
 
@@ -63,18 +60,18 @@ namespace PeopleCounterFunctions
 
         public void InitCacheFolder()
         {
-            string md5str;
+            string folderHash;
             string fullPath = null;
 
-            md5str = null;
+            folderHash = null;
 
             fullPath = Path.GetFullPath(m_reportsFolder);
 
             // The separator is added before hashing, so a path with or without one maps to the
             // same cache subfolder. Each reports folder gets its own cache.
-            md5str = fullPath.GetHashCode().ToString();
+            folderHash = fullPath.GetHashCode().ToString();
 
-            m_cacheFolder = Path.Combine(ResourcesDepository.GetString("CacheFolder"), md5str);
+            m_cacheFolder = Path.Combine(ResourcesDepository.GetString("CacheFolder"), folderHash);
         }
 
         //Проверяет, существуют ли dat'файлы
@@ -110,8 +107,6 @@ namespace PeopleCounterFunctions
 
             XmlDocument xml = null;
             XmlNodeList xmlFiles = null;
-
-            Exception exception = null;
 
             try
             {
@@ -158,8 +153,7 @@ namespace PeopleCounterFunctions
             {
                 // Any failure reading or parsing the cache means a full rebuild, not partial
                 // results.
-                exception = ex;
-                Log.UpdateDevLog("Error in Utilities::IsCacheUpToDate 2 " + exception.Message);
+                Log.UpdateDevLog("Error in Utilities::IsCacheUpToDate 2 " + ex.Message);
                 recreateList.Clear();
                 isUpToDate = false;
 
@@ -196,7 +190,6 @@ namespace PeopleCounterFunctions
             FileStruct tagDatCache = null;
             FileParameters parameters = null;
             string[] linesArray = null;
-            Exception exception = null;
 
             dataCacheFilesArray = GetDatFilesArray(m_cacheFolder);
 
@@ -226,8 +219,7 @@ namespace PeopleCounterFunctions
                     {
                         // A bad count file is logged and skipped, so the other files are still
                         // read.
-                        exception = ex;
-                        Log.UpdateDevLog("Error in StatisticsThread::GetDatCacheFilesArray " + exception.Message);
+                        Log.UpdateDevLog("Error in StatisticsThread::GetDatCacheFilesArray " + ex.Message);
                     }
                 }
             }
@@ -493,8 +485,7 @@ namespace PeopleCounterFunctions
             }
 
             //Теперь можно проверить, все ли новые файлы есть в списке файлов, помещённых в кэш
-            int filesListCount = filesList.Count;
-            for (i = 0; i < filesListCount; i++)
+            for (i = 0; i < filesList.Count; i++)
             {
                 inCachePath = filesList[i].FullName;
                 // A path containing an apostrophe is quoted with double quotes so the XPath
@@ -575,7 +566,7 @@ namespace PeopleCounterFunctions
 
             if (containIndex != -1)
             {
-                item = Intersect(item, packList[containIndex]);
+                item = Merge(item, packList[containIndex]);
                 packList.RemoveAt(containIndex);
 
                 // A merged span can overlap another packed span, so the result is re-placed.
@@ -602,8 +593,7 @@ namespace PeopleCounterFunctions
             passwordsArray = Utilities.GetDecodePasswords();
 
             result = "";
-            int passwordsArrayLength = passwordsArray.Length;
-            for (i = 0; i < passwordsArrayLength; i++)
+            for (i = 0; i < passwordsArray.Length; i++)
                 result += passwordsArray[i] + ", ";
 
             return result;
@@ -614,12 +604,11 @@ namespace PeopleCounterFunctions
             bool changed;
 
             string passwordsBF;
-            Exception exception = null;
-            BlowfishSimple b;
+            BlowfishSimple blowfish;
 
             string currentPasswords = GetStringWithPasswords();
 
-            b = null;
+            blowfish = null;
             passwordsBF = "";
 
             try
@@ -627,15 +616,14 @@ namespace PeopleCounterFunctions
                 passwordsBF = xml.SelectSingleNode("/Cache/CachePasswords").InnerText;
                 if (!string.IsNullOrEmpty(passwordsBF))
                 {
-                    b = new BlowfishSimple(Utilities.GetEncodePassword(Utilities.PasswordType.SETTINGS_PASSWORD));
+                    blowfish = new BlowfishSimple(Utilities.GetEncodePassword(Utilities.PasswordType.SETTINGS_PASSWORD));
                     // Decrypts with the same key type that GetCacheXMLTemplate uses to encrypt.
-                    passwordsBF = b.Decrypt(passwordsBF);
+                    passwordsBF = blowfish.Decrypt(passwordsBF);
                 }
             }
             catch (Exception ex)
             {
-                exception = ex;
-                Log.UpdateDevLog("Error in Utilities::IsCacheUpToDate " + exception.Message);
+                Log.UpdateDevLog("Error in Utilities::IsCacheUpToDate " + ex.Message);
                 // A missing node or failed decryption counts as an empty stored value.
                 passwordsBF = "";
             }
@@ -651,19 +639,18 @@ namespace PeopleCounterFunctions
 
             XmlDocument xmlToCreate;
             string cacheDate;
-            BlowfishSimple b;
+            BlowfishSimple blowfish;
 
-            b = null;
+            blowfish = null;
             xmlToCreate = null;
 
             passwordsBF = GetStringWithPasswords();
 
             // Stored encrypted so WerePasswordsChanged can compare it with the current passwords.
-            b = new BlowfishSimple(Utilities.GetEncodePassword(Utilities.PasswordType.SETTINGS_PASSWORD));
-            passwordsBF = b.Encrypt(passwordsBF);
+            blowfish = new BlowfishSimple(Utilities.GetEncodePassword(Utilities.PasswordType.SETTINGS_PASSWORD));
+            passwordsBF = blowfish.Encrypt(passwordsBF);
 
-            DateTime now = DateTime.Now;
-            cacheDate = DateStringConverter.GetCurrentFormattedTime(now);
+            cacheDate = DateStringConverter.GetCurrentFormattedTime(DateTime.Now);
 
             cacheDate = string.Format("<Cache><CacheDate>{0}</CacheDate><CachePasswords>{1}</CachePasswords><OriginalFiles></OriginalFiles></Cache>", cacheDate, passwordsBF);
 
@@ -682,10 +669,10 @@ namespace PeopleCounterFunctions
             int i;
             string curFileName = null;
             int filesCount;
-            XmlNode tempNode;
+            XmlNode fileNode;
             string fileNodeInnerXml;
             DateTime lastModTime, creationTime;
-            tempNode = null;
+            fileNode = null;
 
             filesCount = (int)((FileListUnmanaged*)*tagDatFiles)[0].datafile_count;
             for (i = 0; i < filesCount; i++)
@@ -695,15 +682,15 @@ namespace PeopleCounterFunctions
                 lastModTime = File.GetLastWriteTime(curFileName);
                 creationTime = File.GetCreationTime(curFileName);
 
-                tempNode = cacheXml.CreateNode(XmlNodeType.Element, "File", null);
+                fileNode = cacheXml.CreateNode(XmlNodeType.Element, "File", null);
 
                 // Escaping keeps characters such as & and < in paths from breaking the XML. Dates
                 // use the same converter that CreateNewReportsList parses with.
                 fileNodeInnerXml = string.Format("<Path>{0}</Path><CreationDate>{1}</CreationDate><ModificationDate>{2}</ModificationDate>",
                                                                 SecurityElement.Escape(curFileName), DateStringConverter.GetCurrentFormattedTime(creationTime), DateStringConverter.GetCurrentFormattedTime(lastModTime));
-                tempNode.InnerXml = fileNodeInnerXml;
+                fileNode.InnerXml = fileNodeInnerXml;
 
-                cacheXml["Cache"]["OriginalFiles"].AppendChild(tempNode);
+                cacheXml["Cache"]["OriginalFiles"].AppendChild(fileNode);
             }
         }
 
@@ -731,23 +718,16 @@ namespace PeopleCounterFunctions
 
             for (int i = 0; i < recreateList.Count; i++)
             {
-                DateTime temp;
-
                 //Округляем start вниз до ближайшего часа
-                temp = recreateList[i]._start.AddMinutes(-recreateList[i]._start.Minute);
-                recreateList[i]._start = temp;
-                temp = recreateList[i]._start.AddSeconds(-recreateList[i]._start.Second);
-                recreateList[i]._start = temp;
+                recreateList[i]._start = recreateList[i]._start.AddMinutes(-recreateList[i]._start.Minute);
+                recreateList[i]._start = recreateList[i]._start.AddSeconds(-recreateList[i]._start.Second);
 
                 if (recreateList[i]._finish.Minute != 0 || recreateList[i]._finish.Second != 0)
                 {
                     //Округляем finish вверх до ближайшего часа
-                    temp = recreateList[i]._finish.AddMinutes(-recreateList[i]._finish.Minute);
-                    recreateList[i]._finish = temp;
-                    temp = recreateList[i]._finish.AddSeconds(-recreateList[i]._finish.Second);
-                    recreateList[i]._finish = temp;
-                    temp = recreateList[i]._finish.AddHours(1);
-                    recreateList[i]._finish = temp;
+                    recreateList[i]._finish = recreateList[i]._finish.AddMinutes(-recreateList[i]._finish.Minute);
+                    recreateList[i]._finish = recreateList[i]._finish.AddSeconds(-recreateList[i]._finish.Second);
+                    recreateList[i]._finish = recreateList[i]._finish.AddHours(1);
                 }
             }
         }
@@ -762,12 +742,8 @@ namespace PeopleCounterFunctions
 
             for (int i = 0; i < recreateList.Count; i++)
             {
-                DateTime temp;
-
-                temp = recreateList[i]._finish.AddMinutes(59);
-                recreateList[i]._finish = temp;
-                temp = recreateList[i]._finish.AddSeconds(59);
-                recreateList[i]._finish = temp;
+                recreateList[i]._finish = recreateList[i]._finish.AddMinutes(59);
+                recreateList[i]._finish = recreateList[i]._finish.AddSeconds(59);
             }
         }
 
@@ -844,23 +820,23 @@ namespace PeopleCounterFunctions
         /// Returns the span covering both items, e.g. 10–12 and 11–14 give 10–14. The tag comes
         /// from item1, and callers pass only equal tags.
         /// </summary>
-        private NewReportItem Intersect(NewReportItem item1, NewReportItem item2)
+        private NewReportItem Merge(NewReportItem item1, NewReportItem item2)
         {
-            NewReportItem intersection = null;
-            intersection = new NewReportItem();
+            NewReportItem merged = null;
+            merged = new NewReportItem();
             if (item1._start.CompareTo(item2._start) < 0)
-                intersection._start = item1._start;
+                merged._start = item1._start;
             else
-                intersection._start = item2._start;
+                merged._start = item2._start;
 
             if (item1._finish.CompareTo(item2._finish) > 0)
-                intersection._finish = item1._finish;
+                merged._finish = item1._finish;
             else
-                intersection._finish = item2._finish;
+                merged._finish = item2._finish;
 
-            intersection._tag = item1._tag;
+            merged._tag = item1._tag;
 
-            return intersection;
+            return merged;
         }
         #endregion Methods
 

@@ -1,13 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
-using System.Data;
 using System.Reflection;
 using System.Text;
-using System.Security.Cryptography;
 using System.Net.Mail;
 using System.Net.Mime;
 using System.Text.RegularExpressions;
@@ -284,7 +281,7 @@ namespace PeopleCounterFunctions
         /// </summary>
         private static void DropLocalHostNameField(ref SmtpClient smtp)
         {
-            object[] objects = new object[2]
+            object[] fieldNames = new object[2]
 			{
 			"localHostName",
 			"clientDomain"
@@ -294,16 +291,13 @@ namespace PeopleCounterFunctions
             Type t = null;
             t = smtp.GetType();
 
-            Exception ex1 = null;
-            BindingFlags bFlags = BindingFlags.Instance | BindingFlags.NonPublic;
-
             try
             {
                 //Pull out all of the specified nonpublic fields
                 miArray = t.FindMembers(MemberTypes.Field,
                                        BindingFlags.Instance | BindingFlags.NonPublic,
                                        new MemberFilter(Module1.Filter),
-                                       objects);
+                                       fieldNames);
                 if ((miArray.Length == 1))
                 {
                     FieldInfo holder = t.GetField(miArray[0].Name, BindingFlags.Instance | BindingFlags.NonPublic);
@@ -313,8 +307,7 @@ namespace PeopleCounterFunctions
             }
             catch (Exception ex)
             {
-                ex1 = ex;
-                Log.UpdateDevLog("Error in Utilities::SendTestEmail::DropLocalHostNameField " + ex1.Message);
+                Log.UpdateDevLog("Error in Utilities::SendTestEmail::DropLocalHostNameField " + ex.Message);
             }
 
         }
@@ -325,65 +318,65 @@ namespace PeopleCounterFunctions
         /// restarts the header. Then consecutive base64 lines are concatenated. Output holds pairs:
         /// name, then base64 data.
         /// </summary>
-        private static string[] FilterArray(string[] arr)
+        private static string[] FilterArray(string[] lines)
         {
-            ArrayList imgArray = new ArrayList(arr.Length);
-            for (int i = 0; i < arr.Length; i++)
-                if (!String.IsNullOrEmpty(arr[i]) && arr[i].IndexOf("--") == 0)
+            ArrayList namesAndData = new ArrayList(lines.Length);
+            for (int i = 0; i < lines.Length; i++)
+                if (!String.IsNullOrEmpty(lines[i]) && lines[i].IndexOf("--") == 0)
                 {
-                    String str = arr[i];
-                    bool flag = false;
+                    String header = lines[i];
+                    bool done = false;
                     // This loop also moves past the empty line that ends the header, so the data
                     // scan starts on the next line.
-                    for (i++; !flag && i < arr.Length; i++)
-                        if (!String.IsNullOrEmpty(arr[i]) && arr[i].IndexOf("--") != 0)
-                            str += " " + arr[i];
-                        else if (String.IsNullOrEmpty(arr[i]))
-                            flag = true;
+                    for (i++; !done && i < lines.Length; i++)
+                        if (!String.IsNullOrEmpty(lines[i]) && lines[i].IndexOf("--") != 0)
+                            header += " " + lines[i];
+                        else if (String.IsNullOrEmpty(lines[i]))
+                            done = true;
                         else
-                            str = arr[i];
+                            header = lines[i];
                     StringBuilder sb = new StringBuilder("");
-                    for (flag = false; !flag && i < arr.Length; i++)
+                    for (done = false; !done && i < lines.Length; i++)
                     {
-                        if (CheckBase64(arr[i]))
+                        if (CheckBase64(lines[i]))
                         {
-                            sb = sb.Append(arr[i]);
+                            sb = sb.Append(lines[i]);
                             continue;
                         }
-                        flag = true;
+                        done = true;
                         // Steps back so the outer loop's increment lands on the line that stopped
                         // the scan.
                         i--;
                         break;
                     }
-                    string name = ExtractValue(str, "name");
+                    string name = ExtractValue(header, "name");
                     // Falls back to "filename" when no "name" value is found. "name" also matches
                     // inside "filename", so the first occurrence wins.
                     if (String.IsNullOrEmpty(name))
-                        name = ExtractValue(str, "filename");
+                        name = ExtractValue(header, "filename");
                     // Parts without a name are dropped, so the output length is always even.
                     if (!String.IsNullOrEmpty(name))
                     {
-                        imgArray.Add(name);
-                        imgArray.Add(sb.ToString());
+                        namesAndData.Add(name);
+                        namesAndData.Add(sb.ToString());
                     }
                 }
-            return CvtFunctions.ConvertArrayToArrayOfStrings(imgArray.ToArray());
+            return CvtFunctions.ConvertArrayToArrayOfStrings(namesAndData.ToArray());
         }
         /// <summary>
         /// True only for a non-empty line made solely of base64 characters and padding; whitespace
         /// fails it.
         /// </summary>
-        private static bool CheckBase64(string str)
+        private static bool CheckBase64(string line)
         {
-            if (String.IsNullOrEmpty(str))
+            if (String.IsNullOrEmpty(line))
             {
                 return false;
             }
-            string sbase64 = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/=";
-            for (int i = 0; i < str.Length; i++)
+            string base64Chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/=";
+            for (int i = 0; i < line.Length; i++)
             {
-                if (sbase64.IndexOf(str[i]) == -1)
+                if (base64Chars.IndexOf(line[i]) == -1)
                 {
                     return false;
                 }
@@ -407,7 +400,6 @@ namespace PeopleCounterFunctions
                 m = r.Match(codedString);
                 if (m.Success)
                 {
-                    string encoding = m.Groups["enc"].Value;
                     Encoding enc = Encoding.GetEncoding(m.Groups["enc"].Value);
                     string type = m.Groups["type"].Value.ToUpper();
 
@@ -466,7 +458,6 @@ namespace PeopleCounterFunctions
             int quote_pos, end;
             string ret;
 
-            String tmp = null;
             if (!String.IsNullOrEmpty(str) && !String.IsNullOrEmpty(key))
             {
                 lower_str = str.ToLower();
@@ -516,9 +507,7 @@ namespace PeopleCounterFunctions
                         while (end < lower_str.Length && lower_str[end] != ' ')
                             end++;
 
-                        tmp = str.Substring(nameIndex, end - nameIndex);
-                        tmp = tmp.Replace("\"", "");
-                        ret = tmp;
+                        ret = str.Substring(nameIndex, end - nameIndex).Replace("\"", "");
                     }
                     else
                     {

@@ -23,9 +23,7 @@ namespace PeopleCounterFunctions
         /// </summary>
         public virtual bool GetIsStopWorking()
         {
-            bool isStopWorking = false;
-
-            return isStopWorking;
+            return false;
         }
 
         #endregion

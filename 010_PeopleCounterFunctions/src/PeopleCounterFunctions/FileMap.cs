@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -26,14 +25,12 @@ namespace PeopleCounterFunctions
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Write(byte[] data, uint[] dims, byte elementSize, ref DataSharedStatus status)
 		{
-			bool flag = Write(data, null, dims, elementSize, ref status);
-			return flag;
+			return Write(data, null, dims, elementSize, ref status);
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Read(byte[] data, uint[] dims, ref byte elementSize, ref DataSharedStatus status)
 		{
-			bool flag = Read(data, null, dims, ref elementSize, ref status);
-			return flag;
+			return Read(data, null, dims, ref elementSize, ref status);
 		}
 		public unsafe byte GetElementSize(ref DataSharedStatus status)
 		{
@@ -50,9 +47,9 @@ namespace PeopleCounterFunctions
 						// The element size byte comes right after them, e.g. a count of 3 puts it
 						// at offset 3*4+2 = 14.
 						ptr = (byte*)shMem;
-						byte b = ptr[1];
+						byte count = ptr[1];
 						status = DataSharedStatus.OperationSuccess;
-						return ptr[b * 4 + 2];
+						return ptr[count * 4 + 2];
 					}
 					catch (Exception)
 					{
@@ -70,13 +67,11 @@ namespace PeopleCounterFunctions
 		}
 		public int GetMaxDataSize()
 		{
-			int result = maxDataSize;
-			return result;
+			return maxDataSize;
 		}
 		private int GetTotalMapSize()
 		{
-			int result = maxDataSize + internalDataSize;
-			return result;
+			return maxDataSize + internalDataSize;
 		}
 		private unsafe void DeleteNativeMemory()
 		{
@@ -91,10 +86,9 @@ namespace PeopleCounterFunctions
 				Module1.CloseHandle((int)fileHND);
 			}
 			fileHND = 0;
-			IDisposable disposable = mutex;
-			if (disposable != null)
+			if (mutex != null)
 			{
-				disposable.Dispose();
+				mutex.Dispose();
 			}
 			mutex = null;
 		}

@@ -9,7 +9,6 @@ namespace PeopleCounterFunctions
         public static bool FixGraphicsSettingsPermissions()
         {
             bool modified = false;
-            Exception ex = null;
             string graphicsSettingsFilename = null;
             try
             {
@@ -18,8 +17,7 @@ namespace PeopleCounterFunctions
             }
             catch (Exception e)
             {
-                ex = e;
-                Log.UpdateDevLog("Exception in Utilities.FixGraphicsSettingsPermissions(): " + ex.Message);
+                Log.UpdateDevLog("Exception in Utilities.FixGraphicsSettingsPermissions(): " + e.Message);
                 return false;
             }
             return modified;
@@ -28,7 +26,6 @@ namespace PeopleCounterFunctions
         public static bool FixDataAccessSettingsPermissions()
         {
             bool modified = false;
-            Exception ex = null;
             string dataAccessSettingsFilename = null;
             try
             {
@@ -37,8 +34,7 @@ namespace PeopleCounterFunctions
             }
             catch (Exception e)
             {
-                ex = e;
-                Log.UpdateDevLog("Exception in Utilities.FixDataAccessSettingsPermissions(): " + ex.Message);
+                Log.UpdateDevLog("Exception in Utilities.FixDataAccessSettingsPermissions(): " + e.Message);
                 return false;
             }
             return modified;

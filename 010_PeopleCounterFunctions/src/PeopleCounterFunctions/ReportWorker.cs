@@ -122,14 +122,12 @@ namespace PeopleCounterFunctions
             reportParams.paramsValid = true;
         }
 
-        private static int GetInt32FromRegistry(string str1, string str2)
+        private static int GetInt32FromRegistry(string keyPathName, string valueName)
         {
-            string resultStr1 = null;
             object registryVal = null;
             int result = -1;
 
-            resultStr1 = ResourcesDepository.GetString(str1);
-            registryVal = Microsoft.Win32.Registry.GetValue(ResourcesDepository.GetString(str1), str2, "-1");
+            registryVal = Microsoft.Win32.Registry.GetValue(ResourcesDepository.GetString(keyPathName), valueName, "-1");
             if (registryVal != null)
                 result = Convert.ToInt32(registryVal);
             else
@@ -142,10 +140,9 @@ namespace PeopleCounterFunctions
         {
             string workingDir;
             bool success;
-            System.Exception ex = null;
             int iReport;
             string reportName = null;
-            string scriptParam = null;
+            string destinationPath = null;
             int numberOfReports = 0;
 
             try
@@ -159,17 +156,16 @@ namespace PeopleCounterFunctions
                 for (iReport = 0; iReport < numberOfReports; ++iReport)
                 {
                     reportName = XmlFunctions.GetFilename(reportPath[iReport]);
-                    scriptParam = XmlFunctions.AddLastSlashToFolderPath(workingDir);  //add slash in the end of string
-                    scriptParam += reportName;   //add file name in the end of string
+                    destinationPath = XmlFunctions.AddLastSlashToFolderPath(workingDir);  //add slash in the end of string
+                    destinationPath += reportName;   //add file name in the end of string
 
                     //copy from reportPath[iReport] to workingDir
-                    File.Copy(reportPath[iReport], scriptParam, true);                    //copy file to destination directory
+                    File.Copy(reportPath[iReport], destinationPath, true);                    //copy file to destination directory
                 }
             }
             catch (Exception e)
             {
-                ex = e;
-                Log.UpdateDevLog("Error in Utilities::CopyReportToSharedFolder " + ex.Message);
+                Log.UpdateDevLog("Error in Utilities::CopyReportToSharedFolder " + e.Message);
                 success = false;
                 return success;
             }
@@ -180,16 +176,15 @@ namespace PeopleCounterFunctions
 
         private static bool RemoveReportsFromSendFolder(string[] reportPaths)
         {
-            int i, j;
+            int i, failures;
             bool success;
             int numberOfReports;
-            System.Exception ex = null;
             System.Exception exDelete = null;
             success = true;
             try
             {
                 numberOfReports = reportPaths.Length;
-                i = 0; j = 0;
+                i = 0; failures = 0;
                 while (i < numberOfReports)
                 {
                     try
@@ -202,15 +197,14 @@ namespace PeopleCounterFunctions
                         exDelete = e;
                         success = false;
                         Thread.Sleep(100);
-                        j += 1;
-                        if (j > numberOfReports * 5) throw exDelete;
+                        failures += 1;
+                        if (failures > numberOfReports * 5) throw exDelete;
                     }
                 }
             }
             catch (Exception e)
             {
-                ex = e;
-                Log.UpdateDevLog("Error in Utilities::RemoveReportsFromSendFolder " + ex.Message);
+                Log.UpdateDevLog("Error in Utilities::RemoveReportsFromSendFolder " + e.Message);
                 return false;
             }
             return success;
@@ -218,8 +212,7 @@ namespace PeopleCounterFunctions
 
         private static bool NeedToAddIntervalToReport()
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public static void ReloadReportParametersIfNeeded()
@@ -235,8 +228,6 @@ namespace PeopleCounterFunctions
             Object[] par = (object[])args;
             reportPaths = (string[])par[0];
 
-            bool success = true;
-
             ReloadReportParametersIfNeeded();
 
             if (reportParams.emailEnabled && (reportPaths.Length > 0))
@@ -249,7 +240,7 @@ namespace PeopleCounterFunctions
                     Log.UpdateDevLog(LoggingRecord.EMAIL_TIME);
                 else
                 {
-                    Log.UpdateDevLog(LoggingRecord.EMAIL_FAILED_TIME); success = false;
+                    Log.UpdateDevLog(LoggingRecord.EMAIL_FAILED_TIME);
                 }
             }
 
@@ -320,8 +311,7 @@ namespace PeopleCounterFunctions
         {
             get
             {
-                bool result = Convert.ToBoolean(XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Enabled"));
-                return result;
+                return Convert.ToBoolean(XmlFunctions.GetXMLParameter("/CounterParameters/ReportsIn/Enabled"));
             }
         }
 
@@ -329,8 +319,7 @@ namespace PeopleCounterFunctions
         {
             get
             {
-                bool result = Convert.ToBoolean(reportParams.checkEmail);
-                return result;
+                return reportParams.checkEmail;
             }
         }
     };
@@ -386,7 +375,6 @@ namespace PeopleCounterFunctions
             PopHandler connection = null;
             string[] list = null;
             int popPort;
-            Exception ex = null;
             connection = null;
             {
                 try
@@ -400,8 +388,7 @@ namespace PeopleCounterFunctions
                 }
                 catch (Exception e)
                 {
-                    ex = e;
-                    Log.UpdateDevLog("Error in Utilities::CheckEmailSettings " + ex.Message);
+                    Log.UpdateDevLog("Error in Utilities::CheckEmailSettings " + e.Message);
                     return -1;
                 }
                 finally

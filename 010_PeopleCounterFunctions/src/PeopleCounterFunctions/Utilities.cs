@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.IO;
-using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -11,7 +8,6 @@ using System.ServiceProcess;
 using ServiceController = MonoServices.ServiceController;
 using System.Xml;
 using System.Diagnostics;
-using System.Security;
 using System.Security.Permissions;
 using Microsoft.Win32;
 using Blowfish_NET;
@@ -297,11 +293,9 @@ namespace PeopleCounterFunctions
             {
                 fileName = XmlFunctions.GetFilename(f.m_name);
 
-                DateTime startDate = GetFirstDateForFile(fileName);
-                f.m_startDate = startDate;
+                f.m_startDate = GetFirstDateForFile(fileName);
 
-                DateTime finishDate = GetSecondDateForFile(fileName);
-                f.m_finishDate = finishDate;
+                f.m_finishDate = GetSecondDateForFile(fileName);
             }
             catch (Exception e) 
             {
@@ -320,22 +314,22 @@ namespace PeopleCounterFunctions
         public static DateTime GetFirstDateForFile(string fileName)
         {
             string strDate = null;
-            string strMiliSec = null;
+            string strDay = null;
 
             int startIndex = fileName.IndexOf("__");
 
             strDate = fileName.Substring(startIndex + 2, 15);
-            strMiliSec = strDate.Substring(0, 8);
+            strDay = strDate.Substring(0, 8);
             // Characters 9 to 14 of the block are hhmmss. For a block of "yyyyMMdd_143005", that
             // gives hour 14, minute 30, second 05.
-            string strSec = strDate.Substring(9, 6);
+            string strTime = strDate.Substring(9, 6);
 
-            int year = Convert.ToInt32(strMiliSec.Substring(0, 4));
-            int month = Convert.ToInt32(strMiliSec.Substring(4, 2));
-            int day = Convert.ToInt32(strMiliSec.Substring(6, 2));
-            int hour = Convert.ToInt32(strSec.Substring(0, 2));
-            int minute = Convert.ToInt32(strSec.Substring(2, 2));
-            int second = Convert.ToInt32(strSec.Substring(4, 2));
+            int year = Convert.ToInt32(strDay.Substring(0, 4));
+            int month = Convert.ToInt32(strDay.Substring(4, 2));
+            int day = Convert.ToInt32(strDay.Substring(6, 2));
+            int hour = Convert.ToInt32(strTime.Substring(0, 2));
+            int minute = Convert.ToInt32(strTime.Substring(2, 2));
+            int second = Convert.ToInt32(strTime.Substring(4, 2));
 
             DateTime date = new DateTime(year, month, day, hour, minute, second);
             return date;
@@ -348,22 +342,22 @@ namespace PeopleCounterFunctions
         public static DateTime GetSecondDateForFile(string fileName)
         {
             string strDate = null;
-            string strMiliSec = null;
+            string strDay = null;
             int startIdx = fileName.IndexOf('_');
 
             // The offset counts from the first '_'. It covers 2 characters of "__", then the
             // 15-character first date, then 2 more separator characters: 2 + 15 + 2 = 19 = 3 + 16.
             // The first underscore must therefore start the "__" that GetFirstDateForFile uses.
             strDate = fileName.Substring(startIdx + 3 + 16, 15);
-            strMiliSec = strDate.Substring(0, 8);
-            string strSec = strDate.Substring(9, 6);
+            strDay = strDate.Substring(0, 8);
+            string strTime = strDate.Substring(9, 6);
 
-            int year = Convert.ToInt32(strMiliSec.Substring(0, 4));
-            int month = Convert.ToInt32(strMiliSec.Substring(4, 2));
-            int day = Convert.ToInt32(strMiliSec.Substring(6, 2));
-            int hour = Convert.ToInt32(strSec.Substring(0, 2));
-            int minute = Convert.ToInt32(strSec.Substring(2, 2));
-            int second = Convert.ToInt32(strSec.Substring(4, 2));
+            int year = Convert.ToInt32(strDay.Substring(0, 4));
+            int month = Convert.ToInt32(strDay.Substring(4, 2));
+            int day = Convert.ToInt32(strDay.Substring(6, 2));
+            int hour = Convert.ToInt32(strTime.Substring(0, 2));
+            int minute = Convert.ToInt32(strTime.Substring(2, 2));
+            int second = Convert.ToInt32(strTime.Substring(4, 2));
 
             DateTime date = new DateTime(year, month, day, hour, minute, second);
 
@@ -436,8 +430,7 @@ namespace PeopleCounterFunctions
                     // entrances.
                     entrance.ignorableCells = new bool[1000];
                     nodes = XmlDoc.SelectNodes(String.Format("/CounterParameters/Entrances/Entrance[@index='{0}']/IgnorableCells/CellIndex", i));
-                    int count = nodes.Count;
-                    for (int j = 0; j < count; j++)
+                    for (int j = 0; j < nodes.Count; j++)
                     {
                         // CellIndex must be an integer from 0 to 999. Anything else throws, and
                         // LoadEntrances then returns null.
@@ -465,23 +458,23 @@ namespace PeopleCounterFunctions
             XmlNodeList nodeList;
             XmlDocument XmlDoc;
             
-            string str;
-            string sResultString;
+            string enc;
+            string dec;
             BlowfishSimple decr;
-            str = null;
+            enc = null;
             decr = null;
-            sResultString = null;
+            dec = null;
             XmlDoc = null;
 
             nodeList = null;
-            str = File.ReadAllText(ResourcesDepository.GetString("SettingsFile"));
+            enc = File.ReadAllText(ResourcesDepository.GetString("SettingsFile"));
 
             decr = new BlowfishSimple("BLOWFISH_KEY_PLACEHOLDER");
-            sResultString = decr.Decrypt(str);
+            dec = decr.Decrypt(enc);
 
             XmlDoc = new XmlDocument();
             XmlDoc.XmlResolver = null;
-            XmlDoc.LoadXml(sResultString);
+            XmlDoc.LoadXml(dec);
 
 
             nodeList = XmlDoc.SelectNodes("/CounterParameters/Entrances/Entrance");
@@ -559,8 +552,8 @@ namespace PeopleCounterFunctions
                         int count = nodeList.Count;
 
                         int i;
-                        double minDist;
-                        double secondMinDistPs;
+                        double closestHeight;
+                        double secondClosestHeight;
                         int minIndex;
                         int secondMinIndex;
 
@@ -568,12 +561,12 @@ namespace PeopleCounterFunctions
                         double[] pointedHeightsMinFlow = new double[count];
                         double[] pointedHeightsMaxFlow = new double[count];
 
-                        // Despite its name, minDist holds the height of the closest preset, not a
-                        // distance. The same goes for secondMinDistPs, which holds the height of
-                        // the second closest. The value -1 marks minDist as not yet set.
+                        // closestHeight holds the height of the closest preset and
+                        // secondClosestHeight that of the second closest. The value -1 marks
+                        // closestHeight as not yet set.
                         minIndex = -1;
-                        minDist = -1;
-                        secondMinDistPs = 0;
+                        closestHeight = -1;
+                        secondClosestHeight = 0;
                         secondMinIndex = -1;
 
                         for (i = 0; i < count; i++)
@@ -583,18 +576,18 @@ namespace PeopleCounterFunctions
                             pointedHeightsMinFlow[i] = ConvertToDouble(nodeList[i]["MinFlow"].InnerText);
 
                             // A new closest point pushes the old closest into second place.
-                            if (minDist < 0 || Module1.fabs(minDist - height) > Module1.fabs(pointedHeights[i] - height))
+                            if (closestHeight < 0 || Module1.fabs(closestHeight - height) > Module1.fabs(pointedHeights[i] - height))
                             {
                                 secondMinIndex = minIndex;
-                                secondMinDistPs = minDist;
+                                secondClosestHeight = closestHeight;
                                 minIndex = i;
-                                minDist = pointedHeights[i];
+                                closestHeight = pointedHeights[i];
                             }
                             else
-                                if (secondMinDistPs < 0 || Module1.fabs(secondMinDistPs - height) > Module1.fabs(pointedHeights[i] - height))
+                                if (secondClosestHeight < 0 || Module1.fabs(secondClosestHeight - height) > Module1.fabs(pointedHeights[i] - height))
                                 {
                                     secondMinIndex = i;
-                                    secondMinDistPs = pointedHeights[i];
+                                    secondClosestHeight = pointedHeights[i];
                                 }
                         }
                         // Interpolates the flow limits linearly between the two presets closest to
@@ -602,10 +595,10 @@ namespace PeopleCounterFunctions
                         // camera height 2.7: 10 + (2.7 - 2.5) * (20 - 10) / (3.0 - 2.5) = 14. When
                         // the two heights match within 0.0001, the earlier values are kept so that
                         // no division by zero occurs.
-                        if (Module1.fabs(secondMinDistPs - minDist) > 0.0001)
+                        if (Module1.fabs(secondClosestHeight - closestHeight) > 0.0001)
                         {
-                            PCountModel->MinObjFlow = (float)(pointedHeightsMinFlow[minIndex] + (height - minDist) * (pointedHeightsMinFlow[secondMinIndex] - pointedHeightsMinFlow[minIndex]) / (secondMinDistPs - minDist));
-                            PCountModel->MaxObjFlow = (float)(pointedHeightsMaxFlow[minIndex] + (height - minDist) * (pointedHeightsMaxFlow[secondMinIndex] - pointedHeightsMaxFlow[minIndex]) / (secondMinDistPs - minDist));
+                            PCountModel->MinObjFlow = (float)(pointedHeightsMinFlow[minIndex] + (height - closestHeight) * (pointedHeightsMinFlow[secondMinIndex] - pointedHeightsMinFlow[minIndex]) / (secondClosestHeight - closestHeight));
+                            PCountModel->MaxObjFlow = (float)(pointedHeightsMaxFlow[minIndex] + (height - closestHeight) * (pointedHeightsMaxFlow[secondMinIndex] - pointedHeightsMaxFlow[minIndex]) / (secondClosestHeight - closestHeight));
                         }
                     }
                 }
@@ -624,8 +617,7 @@ namespace PeopleCounterFunctions
                 nodes = XmlDoc.SelectNodes(strIgnorableCells);
                 // Cells are only ever set to true here. Cells already set in the struct stay set,
                 // and an index outside the struct's array is not bounds-checked by this loop.
-                int Count = nodes.Count;
-                for (int j = 0; j < Count; j++)
+                for (int j = 0; j < nodes.Count; j++)
                 {
                     PCountModel->IgnorableCells[Convert.ToInt32(nodes[j].InnerText)] = true;
                 }
@@ -757,7 +749,6 @@ namespace PeopleCounterFunctions
         [System.Security.Permissions.FileIOPermission(System.Security.Permissions.SecurityAction.Demand, Unrestricted = true)]
         public static long GetFreeSpaceMB(string disk)
         {
-            Exception e;
             System.IO.DriveInfo diskInfo = null;
 
             try
@@ -771,8 +762,7 @@ namespace PeopleCounterFunctions
             }
             catch (Exception ex)
             {
-                e = ex;
-                Log.UpdateDevLog("Error in Utilities::GetFreeSpaceMb " + e.Message);
+                Log.UpdateDevLog("Error in Utilities::GetFreeSpaceMb " + ex.Message);
             }
             throw new ArgumentException("Wrong disk name");
         }
@@ -1110,7 +1100,6 @@ namespace PeopleCounterFunctions
         {
             ServiceController selController = null;
 
-            Exception e = null;
             string serviceName = null;
 
             serviceName = ResourcesDepository.GetString("PeopleCounterServiceName");
@@ -1128,8 +1117,7 @@ namespace PeopleCounterFunctions
             }
             catch (Exception ex)
             {
-                e = ex;
-                Log.UpdateDevLog("Error in Utilities::IsPeopleCounterServiceRunning " + e.Message);
+                Log.UpdateDevLog("Error in Utilities::IsPeopleCounterServiceRunning " + ex.Message);
             }
             return false;
         }
@@ -1140,7 +1128,6 @@ namespace PeopleCounterFunctions
         {
             object value;
             string strValue = null;
-            Exception ex = null;
             value = null;
 
             try
@@ -1177,8 +1164,7 @@ namespace PeopleCounterFunctions
             }
             catch (Exception e)
             {
-                ex = e;
-                Log.UpdateDevLog("Error in Utilities::SetRegistryVariableServiceRunnning " + ex.Message);
+                Log.UpdateDevLog("Error in Utilities::SetRegistryVariableServiceRunnning " + e.Message);
             }
         }
 
@@ -1187,7 +1173,6 @@ namespace PeopleCounterFunctions
         public static bool GetRegistryVariableServiceRunnning()
         {
             string strValue = null;
-            Exception e = null;
             object value;
             value = null;
 
@@ -1204,11 +1189,10 @@ namespace PeopleCounterFunctions
             }
             catch (Exception ex)
             {
-                e = ex;
-                Log.UpdateDevLog("Error in Utilities::GetRegistryVariableServiceRunnning " + e.Message);
+                Log.UpdateDevLog("Error in Utilities::GetRegistryVariableServiceRunnning " + ex.Message);
             }
 
-            return (Convert.ToInt32(strValue) != 0) ? true : false;
+            return Convert.ToInt32(strValue) != 0;
         }
 
         #endregion

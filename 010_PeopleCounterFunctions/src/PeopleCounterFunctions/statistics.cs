@@ -4,9 +4,7 @@ using System.Text;
 using System.Collections;
 using System.Windows.Forms;
 using Blowfish_NET;
-using System.Drawing.Drawing2D;
 using System.Text.RegularExpressions;
-using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace PeopleCounterFunctions
@@ -81,8 +79,7 @@ namespace PeopleCounterFunctions
 			ArrayList al = null;
 			int i;
 			int iobjects;
-			string obj = null;
-			Exception ex = null;
+			string name = null;
 
 			try
 			{
@@ -94,12 +91,12 @@ namespace PeopleCounterFunctions
 				{
 					for (i=0; i<iobjects; ++i)
 					{
-						obj = fi[i].Name;
+						name = fi[i].Name;
 						// File names must start with a numeric id before the first '_'; a name
 						// without '_' or with a non-numeric prefix throws, and the ids collected
 						// so far are returned.
-						obj = obj.Substring(0,obj.IndexOf('_'));
-						int id = Convert.ToInt32(obj);
+						name = name.Substring(0,name.IndexOf('_'));
+						int id = Convert.ToInt32(name);
 						bool bFound = false;
 						for (int j=0; j<al.Count; ++j)
 						{
@@ -115,8 +112,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::GetObjectsNumbers " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::GetObjectsNumbers " + e.Message);
 			}
 			// On an error al may be null (if the directory lookup failed) or hold the ids found
 			// before the failing file.
@@ -152,35 +148,31 @@ namespace PeopleCounterFunctions
 		//multicam-specific fn
 		static public bool GetDatesArraysFromFile( FileParameters _file, ArrayList _start, ArrayList _finish)
 		{
-			string str = null;
+			string content = null;
 			int offset;
-			string fd = null;
+			string line = null;
 			int next;
-			Exception ex = null;
-			bool bRet;
 
 			try
 			{
-				str = GetFileContent(_file.m_name, false);
+				content = GetFileContent(_file.m_name, false);
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::GetDatesArraysFromFile " + ex.Message);
-				bRet = false;
-				return bRet;
+				Log.UpdateDevLog("Error in StatisticsThread::GetDatesArraysFromFile " + e.Message);
+				return false;
 			}
-			if (str == null)
+			if (content == null)
 			{
 				return false;
 			}
 			// Appending "\r\n" when it is missing makes the last line end in '\n', so the loop
 			// below also reads it.
-			if(!string.IsNullOrEmpty(str) && str.LastIndexOf( "\r\n" ) != str.Length - 2 )
+			if(!string.IsNullOrEmpty(content) && content.LastIndexOf( "\r\n" ) != content.Length - 2 )
 			{
-				str += "\r\n";
+				content += "\r\n";
 			}
-			offset = str.IndexOf("\n");
+			offset = content.IndexOf("\n");
 			// A first line shorter than 30 characters is treated as a data line, so scanning
 			// starts at offset 0 and that line is parsed too; a longer first line is skipped as a
 			// header.
@@ -190,7 +182,7 @@ namespace PeopleCounterFunctions
 			}
 			while(true)
 			{
-				next = str.IndexOf("\n", offset+1);
+				next = content.IndexOf("\n", offset+1);
 				if (next == -1)
 				{
 					break;
@@ -199,27 +191,26 @@ namespace PeopleCounterFunctions
 				// and runs to the '\n', like the other lines.
 				if (offset == 0)
 				{
-					fd = str.Substring(0, next-offset);
+					line = content.Substring(0, next-offset);
 				}
 				else
 				{
-					fd = str.Substring(offset+1,next-offset-1);
+					line = content.Substring(offset+1,next-offset-1);
 				}
 				// A 20-character line is a start stamp (19-character date plus one trailing
 				// character, such as the '\r' before '\n'); anything longer is a finish line whose
 				// first 19 characters hold the date. Shorter lines are ignored.
-				if (fd.Length == 20)
+				if (line.Length == 20)
 				{
-					_start.Add(DateStringConverter.GetDateTime(fd));
+					_start.Add(DateStringConverter.GetDateTime(line));
 				}
-				else if (fd.Length>20)
+				else if (line.Length>20)
 				{
-					_finish.Add(DateStringConverter.GetDateTime(fd.Substring(0,19)));
+					_finish.Add(DateStringConverter.GetDateTime(line.Substring(0,19)));
 				}
 				offset = next;
 			}
-			bRet = true;
-			return bRet;
+			return true;
 		}
 
 		/// <summary>
@@ -231,19 +222,18 @@ namespace PeopleCounterFunctions
 			string[] passwords;
 			int i;
 			BlowfishSimple[] enc;
-			string str = null;
-			Exception ex = null;
+			string content = null;
 
 			passwords = null;
 			enc = null;
 			decoded = null;
-			str = null;
+			content = null;
 
 			try
 			{
 				if (File.Exists(filename))
 				{
-					str = File.ReadAllText(filename);
+					content = File.ReadAllText(filename);
 				}
 				else
 				{
@@ -253,8 +243,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::GetFileContent " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::GetFileContent " + e.Message);
 				return null;
 			}
 
@@ -279,14 +268,14 @@ namespace PeopleCounterFunctions
 				enc[i] = new BlowfishSimple(passwords[i]);
 			}
 
-			if(!string.IsNullOrEmpty( str ))
+			if(!string.IsNullOrEmpty( content ))
 			{
 				decoded = null;
 				// Each password is tried in turn, and the first whose output contains a date-time
 				// stamp wins. If none match, i equals enc.Length after the loop.
 				for( i = 0; i < enc.Length; ++i )
 				{
-					decoded = enc[i].Decrypt(str);
+					decoded = enc[i].Decrypt(content);
 					if (IsReportContentValid(decoded))
 					{
 						break;
@@ -312,8 +301,7 @@ namespace PeopleCounterFunctions
 
 		public string GetDayStatistics()
 		{
-			string str = dayStatisticsIn;
-			return str;
+			return dayStatisticsIn;
 		}
 
 		public void SetDaysStatisticsArray(string[] _dayReportIn, string[] _dayReportOut)
@@ -344,19 +332,18 @@ namespace PeopleCounterFunctions
 
 		public string GetDayStatisticsOut()
 		{
-			string str = dayStatisticsOut;
-			return str;
+			return dayStatisticsOut;
 		}
 
 		public string GetPeriodStatistics()
 		{
-			string str = null;
+			string content = null;
 
 			Monitor.Enter (this);
-			str = reportContent;
+			content = reportContent;
 			Monitor.Exit (this);
 
-			return str;
+			return content;
 		}
 
 		public void SetPeriodStatistics(string stats)
@@ -378,30 +365,27 @@ namespace PeopleCounterFunctions
 
 		public int GetNumberOfPeopleOverPeriod()
 		{
-			int num = nCountIn;
-			return num;
+			return nCountIn;
 		}
 
 		public int GetNumberOfPeopleOverPeriodOut()
 		{
-			int num = nCountOut;
-			return num;
+			return nCountOut;
 		}
 
-		public void SetNumberOfPeopleOverPeriod(int num)
+		public void SetNumberOfPeopleOverPeriod(int numberOfPeople)
 		{
-			nCountIn = num;
+			nCountIn = numberOfPeople;
 		}
 
-		public void SetNumberOfPeopleOverPeriodOut(int num)
+		public void SetNumberOfPeopleOverPeriodOut(int numberOfPeople)
 		{
-			nCountOut = num;
+			nCountOut = numberOfPeople;
 		}
 
 		public bool IsDataAccurate()
 		{
-			bool isAccurate = dataAccurate;
-			return isAccurate;
+			return dataAccurate;
 		}
 
 		public void SaveStatistics()
@@ -415,7 +399,6 @@ namespace PeopleCounterFunctions
 			ValueType datestamp = DateTime.Now;
 			string filename = null, filenameOut = null;
 			StreamWriter file = null, fileOut = null;
-			Exception ex = null, exout = null;
 			BlowfishSimple encoder=null;
 
 
@@ -448,8 +431,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::SaveStatisticsMethod " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::SaveStatisticsMethod " + e.Message);
 				Monitor.Exit (this);
 				return false;
 			}
@@ -463,8 +445,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				exout = e;
-				Log.UpdateDevLog("Error in StatisticsThread::SaveStatisticsMethod 2 " + exout.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::SaveStatisticsMethod 2 " + e.Message);
 				if (file != null)
 					file.Close ();
 				Monitor.Exit (this);
@@ -502,7 +483,6 @@ namespace PeopleCounterFunctions
 			string filename = null, filenameOut = null;
 			string file = null, fileOut = null;
 			string passphrase=null;
-			Exception exinput = null;
 			BlowfishSimple decoder=null;
 			ValueType Day = null;
 
@@ -538,8 +518,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				exinput = e;
-				Log.UpdateDevLog("Error in StatisticsThread::LoadStatisticsMethod " + exinput.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::LoadStatisticsMethod " + e.Message);
 				Monitor.Exit (this);
 				return false;
 			}
@@ -587,10 +566,8 @@ namespace PeopleCounterFunctions
 			int stringLength, i;
 			bool keepGoing;
 			int sendChunkSize;
-			int numPeople;
 			int numPeopleSum= 0;
 			int numPeopleSumOut = 0;
-			string str;
 			int numEntrances;
 
 			Monitor.Enter (this);
@@ -605,12 +582,9 @@ namespace PeopleCounterFunctions
 				}
 				// set report for all cams separately
 				//indices of o/p stored will be aray index + 1
-				str = ( j + 1 ).ToString();
-				GenerateReportMethod(false, str);
-				numPeople = GetNumberOfPeopleOverPeriod();
-				numPeopleSum += numPeople;
-				numPeople = GetNumberOfPeopleOverPeriodOut();
-				numPeopleSumOut += numPeople;
+				GenerateReportMethod(false, ( j + 1 ).ToString());
+				numPeopleSum += GetNumberOfPeopleOverPeriod();
+				numPeopleSumOut += GetNumberOfPeopleOverPeriodOut();
 
 				if (!stopReportGenerating)
 				{
@@ -730,7 +704,6 @@ namespace PeopleCounterFunctions
 		{
 			Regex reportLinePattern= null;
 			Match reportLine=null;
-			Exception ex = null;
 
 			if (fileContent == null)
 			{
@@ -746,8 +719,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::IsReportContentValid " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::IsReportContentValid " + e.Message);
 				return false;
 			}
 		}
@@ -759,7 +731,6 @@ namespace PeopleCounterFunctions
 		bool UpdateReportPercent(int percent)
 		{
 			Monitor.Enter (this);
-			Exception ex = null;
 			try
 			{
 				if (updateReportProgress != null)
@@ -769,8 +740,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::UpdateReportPercent " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::UpdateReportPercent " + e.Message);
 				updateReportProgress = null;
 				reportComplete = null;
 				setReport = null;
@@ -785,7 +755,6 @@ namespace PeopleCounterFunctions
 		bool SendReportComplete()
 		{
 			Monitor.Enter (this);
-			Exception ex = null;
 			try
 			{
 				if (reportComplete != null)
@@ -795,8 +764,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::SendReportComplete " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::SendReportComplete " + e.Message);
 				updateReportProgress = null;
 				reportComplete = null;
 				setReport = null;
@@ -811,7 +779,6 @@ namespace PeopleCounterFunctions
 		bool SetReport(string report, int totalSize, int index)
 		{
 			Monitor.Enter (this);
-			Exception ex = null;
 			try
 			{
 				if (setReport != null)
@@ -821,8 +788,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::SetReport " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::SetReport " + e.Message);
 				updateReportProgress = null;
 				reportComplete = null;
 				setReport = null;
@@ -837,7 +803,6 @@ namespace PeopleCounterFunctions
 		bool SendReportSendingComplete()
 		{
 			Monitor.Enter (this);
-			Exception ex = null;
 			try
 			{
 				if (reportSendingComplete != null)
@@ -847,8 +812,7 @@ namespace PeopleCounterFunctions
 			}
 			catch (Exception e)
 			{
-				ex = e;
-				Log.UpdateDevLog("Error in StatisticsThread::SendReportSendingComplete " + ex.Message);
+				Log.UpdateDevLog("Error in StatisticsThread::SendReportSendingComplete " + e.Message);
 				updateReportProgress = null;
 				reportComplete = null;
 				setReport = null;
@@ -871,7 +835,7 @@ namespace PeopleCounterFunctions
 			{
 				return null;
 			}
-			string str = null;
+			string content = null;
 
 			DialogResult userInput = MessageBox.Show(ResourcesDepository.GetString("NoApplicablePasswordsFound") + " " + filename + "\n" + ResourcesDepository.GetString("DoYouWantToContinue") + "\n\n" + ResourcesDepository.GetString("AbortDescription") + "\n" + ResourcesDepository.GetString("RetryDescription") + "\n" + ResourcesDepository.GetString("IgnoreDescription"), ResourcesDepository.GetString("Error"), MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Hand);
 			if (userInput == DialogResult.Abort)
@@ -880,13 +844,13 @@ namespace PeopleCounterFunctions
 			}
 			else if (userInput == DialogResult.Retry)
 			{
-				str = null;
+				content = null;
 			}
 			else
 			{
 				ignoreUnsuccessfulOpening = true;
 			}
-			return str;
+			return content;
 		}
 
 		/// <summary>
