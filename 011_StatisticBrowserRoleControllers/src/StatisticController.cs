@@ -1,16 +1,10 @@
 using System;
-using System.Data;
 using System.Linq;
 using System.Web;
-using System.Web.Security;
 using System.Collections.Generic;
 using DbAccessProvider;
 using System.Web.Mvc;
-using System.Drawing;
-using System.Security;
-using System.Runtime;
 using Calabonga.Xml.Exports;
-using System.Globalization;
 
 namespace StatisticBrowserRole.Controllers
 {
