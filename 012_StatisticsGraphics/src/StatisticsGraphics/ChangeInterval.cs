@@ -162,7 +162,7 @@ namespace StatisticsGraphics
             }
             else
             {
-                update((DateTime)m_curStart, (DateTime)m_curFinish);
+                update(m_curStart, m_curFinish);
                 
                 
                 m_form.Enabled = true;

@@ -21,7 +21,7 @@ namespace StatisticsGraphics
 		public bool m_IsLine;                               //рисуется с помощью линии или с помощью бара
 		public double m_offset;                   //offset точки по y  во избежании наложения
 		
-		public GraphVariants m_tempv;
+		public GraphVariants m_lastGraphv;
 		
 		public bool m_isSum;
 		
@@ -120,19 +120,19 @@ namespace StatisticsGraphics
 		/// </summary>
 		private bool isAllNodesUnchecked(TreeNode rootNode)
 		{
-			bool flag = true;
+			bool allUnchecked = true;
 			foreach (TreeNode node in rootNode.Nodes)
 			{
 				if (node.Checked)
 				{
-					flag = false;
+					allUnchecked = false;
 					break;
 				}
-				flag = isAllNodesUnchecked(node);
-				if (!flag)
+				allUnchecked = isAllNodesUnchecked(node);
+				if (!allUnchecked)
 					break;
 			}
-			return flag;
+			return allUnchecked;
 		}
 
 		#endregion
@@ -150,14 +150,13 @@ namespace StatisticsGraphics
 
         public void ShowLines(object sender, EventArgs e)
         {
-            ToolStripMenuItem menuItem = null;
-            menuItem = (ToolStripMenuItem)sender;
+            ToolStripMenuItem menuItem = (ToolStripMenuItem)sender;
             if (menuItem != null)
             {
                 // The item's Checked still holds the old m_IsLine value set when the menu was
                 // built, so negating it flips the mode. The whole graph is redrawn because bars
                 // and lines are different curve types.
-                m_IsLine = (!menuItem.Checked);
+                m_IsLine = !menuItem.Checked;
                 VisualizeResults(zedGraphControlStatistics.GraphPane);
                 zedGraphControlStatistics.Refresh();
                 Invalidate();
@@ -818,9 +817,7 @@ namespace StatisticsGraphics
 
 			// Returns whatever the data layer reports, and fills _start and _finish through the
 			// refs.
-			bool isCorrect = dataAccess.GetTimeRangeOfStatistics(ref _start, ref _finish);
-
-			return isCorrect;
+			return dataAccess.GetTimeRangeOfStatistics(ref _start, ref _finish);
 		}
 
 		private void QueryForm_Load(object sender, EventArgs e)
@@ -882,7 +879,7 @@ namespace StatisticsGraphics
 			if (variantsComboBox.SelectedIndex != -1)
 			{
 				q = (QueryParameters)m_queries[variantsComboBox.SelectedIndex];
-				q.m_isExecute = (false);
+				q.m_isExecute = false;
 			}
 
 			timeIntervalForm = new TimeInterval(m_months, new UpdateMonths(updateMonthChecked));
@@ -890,9 +887,9 @@ namespace StatisticsGraphics
 			Enabled = false;               
 			
 			timeIntervalForm.MdiParent = MdiParent;
-			timeIntervalForm.m_form = (this);
+			timeIntervalForm.m_form = this;
 			timeIntervalForm.Show();
-			m_tiForm = (timeIntervalForm);
+			m_tiForm = timeIntervalForm;
 		}
 
 		/// <summary>
@@ -902,66 +899,65 @@ namespace StatisticsGraphics
 		/// </summary>
 		public string hoursToText(ArrayList _hours)
 		{
-			string text = null;
-			text = ("");
+			string text = "";
 
-			bool flag = true;
-			int temp2 = 0;
+			bool allChecked = true;
+			int checkedCount = 0;
 			for (int i = 0; i < _hours.Count; ++i)
 			{
-				if ((int)_hours[i] == 0) flag = false;
-				else ++temp2;
+				if ((int)_hours[i] == 0) allChecked = false;
+				else ++checkedCount;
 			}
 
-			if (flag)
+			if (allChecked)
 				text = MyResources.GetString("AllText");
 			else
 			{
 				text = "";
-				int temp1 = 0;
+				int passed = 0;
 				// -1 marks "no run open", because hour 0 is a valid run start.
-				int temp = -1;
+				int rangeStart = -1;
 				for (int i = 0; i < _hours.Count; ++i)
 				{
 					if ((int)_hours[i] == 1)
 					{
-						++temp1;
+						++passed;
 
 						if (i != _hours.Count - 1) //если не последний
 						{
-							if (temp1 == temp2 || (int)_hours[i + 1] == 0) // если последний в интервале
+							if (passed == checkedCount || (int)_hours[i + 1] == 0) // если последний в интервале
 							{
-								if (temp == -1)//если это одиночный
+								if (rangeStart == -1)//если это одиночный
 								{
-									if (temp1 == temp2) // если последний
+									if (passed == checkedCount) // если последний
 										text += TimeInterval.intToHour(i);
 									else
-										text += (TimeInterval.intToHour(i) + ", ");
+										text += TimeInterval.intToHour(i) + ", ";
 								}
 							}
 							else
 							{
-								if (temp == -1)
-									temp = i;
+								if (rangeStart == -1)
+									rangeStart = i;
 							}
 						}
 						else //последний
 						{                                          
-							if (temp != -1)
-								text = (text + temp.ToString("d2") + "-00" + " - " + (i + 1).ToString("d2") + "-00");
+							if (rangeStart != -1)
+								text = text + rangeStart.ToString("d2") + "-00" + " - " + (i + 1).ToString("d2") + "-00";
 							else
 								text = text + TimeInterval.intToHour(i);
 						}
 					}
 					else
 					{
-						if (temp != -1)
+						if (rangeStart != -1)
 						{
-							if (temp1 == temp2)
-								text = text + temp.ToString("d2") + "-00" + " - " + i.ToString("d2") + "-00";
+							if (passed == checkedCount)
+								text = text + rangeStart.ToString("d2") + "-00" + " - " + i.ToString("d2") + "-00";
 							else
-								text = text + temp.ToString("d2") + "-00" + " - " + i.ToString("d2") + "-00" + ", ";
-							temp = -1;
+								text = text + rangeStart.ToString("d2") + "-00" + " - " + i.ToString("d2") + "-00" + ", ";
+							rangeStart = -1;
 						}
 					}
 				}
@@ -1076,39 +1072,38 @@ namespace StatisticsGraphics
 		/// </summary>
 		public string daysToText(ArrayList _days)
 		{
-			string text=null;
-			text = ("");
+			string text = "";
 
-			bool flag=true;
-			int temp2=0;
+			bool allChecked=true;
+			int checkedCount=0;
 			for (int i = 0; i < _days.Count; ++i)
 			{
 				if((int)_days[i]==0)
-					flag=false;
+					allChecked=false;
 				else
-					++temp2;
+					++checkedCount;
 			}
 
-			if (flag)
+			if (allChecked)
 				text = MyResources.GetString("AllText");
 			else
 			{
 				text = "";
-				int temp1 = 0;
-				int temp = 0;
+				int passed = 0;
+				int rangeStart = 0;
 				for (int i = 0; i < _days.Count; ++i)
 				{
 					if ((int)_days[i] == 1)
 					{
-						++temp1;
+						++passed;
 
 						if (i != _days.Count - 1) //если не последний
 						{
-							if (temp1 == temp2 || (int)_days[i + 1] == 0) // если последний в интервале
+							if (passed == checkedCount || (int)_days[i + 1] == 0) // если последний в интервале
 							{
-								if (temp == 0)//если это одиночный
+								if (rangeStart == 0)//если это одиночный
 								{
-									if (temp1 == temp2) // если последний
+									if (passed == checkedCount) // если последний
 										text = text + (i+1).ToString();
 									else
 										text = text + (i+1).ToString() + ", ";
@@ -1116,27 +1111,27 @@ namespace StatisticsGraphics
 							}
 							else
 							{
-								if (temp == 0)
-									temp = i+1;
+								if (rangeStart == 0)
+									rangeStart = i+1;
 							}
 						}
 						else //последний
 						{
-							if (temp != 0)
-								text = text + temp.ToString()+"-"+(i + 1).ToString();
+							if (rangeStart != 0)
+								text = text + rangeStart.ToString()+"-"+(i + 1).ToString();
 							else
 								text = text +(i + 1).ToString();
 						}
 					}
 					else
 					{
-						if (temp != 0)
+						if (rangeStart != 0)
 						{
-							if (temp1 == temp2)
-								text = text + temp.ToString() + "-" + i.ToString();
+							if (passed == checkedCount)
+								text = text + rangeStart.ToString() + "-" + i.ToString();
 							else
-								text = text + temp.ToString() + "-" + i.ToString()+", ";
-							temp = 0;
+								text = text + rangeStart.ToString() + "-" + i.ToString()+", ";
+							rangeStart = 0;
 						}
 					}
 				}
@@ -1159,40 +1154,39 @@ namespace StatisticsGraphics
 		/// </summary>
 		public string monthsToText(ArrayList _months)
 		{
-			string text=null;
-			text = ("");
+			string text = "";
 
-			bool flag=true;
-			int temp2=0;
+			bool allChecked=true;
+			int checkedCount=0;
 			for (int i = 0; i < _months.Count; ++i)
 			{
 				if((int)_months[i]==0)
-					flag=false;
+					allChecked=false;
 				else
-					++temp2;
+					++checkedCount;
 			}
 
-			if (flag)
+			if (allChecked)
 				text = MyResources.GetString("AllText");
 			else
 			{
 				text = "";
 
-				int temp1 = 0;
-				int temp = 0;
+				int passed = 0;
+				int rangeStart = 0;
 				for (int i = 0; i < _months.Count; ++i)
 				{
 					if ((int)_months[i] == 1)
 					{
-						++temp1;
+						++passed;
 
 						if (i != _months.Count - 1) //если не последний
 						{
-							if (temp1 == temp2 || (int)_months[i + 1] == 0) // если последний в интервале
+							if (passed == checkedCount || (int)_months[i + 1] == 0) // если последний в интервале
 							{
-								if (temp == 0)//если это одиночный
+								if (rangeStart == 0)//если это одиночный
 								{
-									if (temp1 == temp2) // если последний
+									if (passed == checkedCount) // если последний
 										text = text + TimeInterval.intToMonth(i+1);
 									else
 										text = text + TimeInterval.intToMonth(i+1) + ", ";
@@ -1200,27 +1194,27 @@ namespace StatisticsGraphics
 							}
 							else
 							{
-								if (temp == 0)
-									temp = i+1;
+								if (rangeStart == 0)
+									rangeStart = i+1;
 							}
 						}
 						else //последний
 						{
-							if (temp != 0)
-								text = text + TimeInterval.intToMonth(temp) + "-" + TimeInterval.intToMonth(i + 1) ;
+							if (rangeStart != 0)
+								text = text + TimeInterval.intToMonth(rangeStart) + "-" + TimeInterval.intToMonth(i + 1) ;
 							else
 								text = text + TimeInterval.intToMonth(i + 1);
 						}
 					}
 					else
 					{
-						if (temp != 0)
+						if (rangeStart != 0)
 						{
-							if (temp1 == temp2)
-								text = text + TimeInterval.intToMonth(temp) + "-" + TimeInterval.intToMonth(i);
+							if (passed == checkedCount)
+								text = text + TimeInterval.intToMonth(rangeStart) + "-" + TimeInterval.intToMonth(i);
 							else
-								text = text + TimeInterval.intToMonth(temp) + "-" + TimeInterval.intToMonth(i)+", ";
-							temp = 0;
+								text = text + TimeInterval.intToMonth(rangeStart) + "-" + TimeInterval.intToMonth(i)+", ";
+							rangeStart = 0;
 						}
 					}
 				}
@@ -1233,7 +1227,7 @@ namespace StatisticsGraphics
 			for (int i = 0; i < _monthsCheck.Count; ++i)
 				m_months[i] = _monthsCheck[i];
 			monthsTextBox.Text = monthsToText(m_months);
-			m_tiForm = (null);
+			m_tiForm = null;
 		}
 
 		/// <summary>
@@ -1243,44 +1237,42 @@ namespace StatisticsGraphics
 		/// </summary>
 		public string yearsToText(ArrayList _yearsCheck, ArrayList _years)
 		{
-			bool flag = true;
-			string str = null;
-			str = ("");
+			string text = "";
 
-			bool que = true;
-			int temp1 = 0;
+			bool allChecked = true;
+			int checkedCount = 0;
 			for (int i = 0; i < _yearsCheck.Count; ++i)
 			{
 				if (((bool)_yearsCheck[i]) == false)
-					que = false;
+					allChecked = false;
 				else
-					++temp1;
+					++checkedCount;
 			}
 
-			if (que)
+			if (allChecked)
 				return MyResources.GetString("AllText");
 			else
 			{
-				int temp2 = 0;
-				str = ("");
+				int passed = 0;
+				text = "";
 				for (int i = 0; i < _years.Count; ++i)
 				{
-					if ((bool)_yearsCheck[i] == flag)
+					if ((bool)_yearsCheck[i])
 					{
-						if (temp2 == temp1-1)
+						if (passed == checkedCount-1)
 						{
-							str = str + _years[i];
+							text = text + _years[i];
 							break;
 						}
 						else
 						{
-							str = str + (_years[i]) + ", ";
-							temp2++;
+							text = text + (_years[i]) + ", ";
+							passed++;
 						}
 					}
 				}
 			}
-			return str;
+			return text;
 		}
 
 		public void updateYearsChecked(ArrayList _yearsCheck)
@@ -1300,7 +1292,7 @@ namespace StatisticsGraphics
 			if(variantsComboBox.SelectedIndex!=-1)
 			{
 				q=(QueryParameters)m_queries[variantsComboBox.SelectedIndex];
-				q.m_isExecute=(false);
+				q.m_isExecute=false;
 			}
 			
 			timeIntervalForm=new TimeInterval(m_dows,new UpdateDows(updateDowChecked));
@@ -1321,7 +1313,7 @@ namespace StatisticsGraphics
 			if(variantsComboBox.SelectedIndex!=-1)
 			{
 				q=(QueryParameters)m_queries[variantsComboBox.SelectedIndex];
-				q.m_isExecute=(false);
+				q.m_isExecute=false;
 			}
 			
 			timeIntervalForm=new TimeInterval(m_hours,new UpdateHours(updateHourChecked));
@@ -1339,48 +1331,47 @@ namespace StatisticsGraphics
 		/// </summary>
 		public string monthToLabel(int month)
 		{
-			string str = null;
-			str = ("");
+			string label = "";
 			switch (month-1)
 			{
 				case 0:
-					str = MyResources.GetString("JanText");
+					label = MyResources.GetString("JanText");
 					break;
 				case 1:
-					str = MyResources.GetString("FebText");
+					label = MyResources.GetString("FebText");
 					break;
 				case 2:
-					str = MyResources.GetString("MarText");
+					label = MyResources.GetString("MarText");
 					break;
 				case 3:
-					str = MyResources.GetString("AprText");
+					label = MyResources.GetString("AprText");
 					break;
 				case 4:
-					str = MyResources.GetString("MayText");
+					label = MyResources.GetString("MayText");
 					break;
 				case 5:
-					str = MyResources.GetString("JunText");
+					label = MyResources.GetString("JunText");
 					break;
 				case 6:
-					str = MyResources.GetString("JulText");
+					label = MyResources.GetString("JulText");
 					break;
 				case 7:
-					str = MyResources.GetString("AugText");
+					label = MyResources.GetString("AugText");
 					break;
 				case 8:
-					str = MyResources.GetString("SepText");
+					label = MyResources.GetString("SepText");
 					break;
 				case 9:
-					str = MyResources.GetString("OctText");
+					label = MyResources.GetString("OctText");
 					break;
 				case 10:
-					str = MyResources.GetString("NovText");
+					label = MyResources.GetString("NovText");
 					break;
 				case 11:
-					str = MyResources.GetString("DecText");
+					label = MyResources.GetString("DecText");
 					break;
 			}
-			return str;
+			return label;
 		}
 
 		/// <summary>
@@ -1389,33 +1380,32 @@ namespace StatisticsGraphics
 		/// </summary>
 		public string dowToLabel(int _dow)
 		{
-			string str = null;
-			str = ("");
+			string label = "";
 			switch (_dow-1)
 			{
 				case 0:
-					str = MyResources.GetString("MonText");
+					label = MyResources.GetString("MonText");
 					break;
 				case 1:
-					str = MyResources.GetString("TueText");
+					label = MyResources.GetString("TueText");
 					break;
 				case 2:
-					str = MyResources.GetString("WedText");
+					label = MyResources.GetString("WedText");
 					break;
 				case 3:
-					str = MyResources.GetString("ThuText");
+					label = MyResources.GetString("ThuText");
 					break;
 				case 4:
-					str = MyResources.GetString("FriText");
+					label = MyResources.GetString("FriText");
 					break;
 				case 5:
-					str = MyResources.GetString("SatText");
+					label = MyResources.GetString("SatText");
 					break;
 				case 6:
-					str = MyResources.GetString("SunText");
+					label = MyResources.GetString("SunText");
 					break;
 			}
-			return str;
+			return label;
 		}
 		
 		/// <summary>
@@ -1465,9 +1455,8 @@ namespace StatisticsGraphics
 
 		private void VisualizeResults(GraphPane graphPane)
 		{
-			bool flag = true;
-			int v;
-			int temp;
+			int queryIndex;
+			int curveIndex;
 			QueryParameters q = null;
 			// All curves are rebuilt from m_queries on every call, so the graph always reflects
 			// the full list.
@@ -1475,14 +1464,14 @@ namespace StatisticsGraphics
 
 			ColorWorker colorWorker = new ColorWorker();
 
-			for (v = 0; v < m_queries.Count; ++v)
+			for (queryIndex = 0; queryIndex < m_queries.Count; ++queryIndex)
 			{
-				q = (QueryParameters)m_queries[v];
+				q = (QueryParameters)m_queries[queryIndex];
 				if (!q.IsEmpty)
 				{
 					// Axis labels and the table header row are set only from query 0, and only
 					// when it is not empty. Later queries are drawn against those labels.
-					if (v == 0)
+					if (queryIndex == 0)
 						SetUp(graphPane,GetLabels(q));
 					VisualizeResult(q, graphPane, colorWorker);
 				}
@@ -1499,10 +1488,10 @@ namespace StatisticsGraphics
 				BarItem.CreateBarLabels(zedGraphControlStatistics.GraphPane, false, "f0");
 			} 
 			else
-				if (graphPane.CurveList.Count != 0 && m_isLabels && m_IsLine == flag)
+				if (graphPane.CurveList.Count != 0 && m_isLabels && m_IsLine)
 				{
-					for (temp = 0; temp < graphPane.CurveList.Count; ++temp)
-						Program.ShowPointLabels(graphPane, (LineItem)graphPane.CurveList[temp], ref m_offset);
+					for (curveIndex = 0; curveIndex < graphPane.CurveList.Count; ++curveIndex)
+						Program.ShowPointLabels(graphPane, (LineItem)graphPane.CurveList[curveIndex], ref m_offset);
 				}
 		}
 
@@ -1523,9 +1512,9 @@ namespace StatisticsGraphics
 				}
 				else
 				{
-					int __count = GetCount(q);
-					results = new double[__count];
-					secondResults = new double[__count];
+					int slotCount = GetCount(q);
+					results = new double[slotCount];
+					secondResults = new double[slotCount];
 					FillResultsAndSecondResults(q, i, results, secondResults);
 				}
 				StringBuilder builder = new StringBuilder();
@@ -1576,24 +1565,24 @@ namespace StatisticsGraphics
 			// GetColor is called once per curve drawn.
 			if (graphv == GraphVariants.ENTER_GRAPH || graphv == GraphVariants.ENTER_EXIT_GRAPH)
 			{
-				Color c1 = colorWorker.GetColor();
-				DrawNewCurve(pointPairList, graphPane, GetLegendENTER(queryName), c1);
+				Color color = colorWorker.GetColor();
+				DrawNewCurve(pointPairList, graphPane, GetLegendENTER(queryName), color);
 				dgvTable.Rows[index].HeaderCell.Value = GetLegendENTER(queryName);
 			}
 			else if (graphv == GraphVariants.EXIT_GRAPH)
 			{
-				Color c1 = colorWorker.GetColor();
-				DrawNewCurve(pointPairList, graphPane, GetLegendEXIT(queryName), c1);
+				Color color = colorWorker.GetColor();
+				DrawNewCurve(pointPairList, graphPane, GetLegendEXIT(queryName), color);
 				dgvTable.Rows[index].HeaderCell.Value = GetLegendEXIT(queryName);
 			}
 
 			if (graphv == GraphVariants.ENTER_EXIT_GRAPH)
 			{
 				PointPairList secondPointPairList = GeneratePointPairList(sResults);
-				Color c1 = colorWorker.GetColor();
-				DrawNewCurve(secondPointPairList, graphPane, GetLegendEXIT(queryName), c1);
-				int k = dgvTable.Rows.Add(ConverterToStringArray<double>.Convert(sResults));
-				dgvTable.Rows[k].HeaderCell.Value= GetLegendEXIT(queryName);
+				Color color = colorWorker.GetColor();
+				DrawNewCurve(secondPointPairList, graphPane, GetLegendEXIT(queryName), color);
+				int secondIndex = dgvTable.Rows.Add(ConverterToStringArray<double>.Convert(sResults));
+				dgvTable.Rows[secondIndex].HeaderCell.Value= GetLegendEXIT(queryName);
 			}
 		}
 
@@ -1608,27 +1597,25 @@ namespace StatisticsGraphics
 			return pointPairList;
 		}
 
-		private void DrawNewCurve(PointPairList pointPairList, GraphPane myPane, string legend, Color c1)
+		private void DrawNewCurve(PointPairList pointPairList, GraphPane myPane, string legend, Color color)
 		{
 			CurveItem curve = null;
 			if (!m_IsLine) // столбчатая диаграмма
 			{
-				curve = myPane.AddBar(legend, pointPairList, c1);
+				curve = myPane.AddBar(legend, pointPairList, color);
 			}
 			else // кривые
 			{
-				curve = myPane.AddCurve(legend, pointPairList, c1);
-				((LineItem)curve).Symbol = new Symbol(SymbolType.Circle, c1); //Создает Circle с цветом, которым рисуется кривая
-				((LineItem)curve).Symbol.Fill = new Fill(c1);
+				curve = myPane.AddCurve(legend, pointPairList, color);
+				((LineItem)curve).Symbol = new Symbol(SymbolType.Circle, color); //Создает Circle с цветом, которым рисуется кривая
+				((LineItem)curve).Symbol.Fill = new Fill(color);
 			}
 		}
 
 		private void SetUpGraphPane(GraphPane graphPane, string[] labels)
 		{
 			graphPane.XAxis.MinorTic.IsAllTics = false;
-			Color color1 = Color.LightSteelBlue;
-			Color color3 = Color.White;
-			graphPane.Chart.Fill = new Fill(color3, color1, 45.0F);
+			graphPane.Chart.Fill = new Fill(Color.White, Color.LightSteelBlue, 45.0F);
 
 			graphPane.XAxis.MajorGrid.IsVisible = true;
 			// Labels are rotated 90° and MajorStep is 1, so every text label is drawn, one per
@@ -1646,25 +1633,24 @@ namespace StatisticsGraphics
 			graphPane.XAxis.Scale.MajorStep = 1;
 		}
 		/// <summary>
-		/// Copies the values whose year in yearsList equals temp into slot i. If no year matches,
-		/// the slot is set to 0. yearsList must hold boxed ints, and r and sR must hold boxed
-		/// doubles at the same positions as yearsList.
+		/// Copies the values whose key in keys equals key into slot i. If no key matches, the slot
+		/// is set to 0. keys must hold boxed ints, and firstValues and secondValues must hold boxed
+		/// doubles at the same positions as keys.
 		/// </summary>
-		private void FillingResultsAndSecondResults(int i, int temp, int __count, ArrayList yearsList, ArrayList r, ArrayList sR, double[] results, double[] secondResults)
+		private void FillingResultsAndSecondResults(int i, int key, int slotCount, ArrayList keys, ArrayList firstValues, ArrayList secondValues, double[] results, double[] secondResults)
 		{
-			bool set1 = true;
-			bool set = true;
-			for (int j = 0; j < yearsList.Count; ++j)
+			bool notFound = true;
+			for (int j = 0; j < keys.Count; ++j)
 			{
-				if (temp == (int)yearsList[j])
+				if (key == (int)keys[j])
 				{
-					set = false;
-					secondResults[i] = (double)(sR[j]);
-					results[i] = (double)(r[j]);
+					notFound = false;
+					secondResults[i] = (double)secondValues[j];
+					results[i] = (double)firstValues[j];
 					break;
 				}
 			}
-			if (set == set1)
+			if (notFound)
 			{
 				secondResults[i] = 0;
 				results[i] = 0;
@@ -1676,17 +1662,15 @@ namespace StatisticsGraphics
 		private void ExecuteQuery(QueryParameters q)
 		{
 			int i;
-			StatisticsGraphicsBusiness.QueryParametersOutput qpResult, temp;
-			double sum, count;
-			Exception e = null;
+			StatisticsGraphicsBusiness.QueryParametersOutput qpResult;
+			double firstSum, secondSum;
 			string aTag = null;
 			IDataAccess dataAccess = null;
-			temp = null;
 			qpResult = null;
 
 			try
 			{
-				m_tempv = q.m_graphv;
+				m_lastGraphv = q.m_graphv;
 				dataAccess = DataAccessFactory.Create();
 				// A query run again starts from no output, so its earlier results are not added to.
 				q.Output.Clear();
@@ -1707,20 +1691,20 @@ namespace StatisticsGraphics
 				if (q.m_isSum)
 				{
 					qpResult = new QueryParametersOutput();
-					int count1 = q.Output[0].m_firstResults.Count;
-					for (i = 0; i < count1; i++)
+					int resultCount = q.Output[0].m_firstResults.Count;
+					for (i = 0; i < resultCount; i++)
 					{
-						sum = 0;
-						count = 0;
+						firstSum = 0;
+						secondSum = 0;
 
 						for (int j = 0; j < q.Output.Count; ++j)
 						{
-							sum += (double)q.Output[j].m_firstResults[i];
-							count += (double)q.Output[j].m_secondResults[i];
+							firstSum += (double)q.Output[j].m_firstResults[i];
+							secondSum += (double)q.Output[j].m_secondResults[i];
 						}
 
-						qpResult.m_firstResults.Add(sum);
-						qpResult.m_secondResults.Add(count);
+						qpResult.m_firstResults.Add(firstSum);
+						qpResult.m_secondResults.Add(secondSum);
 					}
 
 					q.Output.Clear();
@@ -1731,120 +1715,101 @@ namespace StatisticsGraphics
 			}
 			catch (Exception ex) // если проблема в соединении
 			{
-				e = ex;
 				MessageBox.Show(PeopleCounterFunctions.ResourcesDepository.GetString("DataLoadingError"),
 					PeopleCounterFunctions.ResourcesDepository.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
-				Log.UpdateDevLog("Error in QueryForm::ExecuteQuery: " + e.Message + ". Stack trace: " + e.StackTrace);
+				Log.UpdateDevLog("Error in QueryForm::ExecuteQuery: " + ex.Message + ". Stack trace: " + ex.StackTrace);
 			}
 		}
 
 		private void executeButton_Click(object sender, EventArgs e)
 		{
-			bool flag = true;
-			bool res;
+			bool nothingToQuery = true;
+			bool filterEmpty;
 			QueryParameters q;
 
-			// flag ends up true if no tree node is checked, or if any one of hours, weekdays,
-			// years, days, months or heights has nothing selected. An empty filter list counts as
-			// nothing selected, because res stays true.
+			// nothingToQuery ends up true if no tree node is checked, or if any one of hours,
+			// weekdays, years, days, months or heights has nothing selected. An empty filter list
+			// counts as nothing selected, because filterEmpty stays true.
 			foreach (TreeNode rootNode in tvObjects.Nodes)
 				if (!isAllNodesUnchecked(rootNode))
 				{
-					flag = false;
+					nothingToQuery = false;
 					break;
 				}
 
-			res = true;
+			filterEmpty = true;
 			foreach (int hour in m_hours)
 			{
 				if (hour != 0)
 				{
-					res = false;
+					filterEmpty = false;
 					break;
 				}
 			}
 
-			if (res || flag)
-				flag = true;
-			else 
-				flag = false;
+			nothingToQuery = filterEmpty || nothingToQuery;
 			
-			res = true;
+			filterEmpty = true;
 			foreach (int dow in m_dows)
 			{
 				if (dow != 0)
 				{
-					res = false;
+					filterEmpty = false;
 					break;
 				}
 			}
 
-			if (res || flag)
-				flag = true;
-			else
-				flag = false;
+			nothingToQuery = filterEmpty || nothingToQuery;
 
-			res = true;
+			filterEmpty = true;
 			foreach (bool year in m_yearsCheck)
 			{
 				if (year)
 				{
-					res = false;
+					filterEmpty = false;
 					break;
 				}
 			}
 
-			if (res || flag)
-				flag = true;
-			else
-				flag = false;
+			nothingToQuery = filterEmpty || nothingToQuery;
 
-			res = true;
+			filterEmpty = true;
 			foreach (int day in m_days)
 			{
 				if (day != 0)
 				{
-					res = false;
+					filterEmpty = false;
 					break;
 				}
 			}
 
-			if (res || flag)
-				flag = true;
-			else 
-				flag = false;
+			nothingToQuery = filterEmpty || nothingToQuery;
 
-			res = true;
+			filterEmpty = true;
 			foreach (int month in m_months)
 			{
 				if (month != 0)
 				{
-					res = false;
+					filterEmpty = false;
 					break;
 				}
 			}
 
-			if (res || flag)
-				flag = true;
-			else
-				flag = false;
+			nothingToQuery = filterEmpty || nothingToQuery;
 
-			res = true;
+			filterEmpty = true;
 			foreach (int height in m_heights)
 			{
 				if (height != 0)
 				{
-					res = false;
+					filterEmpty = false;
 					break;
 				}
 			}
 
-			if (res || flag)
-				flag = true;
-			else
-				flag = false;
+			nothingToQuery = filterEmpty || nothingToQuery;
 
-			if (flag)
+			if (nothingToQuery)
 			{
 				MessageBox.Show(PeopleCounterFunctions.ResourcesDepository.GetString("AllTagsUnchecked"),
 				PeopleCounterFunctions.ResourcesDepository.GetString("Error"), MessageBoxButtons.OK
@@ -1920,8 +1885,7 @@ namespace StatisticsGraphics
 
 		private void fontSettingsToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			FontSettings fontSettings = null;
-			fontSettings = new FontSettings(zedGraphControlStatistics);
+			FontSettings fontSettings = new FontSettings(zedGraphControlStatistics);
 			fontSettings.MdiParent = MdiParent;
 			fontSettings.Show();
 		}
@@ -1930,9 +1894,9 @@ namespace StatisticsGraphics
 		{
 			// The save dialog can change the process working directory, so it is saved here and
 			// restored afterwards.
-			string temp = Directory.GetCurrentDirectory();
+			string currentDirectory = Directory.GetCurrentDirectory();
 			zedGraphControlStatistics.SaveAs();
-			Directory.SetCurrentDirectory(temp);
+			Directory.SetCurrentDirectory(currentDirectory);
 		}
 
 		private void addButton_Click(object sender, EventArgs e)
@@ -1954,8 +1918,7 @@ namespace StatisticsGraphics
 				m_queries.Add(q);
 			else
 				m_queries[m_queriesCount - 1] = q;
-			int currentQuerySize = m_queriesCount;
-			variantsComboBox.Items.Add(MyResources.GetString("QueryText") + currentQuerySize);
+			variantsComboBox.Items.Add(MyResources.GetString("QueryText") + m_queriesCount);
 			variantsComboBox.SelectedIndex = variantsComboBox.Items.Count - 1;
 		}
 
@@ -1963,29 +1926,29 @@ namespace StatisticsGraphics
 		private void SetRBY(axisYType _y)
 		{
 			if (_y == axisYType.Avg)
-				averageRadioButton.Checked = (true);
+				averageRadioButton.Checked = true;
 			else if (_y == axisYType.Sum)
-				sumRadioButton.Checked = (true);
+				sumRadioButton.Checked = true;
 			else if (_y == axisYType.Min)
-				minRadioButton.Checked = (true);
+				minRadioButton.Checked = true;
 			else if (_y == axisYType.Max)
-				maxRadioButton.Checked = (true);
+				maxRadioButton.Checked = true;
 		}
 
 		private void SetRBX(axisXType _x)
 		{
 			if (_x == axisXType.Year)
-				yearRadioButton.Checked = (true);
+				yearRadioButton.Checked = true;
 			else if (_x == axisXType.Quarter)
-				quarterRadioButton.Checked = (true);
+				quarterRadioButton.Checked = true;
 			else if (_x == axisXType.Month)
-				monthRadioButton.Checked = (true);
+				monthRadioButton.Checked = true;
 			else if (_x == axisXType.Day)
-				dayRadioButton.Checked = (true);
+				dayRadioButton.Checked = true;
 			else if (_x == axisXType.Dow)
-				dowRadioButton.Checked = (true);
+				dowRadioButton.Checked = true;
 			else if (_x == axisXType.Hour)
-				hourRadioButton.Checked = (true);
+				hourRadioButton.Checked = true;
 		}
 		#endregion
 
@@ -2008,19 +1971,19 @@ namespace StatisticsGraphics
 		private void variantsComboBox_SelectionChangeCommitted(object sender, EventArgs e)
 		{
 			try{
-				int temp=0;
+				int index=0;
 				// Looks for the item whose text equals the combo's SelectedText. If nothing
 				// matches, the controls are saved into query 0.
 				for (int i = 0; i < variantsComboBox.Items.Count; ++i)
 				{
-					if (variantsComboBox.SelectedText == (string)(variantsComboBox.Items[i]))
+					if (variantsComboBox.SelectedText == (string)variantsComboBox.Items[i])
 					{
-						temp = i;
+						index = i;
 						break;
 					}
 				}
 
-				SaveParameters((QueryParameters)m_queries[temp]);
+				SaveParameters((QueryParameters)m_queries[index]);
 			}
 			catch (Exception ex)
 			{
@@ -2049,7 +2012,7 @@ namespace StatisticsGraphics
 				// allowed again.
 				if (m_queriesCount == 1)//когда 1 to enable all components which were disabled
 				{
-					removeButton.Enabled = (false);
+					removeButton.Enabled = false;
 					axisXGroupBox.Enabled=true;
 				}
 			}
@@ -2092,29 +2055,23 @@ namespace StatisticsGraphics
 
 		private void SaveQueryResultsToFile(string fileName)
 		{
-			StreamWriter f = null;
-			string str;
-			Exception e = null;
-			
-			str = null;
+			StreamWriter writer = null;
 
 			try
 			{
 				// The file is written as UTF-32 with tab separators. If opening fails, the error
 				// is logged and shown, and nothing is written.
-				f = new StreamWriter(fileName, false, Encoding.UTF32);
+				writer = new StreamWriter(fileName, false, Encoding.UTF32);
 			}
 			catch (Exception ex)
 			{
-				e = ex;
-				Log.UpdateDevLog("Error in StatisticsGraphics,saveDataToolStripMenuItem_Click " + e.Message);
+				Log.UpdateDevLog("Error in StatisticsGraphics,saveDataToolStripMenuItem_Click " + ex.Message);
 				MessageBox.Show(MyResources.GetString("FileOpenError"));
 				return;
 			}
 
-			str = GetTextRepresentationOfData("\t");
-			f.Write(str);
-			f.Close();
+			writer.Write(GetTextRepresentationOfData("\t"));
+			writer.Close();
 
 		}
 	
@@ -2124,10 +2081,8 @@ namespace StatisticsGraphics
 		/// </summary>
 		private string GetTextRepresentationOfData(string separator)
 		{
-			StringBuilder builder = null;
+			StringBuilder builder = new StringBuilder("");
 			QueryParameters q = null;
-
-			builder = new StringBuilder("");
 
 			for (int i = 0; i < m_queries.Count; ++i)
 			{
@@ -2148,9 +2103,7 @@ namespace StatisticsGraphics
 
 		private string GetQueryHeader(QueryParameters q, string separator)
 		{
-			StringBuilder builder = null;
-
-			builder = new StringBuilder("");
+			StringBuilder builder = new StringBuilder("");
 
 			builder.AppendLine(q.m_name);
 			
@@ -2167,13 +2120,8 @@ namespace StatisticsGraphics
 
 		private string GetQueryData(QueryParameters q, string separator)
 		{
-			StringBuilder builder; 
-			string[] labels = null; 
-			
-			builder = null;
-
-			labels = GetReducedLabels(q);
-			builder = new StringBuilder();
+			string[] labels = GetReducedLabels(q);
+			StringBuilder builder = new StringBuilder();
 			
 			// There is one line per X position, with the count taken from the first output, so
 			// labels must have at least that many entries. Etwo writes first and second results
@@ -2218,7 +2166,7 @@ namespace StatisticsGraphics
 			if (variantsComboBox.SelectedIndex != -1)
 			{
 				q = (QueryParameters)m_queries[variantsComboBox.SelectedIndex];
-				q.m_isExecute = (false);
+				q.m_isExecute = false;
 			}
 		}
 
@@ -2299,7 +2247,7 @@ namespace StatisticsGraphics
 			if (variantsComboBox.SelectedIndex != -1)
 			{
 				q=(QueryParameters)m_queries[variantsComboBox.SelectedIndex];
-				q.m_isExecute=(false);
+				q.m_isExecute=false;
 			}
 		}
 
@@ -2309,7 +2257,7 @@ namespace StatisticsGraphics
 			if(variantsComboBox.SelectedIndex!=-1)
 			{
 				q=(QueryParameters)m_queries[variantsComboBox.SelectedIndex];
-				q.m_isExecute=(false);
+				q.m_isExecute=false;
 			}
 		}
 
@@ -2319,7 +2267,7 @@ namespace StatisticsGraphics
 			if(variantsComboBox.SelectedIndex!=-1)
 			{
 				q=(QueryParameters)m_queries[variantsComboBox.SelectedIndex];
-				q.m_isExecute=(false);
+				q.m_isExecute=false;
 			}
 		}
 		#endregion
@@ -2349,10 +2297,9 @@ namespace StatisticsGraphics
 
 		private void changeQueryDescriptionToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			ChangeNameForm changeNameForm = null;
-			changeNameForm = new ChangeNameForm(this);
+			ChangeNameForm changeNameForm = new ChangeNameForm(this);
 			changeNameForm.m_name = (string)variantsComboBox.Items[variantsComboBox.SelectedIndex];
-			changeNameForm.m_parForm = (MdiParent);
+			changeNameForm.m_parForm = MdiParent;
 			changeNameForm.m_update = new SetNewDescription(UpdateQueryDescription);
 			// The whole parent window is disabled while the rename dialog is open.
 			MdiParent.Enabled = false;
@@ -2360,14 +2307,14 @@ namespace StatisticsGraphics
 			changeNameForm.Show();
 		}
 
-		public void UpdateQueryDescription(string str)
+		public void UpdateQueryDescription(string name)
 		{
 			// A null name is ignored. Otherwise the combo text and the stored query name are
 			// updated together, because Delete rebuilds combo texts from m_name.
-			if (str != null)
+			if (name != null)
 			{
-				variantsComboBox.Items[variantsComboBox.SelectedIndex] = (str);
-				((QueryParameters)m_queries[variantsComboBox.SelectedIndex]).m_name = str;
+				variantsComboBox.Items[variantsComboBox.SelectedIndex] = name;
+				((QueryParameters)m_queries[variantsComboBox.SelectedIndex]).m_name = name;
 				// The legend and the table rows carry the name, so they are drawn again.
 				VisualizeResults(zedGraphControlStatistics.GraphPane);
 				zedGraphControlStatistics.Refresh();
@@ -2406,9 +2353,6 @@ namespace StatisticsGraphics
 
 		private void QueryForm_Shown(object sender, EventArgs e)
 		{
-			ApplicationException applicationException = null;
-			Exception ex = null;
-
 			try
 			{
 				// If connecting, loading the tags or building the GUI fails, the form closes.
@@ -2420,16 +2364,14 @@ namespace StatisticsGraphics
 
 				DecorateGUI();
 			}
-			catch (ApplicationException ex1)
+			catch (ApplicationException ex)
 			{
-				applicationException = ex1;
-				MessageBox.Show(applicationException.Message, PeopleCounterFunctions.ResourcesDepository.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
-				Log.UpdateDevLog("Error in QueryForm_Shown: " + applicationException.ToString());
+				MessageBox.Show(ex.Message, PeopleCounterFunctions.ResourcesDepository.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				Log.UpdateDevLog("Error in QueryForm_Shown: " + ex.ToString());
 				Close();
 			}
-			catch (Exception ex1)
+			catch (Exception ex)
 			{
-				ex = ex1;
 				MessageBox.Show(PeopleCounterFunctions.ResourcesDepository.GetString("InternalError"), PeopleCounterFunctions.ResourcesDepository.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				Log.UpdateDevLog("Error in QueryForm_Shown: " + ex.ToString());
 				Close();
@@ -2441,8 +2383,7 @@ namespace StatisticsGraphics
 		{
 			DataObject dataObject = new DataObject();
 			// The same tab-separated text as the saved file goes to the clipboard.
-			string str1 = GetTextRepresentationOfData("\t");
-			dataObject.SetData(str1);
+			dataObject.SetData(GetTextRepresentationOfData("\t"));
 			Clipboard.SetDataObject(dataObject);
 		}
 
@@ -2463,13 +2404,13 @@ namespace StatisticsGraphics
 			}
 
 			timeIntervalForm = new TimeInterval(m_heights, new UpdateHeights(updateHeightsChecked));
-			timeIntervalForm.Text = (MyResources.GetString("HeightText"));
-			Enabled = (false);
+			timeIntervalForm.Text = MyResources.GetString("HeightText");
+			Enabled = false;
 
-			timeIntervalForm.MdiParent = (MdiParent);
-			timeIntervalForm.m_form = (this);
+			timeIntervalForm.MdiParent = MdiParent;
+			timeIntervalForm.m_form = this;
 			timeIntervalForm.Show();
-			m_tiForm = (timeIntervalForm);
+			m_tiForm = timeIntervalForm;
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace StatisticsGraphics
@@ -13,13 +12,12 @@ namespace StatisticsGraphics
 	public enum TimeType { year, month, day, dow, hour, height }
 
 	/// <summary>
-	/// Module-level flags of the C++/CLI code TimeInterval comes from: the guards of its "all"
-	/// cascade.
+	/// The guards of TimeInterval's "all" cascade, shared by every picker.
 	/// </summary>
-	internal static class Module1
+	internal static class CheckAllCascade
 	{
-		internal static bool bg;
-		internal static bool bf;
+		internal static bool uncheckingAll;
+		internal static bool checkingAll;
 	}
 
 	/// <summary>
@@ -340,7 +338,7 @@ namespace StatisticsGraphics
     /// <summary>
     /// Releases designer components. Called only from Dispose(true).
     /// </summary>
-    private void dt()
+    private void DisposeComponents()
     {
       if(components != null)
       {
@@ -413,7 +411,7 @@ namespace StatisticsGraphics
 				// Each SetItemChecked below re-enters this handler. Item 0 is still checked at
 				// that point, and the flag stops the first re-entrant call from unchecking "all"
 				// again.
-				Module1.bg = true;
+				CheckAllCascade.uncheckingAll = true;
 				for (int i = 1; i < timeCheckedListBox.Items.Count; i++)
 				{					
 					timeCheckedListBox.SetItemChecked(i, false);
@@ -422,7 +420,7 @@ namespace StatisticsGraphics
 			else if (timeCheckedListBox.SelectedIndex == 0 && e.NewValue == CheckState.Checked && e.Index == 0)
 			{
 				// Same re-entrancy guard for the check-all cascade.
-				Module1.bf = true;
+				CheckAllCascade.checkingAll = true;
 				for (int i = 1; i < timeCheckedListBox.Items.Count; i++)
 				{					
 					timeCheckedListBox.SetItemChecked(i, true);
@@ -433,17 +431,17 @@ namespace StatisticsGraphics
 				// Unchecking any single value means "all" no longer holds, so it is cleared.
 				if (timeCheckedListBox.CheckedIndices.Contains(0) == true && e.NewValue == CheckState.Unchecked)
 				{
-					if(Module1.bg == false)
+					if(CheckAllCascade.uncheckingAll == false)
 						timeCheckedListBox.SetItemChecked(0, false);
 					else
-						Module1.bg = false;
+						CheckAllCascade.uncheckingAll = false;
 				}
 				else if (timeCheckedListBox.CheckedIndices.Contains(0) == false && e.NewValue == CheckState.Checked && timeCheckedListBox.CheckedIndices.Count == (timeCheckedListBox.Items.Count - 2))
 				{
-					if(Module1.bf == false)
+					if(CheckAllCascade.checkingAll == false)
 						timeCheckedListBox.SetItemChecked(0, true);
 					else
-						Module1.bf = false;
+						CheckAllCascade.checkingAll = false;
 				}
 				// Year items hold the year itself, so the flag is found by value rather than by
 				// position.
@@ -455,7 +453,7 @@ namespace StatisticsGraphics
 						if ((int)m_years[i] == item)
 						{
 							// Stored as bool. The other dimensions store 1 or 0 as int.
-							m_yearsCheck[i] = e.NewValue == CheckState.Checked?true:false;
+							m_yearsCheck[i] = e.NewValue == CheckState.Checked;
 							break;
 						}
 					}
@@ -601,11 +599,8 @@ namespace StatisticsGraphics
 		/// </summary>
 		public static string intToHour(int _hour)
 		{
-			string returnString = "";
-			int second = _hour + 1;
-			int first = _hour;
-			returnString = first.ToString("d2") + "-00 - " + second.ToString("d2") + "-00";
-			return returnString;
+			int nextHour = _hour + 1;
+			return _hour.ToString("d2") + "-00 - " + nextHour.ToString("d2") + "-00";
 		}
 
     /// <summary>
@@ -712,140 +707,120 @@ namespace StatisticsGraphics
 			{
 				// "all" starts checked only if every value is set. An empty list leaves it
 				// checked.
-				bool check = true;
+				bool allChecked = true;
         for (int i = 0; i < m_yearsCheck.Count; i++)
         {
           if ((bool)m_yearsCheck[i] == false)
           {
-            check = false;
+            allChecked = false;
             break;
           }
         }
-				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), check);
+				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), allChecked);
 				for (int i = 0; i < m_years.Count; i++)
 				{
 					this.timeCheckedListBox.Items.Add(m_years[i], (bool)m_yearsCheck[i]);
 				}
 				// Sets item 0 again explicitly after the add. The calls in the other branches
 				// repeat this for the same reason.
-				this.timeCheckedListBox.SetItemChecked(0, check);
+				this.timeCheckedListBox.SetItemChecked(0, allChecked);
 			}
 			else if (m_type == TimeType.month)
 			{
-				bool check = true;
+				bool allChecked = true;
 				for (int i= 0; i < m_months.Count; i++)
 				{
 					// Any value other than 0 counts as selected for the "all" test, but only 1
 					// displays as checked.
 					if ((int)m_months[i] == 0)
 					{
-						check = false;
+						allChecked = false;
 						break;
 					}
 				}
-				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), check);
+				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), allChecked);
 				for (int i= 0; i < m_months.Count; i++)
 				{
-					bool temp;
-					if ((int)m_months[i] == 1)
-						temp = true;
-					else
-						temp = false;
-					this.timeCheckedListBox.Items.Add(intToMonth(i + 1), temp);
+					bool isChecked = (int)m_months[i] == 1;
+					this.timeCheckedListBox.Items.Add(intToMonth(i + 1), isChecked);
 				}
-				this.timeCheckedListBox.SetItemChecked(0, check);
+				this.timeCheckedListBox.SetItemChecked(0, allChecked);
 			}
 			else if (m_type == TimeType.day)
 			{
-				bool check = true;
+				bool allChecked = true;
 				for (int i= 0; i < m_days.Count; i++)
 				{
 					if ((int)m_days[i] == 0)
 					{
-						check = false;
+						allChecked = false;
 						break;
 					}
 				}
-				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), check);
+				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), allChecked);
 				for (int i= 0; i < m_days.Count; i++)
 				{
-					bool temp;
-					if ((int)m_days[i] == 1)
-						temp = true;
-					else
-						temp = false;
-					this.timeCheckedListBox.Items.Add((i + 1).ToString(), temp);
+					bool isChecked = (int)m_days[i] == 1;
+					this.timeCheckedListBox.Items.Add((i + 1).ToString(), isChecked);
 				}
-				this.timeCheckedListBox.SetItemChecked(0, check);
+				this.timeCheckedListBox.SetItemChecked(0, allChecked);
 			}
 			else if (m_type == TimeType.dow)
 			{
-				bool check = true;
+				bool allChecked = true;
 				for (int i= 0; i < m_dows.Count; i++)
 				{
 					if ((int)m_dows[i] == 0)
 					{
-						check = false;
+						allChecked = false;
 						break;
 					}
 				}
-				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), check);
+				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), allChecked);
 				for (int i= 0; i < m_dows.Count; i++)
 				{
-					bool temp;
-					if ((int)m_dows[i] == 1)
-						temp = true;
-					else
-						temp = false;
-					this.timeCheckedListBox.Items.Add(intToWeek(i + 1), temp);
+					bool isChecked = (int)m_dows[i] == 1;
+					this.timeCheckedListBox.Items.Add(intToWeek(i + 1), isChecked);
 				}
-				this.timeCheckedListBox.SetItemChecked(0, check);
+				this.timeCheckedListBox.SetItemChecked(0, allChecked);
 			}
 			else if (m_type == TimeType.hour)
 			{
-				bool check = true;
+				bool allChecked = true;
 				for (int i= 0; i < m_hours.Count; i++)
 				{
 					if ((int)m_hours[i] == 0)
 					{
-						check = false;
+						allChecked = false;
 						break;
 					}
 				}
-				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), check);
+				this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), allChecked);
 				for (int i = 0; i < m_hours.Count; i++)
 				{
-					bool temp;
-					if ((int)m_hours[i] == 1)
-						temp = true;
-					else
-						temp = false;
-					this.timeCheckedListBox.Items.Add(intToHour(i), temp);
+					bool isChecked = (int)m_hours[i] == 1;
+					this.timeCheckedListBox.Items.Add(intToHour(i), isChecked);
 				}
-				this.timeCheckedListBox.SetItemChecked(0, check);
+				this.timeCheckedListBox.SetItemChecked(0, allChecked);
 			}
       else if (m_type == TimeType.height)
       {
-        bool check = true;
+        bool allChecked = true;
         for (int i = 0; i < m_heights.Count; i++)
         {
           if ((int)m_heights[i] == 0)
           {
-            check = false;
+            allChecked = false;
             break;
           }
         }
-        this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), check);
+        this.timeCheckedListBox.Items.Add(MyResources.GetString("AllText"), allChecked);
         for (int i = 0; i < m_heights.Count; i++)
         {
-          bool temp;
-          if ((int)m_heights[i] == 1)
-            temp = true;
-          else
-            temp = false;
-          this.timeCheckedListBox.Items.Add(intToHeights(i), temp);
+          bool isChecked = (int)m_heights[i] == 1;
+          this.timeCheckedListBox.Items.Add(intToHeights(i), isChecked);
         }
-        this.timeCheckedListBox.SetItemChecked(0, check);
+        this.timeCheckedListBox.SetItemChecked(0, allChecked);
       }
 		}
 
@@ -895,7 +870,7 @@ namespace StatisticsGraphics
     /// <summary> 
 		/// Clean up any resources being used.
 		/// </summary>
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected override void Dispose(bool disposing)
       {
 
           // Managed components are released only on an explicit dispose. The base class is
@@ -904,7 +879,7 @@ namespace StatisticsGraphics
           {
               try
               {
-                  dt();
+                  DisposeComponents();
               }
               finally
               {
