@@ -9,20 +9,20 @@ public unsafe delegate sbyte* GetFile(sbyte* filename);
 /// </summary>
 public delegate void SaveDataLocationDelegate(PeopleCounterFunctions.OfficeSettings.DataAccessType sourceType);
 
-public delegate void SetNewDescription(string str);
+public delegate void SetNewDescription(string description);
 
-public delegate void SetTimeBounds(ValueType p0, ValueType p1);
+public delegate void SetTimeBounds(ValueType start, ValueType finish);
 
-public delegate void UpdateDays(ArrayList p0);
+public delegate void UpdateDays(ArrayList daysCheck);
 
-public delegate void UpdateDows(ArrayList p0);
+public delegate void UpdateDows(ArrayList dowsCheck);
 
-public delegate void UpdateHeights(ArrayList p0);
+public delegate void UpdateHeights(ArrayList heightsCheck);
 
-public delegate void UpdateHours(ArrayList p0);
+public delegate void UpdateHours(ArrayList hoursCheck);
 
-public delegate void UpdateMonths(ArrayList p0);
+public delegate void UpdateMonths(ArrayList monthsCheck);
 
-public delegate void UpdateValues(string p0);
+public delegate void UpdateValues(string folder);
 
-public delegate void UpdateYears(ArrayList p0);
+public delegate void UpdateYears(ArrayList yearsCheck);

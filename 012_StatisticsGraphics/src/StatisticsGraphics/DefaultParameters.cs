@@ -88,11 +88,9 @@ namespace StatisticsGraphics
                     gbChosenDays.Enabled = false;
                 }
 
-                DateTime d = m_graphParameters.m_periodOfInterest.GetStartDate();
-                dateTimePickerBegin.Value = d;
+                dateTimePickerBegin.Value = m_graphParameters.m_periodOfInterest.GetStartDate();
 
-                d = m_graphParameters.m_periodOfInterest.GetFinishDate();
-                dateTimePickerEnd.Value = d;
+                dateTimePickerEnd.Value = m_graphParameters.m_periodOfInterest.GetFinishDate();
 
                 // step
                 comboBoxStep.SelectedIndex =
@@ -135,11 +133,9 @@ namespace StatisticsGraphics
             /// </summary>
             public void DecorateGUI()
             {
-                Boolean dbTrue = true;
-
                 comboBoxType.SelectedIndex = (Int32)(m_graphParameters.m_graphv);
 
-                if (m_graphParameters.m_isSum == dbTrue)
+                if (m_graphParameters.m_isSum)
                 {
                     rbSum.Checked = true;
                     rbSeparately.Checked = false;
@@ -245,8 +241,7 @@ namespace StatisticsGraphics
         /// </summary>
         private void chDaysAddButton_Click(object sender, EventArgs e)
         {
-            Boolean dbTrue = true;            
-            Boolean isDateAlreadySelected = !dbTrue;
+            Boolean isDateAlreadySelected = false;
             DateTime dateFormDatePikcer;
             
             Int32 i;
@@ -259,7 +254,7 @@ namespace StatisticsGraphics
                 
                 if (savedDate.CompareTo(dateFormDatePikcer) == 0)
                 {
-                    isDateAlreadySelected = dbTrue; // breakout the cycle
+                    isDateAlreadySelected = true; // breakout the cycle
                     break;
                 }
             }
@@ -300,7 +295,7 @@ namespace StatisticsGraphics
         /// Wired to VisibleChanged, so the tree is expanded each time visibility changes, hiding
         /// included.
         /// </summary>
-        private void DefaultParameters_Shown(object sender, EventArgs e)
+        private void DefaultParameters_VisibleChanged(object sender, EventArgs e)
         {
             tvObjects.ExpandAll();
         }
@@ -403,8 +398,7 @@ namespace StatisticsGraphics
         private void dateTimePickerBegin_DropDown(object sender, EventArgs e)
         {
             dateChangeDisabledBegin = true;
-            DateTime dt = dateTimePickerBegin.Value;
-            originalDateBegin = dt;
+            originalDateBegin = dateTimePickerBegin.Value;
         }
 
         /// <summary>
@@ -414,9 +408,8 @@ namespace StatisticsGraphics
         private void dateTimePickerBegin_CloseUp(object sender, EventArgs e)
         {
             dateChangeDisabledBegin = false;
-            DateTime dt = dateTimePickerBegin.Value;
 
-            if (originalDateBegin != dt)
+            if (originalDateBegin != dateTimePickerBegin.Value)
             {
                 dateTimePickerBegin_ValueChanged(this, null);
             }
@@ -425,9 +418,8 @@ namespace StatisticsGraphics
         private void dateTimePickerEnd_CloseUp(object sender, EventArgs e)
         {
             dateChangeDisabledEnd = false;
-            DateTime dt = dateTimePickerEnd.Value;
 
-            if (originalDateEnd != dt)
+            if (originalDateEnd != dateTimePickerEnd.Value)
             {
                 dateTimePickerEnd_ValueChanged(this, null);
             }
@@ -436,8 +428,7 @@ namespace StatisticsGraphics
         private void dateTimePickerEnd_DropDown(object sender, EventArgs e)
         {
             dateChangeDisabledEnd = true;
-            DateTime dt = dateTimePickerEnd.Value;
-            originalDateEnd = dt;
+            originalDateEnd = dateTimePickerEnd.Value;
         }
 
         /// <summary>
@@ -615,8 +606,8 @@ namespace StatisticsGraphics
             this.Name = "DefaultParameters";
             this.ShowIcon = false;
             this.Load += new System.EventHandler(this.DefaultParameters_Load);
-            this.Shown += new System.EventHandler(this.DefaultParameters_Shown_1);
-            this.VisibleChanged += new System.EventHandler(this.DefaultParameters_Shown);
+            this.Shown += new System.EventHandler(this.DefaultParameters_Shown);
+            this.VisibleChanged += new System.EventHandler(this.DefaultParameters_VisibleChanged);
             this.gbAgregationType.ResumeLayout(false);
             this.gbAgregationType.PerformLayout();
             this.gbObjects.ResumeLayout(false);
@@ -642,31 +633,26 @@ namespace StatisticsGraphics
         /// the tags. On any failure the dialog closes, and only an ApplicationException is also
         /// shown to the user.
         /// </summary>
-        private void DefaultParameters_Shown_1(object sender, EventArgs e)
+        private void DefaultParameters_Shown(object sender, EventArgs e)
         {
-            ApplicationException appEx = null;
-            Exception exc = null;
-
             try
             {                
                 GuiHelper.EstablishConnectionToDataAccess();
                 
                 DecorateGUI();
             }
-            catch (ApplicationException appException)
+            catch (ApplicationException appEx)
             {
-                appEx = appException;
                 MessageBox.Show(appEx.Message,
                                ResourcesDepository.GetString("Error"),
                                MessageBoxButtons.OK,
                                MessageBoxIcon.Error);
-                Log.UpdateDevLog("Error in DefaultParameters_Shown_1: " + appEx);                
+                Log.UpdateDevLog("Error in DefaultParameters_Shown: " + appEx);                
                 Close();
             }
-            catch (Exception exception)
+            catch (Exception exc)
             {
-                exc = exception;
-                Log.UpdateDevLog("Error in DefaultParameters_Shown_1: " + exc);
+                Log.UpdateDevLog("Error in DefaultParameters_Shown: " + exc);
                 Close();
             }            
         }

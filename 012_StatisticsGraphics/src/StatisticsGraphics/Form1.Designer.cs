@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Drawing;
 using System.IO;
 using System.Threading;
-using System.Globalization;
 using System.Windows.Forms;
 using PeopleCounterFunctions;
 using SharedForms;
@@ -301,7 +299,6 @@ namespace StatisticsGraphics
         private void SaveGraphicsSettingsXML(OfficeSettings.DataAccessType sourceType)
         {
             OfficeSettings officeSettings;
-            Exception ex;
 
             try
             {
@@ -310,31 +307,28 @@ namespace StatisticsGraphics
                 officeSettings.DataAccess = sourceType;
                 officeSettings.Save();
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                ex = ex1;
-                Log.UpdateDevLog(string.Concat("Error in StatisticsGraphics,Form1,SaveGraphicsSettingsXML ", ex.Message));
+                Log.UpdateDevLog("Error in StatisticsGraphics,Form1,SaveGraphicsSettingsXML " + ex.Message);
             }
         }
 
         private bool CheckLocationSettings()
         {
-            bool flag;
+            bool hasDatFiles;
             CacheWorker cacheWorker = null;
-            CultureInfo currentCulture = null;
             cacheWorker = new CacheWorker(this.m_folder);
             if (!cacheWorker.AreDatFilesExist())
             {
                 Log.UpdateDevLog("Cache error, AreDatFilesExist returned false");
-                currentCulture = Thread.CurrentThread.CurrentCulture;
                 MessageBox.Show(MyResources.GetString("FolderEmptyAddition"), MyResources.GetString("FolderEmpty"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                flag = false;
+                hasDatFiles = false;
             }
             else
             {
-                flag = true;
+                hasDatFiles = true;
             }
-            return flag;
+            return hasDatFiles;
         }
 
         private void SaveDataLocation(OfficeSettings.DataAccessType sourceType)
@@ -388,11 +382,10 @@ namespace StatisticsGraphics
 
         private void closeAllToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            int num = base.MdiChildren.Length;
-            for (int i = 0; i < num; i++)
+            int childCount = base.MdiChildren.Length;
+            for (int i = 0; i < childCount; i++)
             {
-                int num2 = base.MdiChildren.Length;
-                if (num2 != 0)
+                if (base.MdiChildren.Length != 0)
                 {
                     base.MdiChildren[0].Close();
                 }
@@ -401,8 +394,8 @@ namespace StatisticsGraphics
 
         private void minimizeAllWindowsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            int num = base.MdiChildren.Length;
-            for (int i = 0; i < num; i++)
+            int childCount = base.MdiChildren.Length;
+            for (int i = 0; i < childCount; i++)
             {
                 base.MdiChildren[i].WindowState = FormWindowState.Minimized;
             }
@@ -413,17 +406,15 @@ namespace StatisticsGraphics
             base.Close();
         }
 
-        private void CreateCache(object obj)
+        private void CreateCache(object state)
         {
             CacheWorker cacheWorker = null;
-            Exception ex;
 
             try
             {
-                var list = (List<CacheWorker.NewReportItem>)obj;
-                var newReportItemList = list;
+                var newReportItemList = (List<CacheWorker.NewReportItem>)state;
                 cacheWorker = new CacheWorker(this.m_folder);
-                bool cacheRecreated = cacheWorker.RecreateCache(ref newReportItemList, (IWaitClient)this.m_WaitForm);
+                bool cacheRecreated = cacheWorker.RecreateCache(ref newReportItemList, this.m_WaitForm);
 
                 if (cacheRecreated)
                 {
@@ -435,11 +426,10 @@ namespace StatisticsGraphics
                     this.m_cacheFiles = null;
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                ex = ex1;
                 MessageBox.Show(PeopleCounterFunctions.ResourcesDepository.GetString("CacheError"), PeopleCounterFunctions.ResourcesDepository.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                Log.UpdateDevLog(string.Concat("Error in StatisticsGrapghics,Form1,CreateCache ", ex.Message));
+                Log.UpdateDevLog("Error in StatisticsGrapghics,Form1,CreateCache " + ex.Message);
                 this.m_cacheFiles = null;
             }
         }
@@ -457,34 +447,34 @@ namespace StatisticsGraphics
 
         private void LoadCache()
         {
-            Thread thread;
-            object[] objArray;
-            Thread thread1;
-            object flag = false;
+            Thread recreateThread;
+            object[] checkState;
+            Thread checkThread;
+            object isUpToDate = false;
             List<CacheWorker.NewReportItem> newReportItemList = new List<CacheWorker.NewReportItem>();
             this.m_WaitForm = new PleaseWait();
             this.m_WaitForm.SetMdiParent(this);
-            ((IWaitClient)this.m_WaitForm).SetLabelText(MyResources.GetString("CheckingNewFiles"));
+            this.m_WaitForm.SetLabelText(MyResources.GetString("CheckingNewFiles"));
             this.m_WaitForm.SetCancelButtonVisible(false);
             this.m_WaitForm.ShowWaitForm();
-            thread1 = new Thread(new ParameterizedThreadStart(this.IsCacheUpToDate));
-            objArray = new object[] { newReportItemList, flag };
-            PeopleCounterFunctions.CultureManager.SetCurrentThreadCulture(thread1);
-            thread1.Start(objArray);
+            checkThread = new Thread(new ParameterizedThreadStart(this.IsCacheUpToDate));
+            checkState = new object[] { newReportItemList, isUpToDate };
+            PeopleCounterFunctions.CultureManager.SetCurrentThreadCulture(checkThread);
+            checkThread.Start(checkState);
            
-            while (thread1.IsAlive)
+            while (checkThread.IsAlive)
             {
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
-            if (!(bool)objArray[1])
+            if (!(bool)checkState[1])
             {
-                ((IWaitClient)m_WaitForm).SetLabelText(MyResources.GetString("RecreateCacheText"));
+                m_WaitForm.SetLabelText(MyResources.GetString("RecreateCacheText"));
                 m_WaitForm.SetCancelButtonVisible(true);
-                thread = new Thread(CreateCache);
-                PeopleCounterFunctions.CultureManager.SetCurrentThreadCulture(thread);
-                thread.Start(newReportItemList);
-                while (thread.IsAlive)
+                recreateThread = new Thread(CreateCache);
+                PeopleCounterFunctions.CultureManager.SetCurrentThreadCulture(recreateThread);
+                recreateThread.Start(newReportItemList);
+                while (recreateThread.IsAlive)
                 {
                     Application.DoEvents();
                     Thread.Sleep(10);
@@ -500,30 +490,30 @@ namespace StatisticsGraphics
         /// </summary>
         private void IsCacheUpToDate(object state)
         {
-            object[] objArray = (object[])state;
-            List<CacheWorker.NewReportItem> newReportItemList = (List<CacheWorker.NewReportItem>)objArray[0];
+            object[] checkState = (object[])state;
+            List<CacheWorker.NewReportItem> newReportItemList = (List<CacheWorker.NewReportItem>)checkState[0];
             CacheWorker cacheWorker = new CacheWorker(this.m_folder);
-            bool isUpToDate = cacheWorker.IsCacheUpToDate(ref newReportItemList, (IWaitClient)this.m_WaitForm);
+            bool isUpToDate = cacheWorker.IsCacheUpToDate(ref newReportItemList, this.m_WaitForm);
             if (isUpToDate)
             {
                 this.m_cacheFiles = cacheWorker.GetDatCacheFilesArray();
             }
-            objArray[1] = isUpToDate;
+            checkState[1] = isUpToDate;
         }
 
         private bool IsDataSourceReady()
         {
-            bool flag;
+            bool isReady;
             if (!this.m_isDataSourceReady)
             {
                 MessageBox.Show(ResourcesDepository.GetString("ChooseValidDataSource"), ResourcesDepository.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                flag = false;
+                isReady = false;
             }
             else
             {
-                flag = true;
+                isReady = true;
             }
-            return flag;
+            return isReady;
         }
 
         private void createNewqueryToolStripMenuItem_Click(object sender, EventArgs e)
@@ -546,7 +536,7 @@ namespace StatisticsGraphics
             }
             if (!enabled)
             {
-                base.Text = string.Concat(string.Concat(string.Concat(MyResources.GetString("StatisticsGraphicsTitle"), " ("), MyResources.GetString("Disconnected")), ")");
+                base.Text = MyResources.GetString("StatisticsGraphicsTitle") + " (" + MyResources.GetString("Disconnected") + ")";
                 return;
             }
             base.Text = MyResources.GetString("StatisticsGraphicsTitle");
@@ -568,7 +558,6 @@ namespace StatisticsGraphics
         private void Form1_Shown(object sender, EventArgs e)
         {
             OfficeSettings officeSettings = null;
-            Exception ex;
 
             try
             {
@@ -590,10 +579,9 @@ namespace StatisticsGraphics
                     this.m_isDataSourceReady = true;
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                ex = ex1;
-                Log.UpdateDevLog(string.Concat("Error in StatisticsGraphics,Form1_Load ", ex.Message));
+                Log.UpdateDevLog("Error in StatisticsGraphics,Form1_Load " + ex.Message);
                 MessageBox.Show(MyResources.GetString("LoadSettingsError"), PeopleCounterFunctions.ResourcesDepository.GetString("Error"), MessageBoxButtons.OK);
                 Close();
             }
@@ -601,14 +589,14 @@ namespace StatisticsGraphics
 
         private void usersManualToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool isManualOpened = false;
             if (File.Exists(MyResources.GetString("PDFOfficePath")))
             {
                 try
                 {
                     if (Process.Start(MyResources.GetString("PDFOfficePath")) != null)
                     {
-                        flag = true;
+                        isManualOpened = true;
                     }
                 }
                 catch (Exception)
@@ -621,14 +609,14 @@ namespace StatisticsGraphics
                 {
                     if (Process.Start(MyResources.GetString("PDFPath")) != null)
                     {
-                        flag = true;
+                        isManualOpened = true;
                     }
                 }
                 catch (Exception)
                 {
                 }
             }
-            if (!flag)
+            if (!isManualOpened)
             {
                 MessageBox.Show(ResourcesDepository.GetString("NoPDFMessage"), ResourcesDepository.GetString("NoPDFTitle"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }

@@ -172,10 +172,6 @@ namespace   StatisticsGraphics
             ToolStripMenuItem itemLines = null;
             ToolStripMenuItem itemCopy = null;
             ToolStripMenuItem itemPast = null;
-            itemLines = null;
-            itemLabels = null;
-            itemCopy = null;
-            itemPast = null;
 
             ToolStripMenuItem copyFromMenu = new ToolStripMenuItem();
             copyFromMenu.Name = "_copyImage";
@@ -293,14 +289,12 @@ namespace   StatisticsGraphics
         /// </summary>
         void TableFilling(string[] labels) {
             int i;
-            string format = null;
             // Detaching any data source first lets the rows be cleared and added by hand.
             dgv.DataSource = null;
             dgv.Rows.Clear();
             dgv.ColumnCount = labels.Length;
             dgv.Rows.Add(labels);
             dgv.Rows[0].HeaderCell.Value = MyResources.GetString("DateText");
-            format = "dd.MM.yyyy";
 
 
             for (i = 0; i < m_countersSeqList.Count; i++) {
@@ -386,7 +380,6 @@ namespace   StatisticsGraphics
             GraphPane myPane;
             int i;
             ColorWorker col=null;
-            Color color;
             Boolean datesAreSame;
             // The new pane reuses the old rectangle so the chart keeps its size and position on
             // redraw.
@@ -401,8 +394,7 @@ namespace   StatisticsGraphics
             // every redraw.
             col=new ColorWorker();
             for (i = 0; i < m_countersSeqList.Count; i++) {
-                color = col.GetColor();
-                DrawLine(m_countersSeqList[i], myPane, color);
+                DrawLine(m_countersSeqList[i], myPane, col.GetColor());
             }
             // Bar labels go through ZedGraph's bar helper, while line labels are placed per curve
             // with the shared offset.
@@ -434,9 +426,7 @@ namespace   StatisticsGraphics
                 myPane.Title.Text = GetTitle();
             }
 
-            var color1 = Color.LightSteelBlue;
-            var color2 = Color.White;
-            myPane.Chart.Fill = new Fill(color2, color1, 45F);
+            myPane.Chart.Fill = new Fill(Color.White, Color.LightSteelBlue, 45F);
             myPane.XAxis.MinorTic.IsAllTics = false;
             myPane.XAxis.MajorGrid.IsVisible = true;
             myPane.XAxis.Scale.FontSpec.Angle = 90;
@@ -582,21 +572,16 @@ namespace   StatisticsGraphics
         /// </summary>
         private void ExportCSV(string csvName) {
             TextWriter tw = null;
-            string strBuffer;
-            Exception ex=null;
-            strBuffer=null;
             try {
                 tw = new StreamWriter(csvName, false, Encoding.Unicode);
             }
-            catch(Exception e) {
-                ex=e;
+            catch(Exception ex) {
                 Log.UpdateDevLog("Error in StatisticsGraphics,saveDataToolStripMenuItem_Click "+ex.Message);
                 MessageBox.Show(MyResources.GetString("FileOpenError"));
                 return;
             }
 
-            strBuffer = GetTextRepresentationOfData("\t");
-            tw.Write(strBuffer);
+            tw.Write(GetTextRepresentationOfData("\t"));
             tw.Close();
         }
 
@@ -607,29 +592,25 @@ namespace   StatisticsGraphics
         /// </summary>
         private string GetTextRepresentationOfData(string separator){
             StringBuilder sb = null;
-            string tag = null;
-            string s = null;
+            string row = null;
+            string header = null;
             int i;
             int j;
             sb = new StringBuilder();
-            s = "";
-            s = GetTimeUnit(m_countersSeqList) + separator;
+            header = GetTimeUnit(m_countersSeqList) + separator;
 
             for (i = 0; i < m_countersSeqList.Count; i++) {
-                s = s + m_countersSeqList[i].Label + separator;
+                header = header + m_countersSeqList[i].Label + separator;
             }
-            sb.AppendLine(s);
-            tag = "";
-            s="";
+            sb.AppendLine(header);
             int quantity=m_countersSeqList[0].m_counters.Count;
 
             for (i = 0; i < quantity; i++) {
-                tag = GetTimeStamp(m_countersSeqList, i);
+                row = GetTimeStamp(m_countersSeqList, i);
                 for (j = 0; j < m_countersSeqList.Count; j++) {
-                    int count = m_countersSeqList[j].m_counters[i];
-                    tag += (separator + count.ToString());
+                    row += (separator + m_countersSeqList[j].m_counters[i].ToString());
                 }
-                sb.AppendLine(tag);
+                sb.AppendLine(row);
             }
             return sb.ToString();
         }
@@ -654,13 +635,11 @@ namespace   StatisticsGraphics
         }
 
         private void saveDataToolStripMenuItem_Click(object sender, EventArgs e) {
-            string strFileName = null;
             saveFileDialogGraphics.Filter = MyResources.GetString("CSVFilter");
             saveFileDialogGraphics.RestoreDirectory = true;
             if (saveFileDialogGraphics.ShowDialog() == DialogResult.OK) //<--this givens the "save as dialog box"
             {
-                strFileName = saveFileDialogGraphics.FileName;
-                ExportCSV(strFileName);
+                ExportCSV(saveFileDialogGraphics.FileName);
             }
         }
 
@@ -670,10 +649,8 @@ namespace   StatisticsGraphics
         /// </summary>
         private void copydataToolStripMenuItem_Click(object sender, EventArgs e) {
             DataObject dataobject=null;
-            string strBuffer=null;
             dataobject = new DataObject();
-            strBuffer = GetTextRepresentationOfData("\t");
-            dataobject.SetData(strBuffer);
+            dataobject.SetData(GetTextRepresentationOfData("\t"));
             Clipboard.SetDataObject(dataobject);
         }
 
@@ -697,8 +674,6 @@ namespace   StatisticsGraphics
                 m_graphParameters = @params;
 
                 m_countersSeqList = new List<CountsSequence>();
-
-                csCurrent = null;
 
                 for (j = 0; j < m_graphParameters.m_tags.Count; j++) {
                     strTag = m_graphParameters.m_tags[j];
@@ -803,22 +778,16 @@ namespace   StatisticsGraphics
         /// the draw.
         /// </summary>
         public static void SetFonts(GraphPane myPane) {
-            Exception ex=null;
             try {
                 Program.ApplyGraphFonts(myPane);
             }
-            catch (Exception e) {
-                ex=e;
+            catch (Exception ex) {
                 Log.UpdateDevLog("Error in StatisticsGraphics,SetFonts "+ex.Message);
             }
         }
 
         private void InitializeComponent() {
             ComponentResourceManager resources = null;
-            ToolStripItem[] editToolStripMenuItems;
-            ToolStripItem[] fileToolStripMenuItems;
-            ToolStripItem[] optionsToolStripMenuItems;
-            editToolStripMenuItems = null;
             this.components = new System.ComponentModel.Container();
             resources = new System.ComponentModel.ComponentResourceManager(typeof(Graph));
             this.zedGraphControlStatistics = new ZedGraph.ZedGraphControl();
@@ -881,9 +850,9 @@ namespace   StatisticsGraphics
             this.fileToolStripMenuItem.AccessibleName = null;
             resources.ApplyResources(this.fileToolStripMenuItem, "fileToolStripMenuItem");
             this.fileToolStripMenuItem.BackgroundImage = null;
-            this.fileToolStripMenuItem.DropDownItems.AddRange(((System.Windows.Forms.ToolStripItem[])(fileToolStripMenuItems = new ToolStripItem[] {
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.saveToolStripMenuItem,
-            this.saveDataToolStripMenuItem})));
+            this.saveDataToolStripMenuItem});
             this.fileToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.MatchOnly;
             this.fileToolStripMenuItem.MergeIndex = 1;
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
@@ -919,8 +888,8 @@ namespace   StatisticsGraphics
             this.optionsToolStripMenuItem.AccessibleName = null;
             resources.ApplyResources(this.optionsToolStripMenuItem, "optionsToolStripMenuItem");
             this.optionsToolStripMenuItem.BackgroundImage = null;
-            this.optionsToolStripMenuItem.DropDownItems.AddRange(((System.Windows.Forms.ToolStripItem[])(optionsToolStripMenuItems = new ToolStripItem[] {
-            this.setparametersToolStripMenuItem})));
+            this.optionsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.setparametersToolStripMenuItem});
             this.optionsToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.MatchOnly;
             this.optionsToolStripMenuItem.MergeIndex = 1;
             this.optionsToolStripMenuItem.Name = "optionsToolStripMenuItem";
@@ -942,10 +911,10 @@ namespace   StatisticsGraphics
             this.editToolStripMenuItem.AccessibleName = null;
             resources.ApplyResources(this.editToolStripMenuItem, "editToolStripMenuItem");
             this.editToolStripMenuItem.BackgroundImage = null;
-            this.editToolStripMenuItem.DropDownItems.AddRange(((System.Windows.Forms.ToolStripItem[])(editToolStripMenuItems = new ToolStripItem[] {
+            this.editToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.copyImageToolStripMenuItem,
             this.copydataToolStripMenuItem,
-            this.fontSettingsToolStripMenuItem})));
+            this.fontSettingsToolStripMenuItem});
             this.editToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
             this.editToolStripMenuItem.MergeIndex = 1;
             this.editToolStripMenuItem.Name = "editToolStripMenuItem";

@@ -17,8 +17,7 @@ namespace StatisticsGraphics
             forReturn = new string[_list.Count];
             for (int i = 0; i < _list.Count; i++)
             {
-                T tmp = _list[i];
-                forReturn[i] = tmp.ToString();
+                forReturn[i] = _list[i].ToString();
             }
             return forReturn;
         }
@@ -97,7 +96,7 @@ namespace StatisticsGraphics
         /// <summary>
         /// Заполняет tree view по дереву тегов из памяти
         /// </summary>
-        public static void FillingTreeViewInFileMode(TreeView tv, List<string> allTags, List<string> tag)
+        public static void FillingTreeViewInFileMode(TreeView tv, List<string> allTags, List<string> selectedTags)
         {
             TreeNode parentNode = null;
 
@@ -125,8 +124,7 @@ namespace StatisticsGraphics
                     int k;
                     for (k = 0; k < treeNodes.Count; k++)
                     {
-                        string str = treeNodes[k].Text;
-                        if (str == words[j])
+                        if (treeNodes[k].Text == words[j])
                         {
                             break;
                         }
@@ -146,7 +144,7 @@ namespace StatisticsGraphics
                         }
                         // Only a newly created leaf gets a check state. A duplicate tag, or "A-B"
                         // after "A-B-C", creates no node and is never checked.
-                        if (tag.Contains(partOfPath))
+                        if (selectedTags.Contains(partOfPath))
                             tn.Checked = true;
                         else tn.Checked = false;
                         break;
@@ -157,7 +155,7 @@ namespace StatisticsGraphics
             tv.ExpandAll();
 
             // With no saved selection only the root is marked checked.
-            if (tag.Count == 0)
+            if (selectedTags.Count == 0)
             {
                 parentNode.Checked = true;
             }
@@ -231,26 +229,19 @@ namespace StatisticsGraphics
 
         public static void EstablishConnectionToDataAccess()
         {
-            Exception exceptionOccured;
-            System.Configuration.ConfigurationErrorsException configurationEx = null;
-
-            exceptionOccured = null;
-
             try
             {
                 DataAccessFactory.Create();
             }
             catch (System.Configuration.ConfigurationErrorsException ex)
             {
-                configurationEx = ex;
                 // Configuration errors become ApplicationException with the connection message;
                 // others become a plain Exception. The original is kept as InnerException.
-                throw new ApplicationException(ResourcesDepository.GetString("UnableToEstablishDBConnection"), configurationEx);
+                throw new ApplicationException(ResourcesDepository.GetString("UnableToEstablishDBConnection"), ex);
             }
             catch (Exception ex)
             {
-                exceptionOccured = ex;
-                throw new Exception(ResourcesDepository.GetString("Error"),exceptionOccured);
+                throw new Exception(ResourcesDepository.GetString("Error"),ex);
             }
         }
 

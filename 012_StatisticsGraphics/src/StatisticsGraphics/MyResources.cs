@@ -16,8 +16,7 @@ namespace StatisticsGraphics
                 resourceManager = new System.Resources.ResourceManager("StatisticsGraphics.Resources", System.Reflection.Assembly.GetExecutingAssembly());
             // Looks up by the thread's current culture and returns null when the name is not
             // found.
-            String result = resourceManager.GetString(name, System.Threading.Thread.CurrentThread.CurrentCulture);
-            return result;
+            return resourceManager.GetString(name, System.Threading.Thread.CurrentThread.CurrentCulture);
         }
     
     }

@@ -185,10 +185,9 @@ namespace StatisticsGraphics
             for (int a = 0; a < line.Points.Count; a++)
             {
                 pt = line.Points[a];
-                double d = pt.Y;
                 // X is a + 1 because ordinal points are placed at 1, 2, 3, and so on. The label
                 // sits just above the value.
-                tObj = new TextObj(d.ToString("f2"), a + 1, pt.Y + offset, CoordType.AxisXYScale, AlignH.Left, AlignV.Center);
+                tObj = new TextObj(pt.Y.ToString("f2"), a + 1, pt.Y + offset, CoordType.AxisXYScale, AlignH.Left, AlignV.Center);
                 tObj.ZOrder = ZOrder.A_InFront;
                 tObj.FontSpec.Border.IsVisible = false;
                 tObj.FontSpec.Fill.IsVisible = false;
@@ -203,8 +202,8 @@ namespace StatisticsGraphics
         internal static void ApplyFont(FontSpec font, PeopleCounterFunctions.OfficeSettings.Font fontSrc)
         {
             font.Family = fontSrc.Family;
-            // The saved size is converted to float, so any extra precision is lost.
-            font.Size = (float)fontSrc.Size;
+            // The saved size is a whole number of points.
+            font.Size = fontSrc.Size;
             font.IsBold = fontSrc.IsBold;
             font.IsItalic = fontSrc.IsItalic;
             font.IsUnderline = fontSrc.IsUnderline;

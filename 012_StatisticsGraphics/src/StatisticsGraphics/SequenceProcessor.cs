@@ -38,18 +38,16 @@ namespace StatisticsGraphics
             List<CountsSequence> src,
             ref List<CountsSequence> dest)    
         {
-            Boolean dbTrue = true;
-
             for (Int32 i = 0; i < src.Count; i++)
             {
-                Boolean isAlreadyPresent = !dbTrue; 
+                Boolean isAlreadyPresent = false; 
 
 
                 for (Int32 j = 0; j < dest.Count; j++)
                 {
                     if (src[i].m_id == dest[j].m_id)
                     {
-                        isAlreadyPresent = dbTrue;
+                        isAlreadyPresent = true;
                         break;
                     }
                 }
@@ -68,48 +66,46 @@ namespace StatisticsGraphics
         public static Boolean CheckTimelineIdentity(
             CountsSequence seq1, CountsSequence seq2)    
         {
-            Boolean dbTrue = true;
-
-            Boolean isValid = !dbTrue;
-            Boolean isCountsNotNull = !dbTrue;
-            Boolean isCountsSizesSame = !dbTrue;
-            Boolean isStepVariantSame = !dbTrue;
+            Boolean isValid = false;
+            Boolean isCountsNotNull = false;
+            Boolean isCountsSizesSame = false;
+            Boolean isStepVariantSame = false;
              
              
             if ((seq1.m_counters != null) && (seq2.m_counters != null))
             {
-                isCountsNotNull = dbTrue;
+                isCountsNotNull = true;
             }
 
             if (!isCountsNotNull)
             {
-                isValid = !dbTrue;
+                isValid = false;
             }
             else
             {
                 if ((seq1.m_counters != null) && (seq1.m_counters.Count == seq2.m_counters.Count))
                 {
-                    isCountsSizesSame = dbTrue;
+                    isCountsSizesSame = true;
                 }
                     
                 if (!isCountsSizesSame)
                 {
-                     isValid = !dbTrue;
+                     isValid = false;
                 }
                 else
                 {
                     if (seq1.m_stepv == seq2.m_stepv)
                     {
-                        isStepVariantSame = dbTrue;
+                        isStepVariantSame = true;
                     }
 
                     if (!isStepVariantSame)
                     {
-                        isValid = !dbTrue;
+                        isValid = false;
                     }
                     else
                     {
-                        isValid = dbTrue;
+                        isValid = true;
                     }
                 }
             }            
@@ -125,8 +121,6 @@ namespace StatisticsGraphics
         {
             List<CountsSequence> sumList = null;
             CountsSequence inSeq, outSeq = null;
-
-            inSeq = outSeq = null;
 
             sumList = new List<CountsSequence>();
 
@@ -194,20 +188,19 @@ namespace StatisticsGraphics
         /// </summary>
         private static Boolean CheckSumPossibility(CountsSequence seq1, CountsSequence seq2)
         {
-            Boolean dbTrue = true;           
-            Boolean isValid = !dbTrue;
-            Boolean isDatesSame = !dbTrue;
+            Boolean isValid = false;
+            Boolean isDatesSame = false;
 
             
             if ((seq1.m_startDate.CompareTo(seq2.m_startDate) == 0) &&
                 (seq1.m_finishDate.CompareTo(seq2.m_finishDate) == 0))
             {
-                isDatesSame = dbTrue;
+                isDatesSame = true;
             }
              
             if (!isDatesSame)
             {
-                isValid = !dbTrue;
+                isValid = false;
             }
             else
             {
@@ -228,7 +221,6 @@ namespace StatisticsGraphics
             ref List<CountsSequence> seqList, Boolean isIn)
         {
             CountsSequence seqRes = null;
-            seqRes = null;
 
             for (Int32 i = 0; i < seqList.Count; i++)
             {
