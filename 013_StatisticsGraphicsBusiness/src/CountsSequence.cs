@@ -23,7 +23,7 @@ namespace StatisticsGraphicsBusiness
         /// Shared id source for all instances; the increment is not synchronized, so ids stay
         /// unique only if sequences are created from one thread.
         /// </summary>
-        static private int num = 0;
+        static private int nextId = 0;
 
         public int m_id;
         private string m_label;
@@ -60,9 +60,7 @@ namespace StatisticsGraphicsBusiness
         /// </summary>
         public static CountsSequence CreateCopyWithSameID(CountsSequence src)
         {
-            CountsSequence newSeq = new CountsSequence(src);
-
-            return newSeq;
+            return new CountsSequence(src);
         }
 
         public static CountsSequence CreateCopyWithUniqueID(CountsSequence src)
@@ -107,7 +105,7 @@ namespace StatisticsGraphicsBusiness
 
                         // Sunday would give an offset of 8, skipping a Monday, so it advances one
                         // day instead.
-                        if ((int)curDate.DayOfWeek == 0)
+                        if (curDate.DayOfWeek == DayOfWeek.Sunday)
                         {
                             return curDate.AddDays(1);
                         }
@@ -125,7 +123,7 @@ namespace StatisticsGraphicsBusiness
 
         private void InitId()
         {
-            m_id = num++;
+            m_id = nextId++;
         }
 
         private CountsSequence(CountsSequence src)

@@ -22,8 +22,8 @@ namespace StatisticsGraphicsBusiness
     }
 
     /// <summary>
-    /// Filters and axis choices for one statistics query; each filter list pairs with an "All" flag
-    /// that presumably means the list is ignored.
+    /// Filters and axis choices for one statistics query; each filter list pairs with an "All" flag,
+    /// and while that flag is set the list does not filter.
     /// </summary>
     public class QueryParametersInput
     {
@@ -116,8 +116,8 @@ namespace StatisticsGraphicsBusiness
     }
 
     /// <summary>
-    /// Two result lists, which probably carry the two series of an ENTER_EXIT_GRAPH; IsEmpty looks
-    /// only at the first.
+    /// Two result lists: incoming counts first and outgoing counts second, swapped for EXIT_GRAPH;
+    /// IsEmpty looks only at the first.
     /// </summary>
     public class QueryParametersOutput
     {
@@ -132,7 +132,7 @@ namespace StatisticsGraphicsBusiness
     }
 
     /// <summary>
-    /// Named, saved query; the m_-named properties below forward to m_input so older callers keep
+    /// Named, saved query; the m_-named properties below forward to m_input so callers keep
     /// field-style access.
     /// </summary>
     public class QueryParameters
