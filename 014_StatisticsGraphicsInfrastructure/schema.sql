@@ -79,7 +79,7 @@ CREATE TABLE IF NOT EXISTS Service (
   Id serial PRIMARY KEY,
   LastLoadTime timestamp
 );
--- Membership tables of the web page (the ASP.NET provider tables 002's model describes).
+-- Membership tables of the web page (the ASP.NET provider tables the DbAccessProvider model describes).
 CREATE TABLE IF NOT EXISTS Applications (
   ApplicationName varchar(235) NOT NULL,
   ApplicationId uuid PRIMARY KEY,

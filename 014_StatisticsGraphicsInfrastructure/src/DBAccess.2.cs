@@ -1,15 +1,8 @@
-using Iesi.Collections;
-using Iesi.Collections.Generic;
-using NHibernate;
-using NHibernate.AdoNet;
-using NHibernate.Cfg;
-using NHibernate.Linq;
 using StatisticsGraphicsBusiness;
 using StatisticsGraphicsInfrastructure.Mappings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
@@ -117,8 +110,8 @@ namespace StatisticsGraphicsInfrastructure
                 // Hour groups leave the aggregation, including any use of yType and the mask, to
                 // SelectAgregationFunc. The Year branch does not use yType.
                 case axisXType.Hour:
-                    var gs = filteredHours.GroupBy(p => p.Hour);
-                    return SelectAgregationFunc(gs, yType, HeightsMask);
+                    var hourGroups = filteredHours.GroupBy(p => p.Hour);
+                    return SelectAgregationFunc(hourGroups, yType, HeightsMask);
             }
 
             // Reached only for axisXType values with no case above.

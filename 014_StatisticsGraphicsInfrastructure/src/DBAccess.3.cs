@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -190,8 +189,7 @@ namespace StatisticsGraphicsInfrastructure
 			// Unknown shops and entrances are created on the fly, so any well-formed tag yields an
 			// entrance.
 			var thisShop = new ShopService(new Repository<Shop>()).NewOrRetrive(shopName);
-			var ent = new EntranceService(new Repository<Entrance>()).NewOrRetireve(thisShop, channel, "Untitled");
-			return ent;
+			return new EntranceService(new Repository<Entrance>()).NewOrRetireve(thisShop, channel, "Untitled");
 		}
 
 		public bool GetTimeRangeOfStatistics(ref DateTime start, ref DateTime finish)
@@ -278,15 +276,13 @@ namespace StatisticsGraphicsInfrastructure
 		{           
             IQueryable<Passage> filteredPassages = FilterHours(entrance, q);
           
-			IEnumerable<QueryGroupingItem> enumerableGroups = GroupPassages(filteredPassages, q.XType, q.YType,
-			                                                                q.m_heightsList);
-			return enumerableGroups;
+			return GroupPassages(filteredPassages, q.XType, q.YType, q.m_heightsList);
 		}
 
-		private void SelectAgregationFuncForGrowthIn(StringBuilder q, QueryParametersInput p)
+		private void SelectAgregationFuncForGrowthIn(StringBuilder sqlString, QueryParametersInput q)
 		{
 			string aggregationFunc = "";
-			switch (p.YType)
+			switch (q.YType)
 			{
 				case axisYType.Sum:
 					aggregationFunc = "SUM";
@@ -309,14 +305,14 @@ namespace StatisticsGraphicsInfrastructure
 			                      aggregationFunc + "(I181_185), " + aggregationFunc + "(I186_190), " + aggregationFunc + "(I191_195), " + aggregationFunc +
 			                      "(I196_200), " + aggregationFunc + "(I201_205), " + aggregationFunc + "(I206_210)," + aggregationFunc + "(I211_215)";
 
-			q.Insert(0, selectPhrase);
+			sqlString.Insert(0, selectPhrase);
 
 		}
 
-		private void SelectAgregationFuncForGrowthOut(StringBuilder q, QueryParametersInput p)
+		private void SelectAgregationFuncForGrowthOut(StringBuilder sqlString, QueryParametersInput q)
 		{
 			string aggregationFunc = "";
-			switch (p.YType)
+			switch (q.YType)
 			{
 				case axisYType.Sum:
 					aggregationFunc = "SUM";
@@ -337,7 +333,7 @@ namespace StatisticsGraphicsInfrastructure
 			                      aggregationFunc + "(O181_185), " + aggregationFunc + "(O186_190), " + aggregationFunc + "(O191_195), " + aggregationFunc +
 			                      "(O196_200), " + aggregationFunc + "(O201_205), " + aggregationFunc + "(O206_210)," + aggregationFunc + "(O211_215)";
 
-			q.Insert(0, selectPhrase);
+			sqlString.Insert(0, selectPhrase);
 		}
 
 		private IEnumerable<QueryGroupingItem> PerformQueryByGrowth(Entrance entrance, QueryParametersInput q)
@@ -375,8 +371,7 @@ namespace StatisticsGraphicsInfrastructure
 				.SetDateTime("finish", q.FinishTime)
 				.List();
 
-			IEnumerable<QueryGroupingItem> heights = ConvertFormGrowth(heightsIn, heightsOuts);
-			return heights;
+			return ConvertFormGrowth(heightsIn, heightsOuts);
 		}
 
 		private IEnumerable<QueryGroupingItem> PerformQueryByDayDowMonthOrQuarter(Entrance entrance, QueryParametersInput q)
@@ -442,13 +437,13 @@ namespace StatisticsGraphicsInfrastructure
             
 		    for (int i = 0; i < ins.Count; i++)
 		    {
-		        object[] head = ins[i] as object[];
-                object[] trail = outs[i] as object[];
+		        object[] insRow = ins[i] as object[];
+                object[] outsRow = outs[i] as object[];
 		        QueryGroupingItem item = new QueryGroupingItem
 		        {
-		            Key = (int)head[0],
-		            Incoming = Convert.ToDouble(head[1]),
-		            Outgoing = Convert.ToDouble(trail[1])
+		            Key = (int)insRow[0],
+		            Incoming = Convert.ToDouble(insRow[1]),
+		            Outgoing = Convert.ToDouble(outsRow[1])
 		        };
                 lQuery.Add(item);
 		    }
@@ -466,7 +461,7 @@ namespace StatisticsGraphicsInfrastructure
 				return "Sum(Incoming)";
 			}
 
-			bool first = false;
+			bool termAdded = false;
 			// Each mask entry maps to one band in order. The first band is 6 wide (80_85) and the
 			// rest are 5 wide. For example, a mask of 1,0,1,0... gives "Sum( I80_85) + Sum(
 			// I91_95)".
@@ -475,14 +470,14 @@ namespace StatisticsGraphicsInfrastructure
 			{
 				if ((int)item == 1)
 				{
-					if (first)
+					if (termAdded)
 						sqlString += " + ";
 
 					if (begin == 80)
 						sqlString += "Sum( I" + begin + "_" + (begin + 5) + ")";
 					else
 						sqlString += "Sum( I" + begin + "_" + (begin + 4) + ")";
-					first = true;
+					termAdded = true;
 				}
 				// Steps 80 to 86, then 91, 96 and so on, matching the column names.
 				if (begin == 80)
@@ -505,20 +500,20 @@ namespace StatisticsGraphicsInfrastructure
 				return "Sum(Outgoing)";
 			}
 
-			bool first = false;
+			bool termAdded = false;
 			int begin = 80;
 			foreach (object item in mask)
 			{
 				if ((int)item == 1)
 				{
-					if (first)
+					if (termAdded)
 						sqlString += " + ";
 
 					if (begin == 80)
 						sqlString += "Sum( O" + begin + "_" + (begin + 5) + ")";
 					else
 						sqlString += "Sum( O" + begin + "_" + (begin + 4) + ")";
-					first = true;
+					termAdded = true;
 				}
 				if (begin == 80)
 					begin += 6;
@@ -654,7 +649,7 @@ namespace StatisticsGraphicsInfrastructure
 			}
 		}
 
-		private void SelectAgregationFuncForInsOrOuts(bool isInsOrOuts, StringBuilder sqlString, QueryParametersInput q)
+		private void SelectAgregationFuncForInsOrOuts(bool isIns, StringBuilder sqlString, QueryParametersInput q)
 		{
 			string aggregationFunc;
             switch (q.YType)
@@ -678,7 +673,7 @@ namespace StatisticsGraphicsInfrastructure
 			// The outer grouping merges inner periods that share the same gr, for example the same
 			// weekday across several weeks.
 			sqlString.Append(" group by gr");
-			if (isInsOrOuts)
+			if (isIns)
 				sqlString.Insert(0, "select gr, " + aggregationFunc + "(ins) from ");
 			else
 				sqlString.Insert(0, "select gr, " + aggregationFunc + "(outs) from ");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NHibernate.Linq;
 using StatisticsGraphicsBusiness;
 using StatisticsGraphicsInfrastructure.Mappings;
 
@@ -89,8 +88,8 @@ namespace StatisticsGraphicsInfrastructure
             // Emits one zero-count slot per hour in [start, finish); finish itself is excluded.
             // Example: start 08:00, finish 11:00 gives 08:00, 09:00 and 10:00. If finish is at or
             // before start, the list is empty.
-            for (var status = start; (finish - status).Ticks > 0; status = status.AddHours(1))
-                output.Add(new Passage {Time = status, Incoming = 0, Outgoing = 0});
+            for (var slot = start; (finish - slot).Ticks > 0; slot = slot.AddHours(1))
+                output.Add(new Passage {Time = slot, Incoming = 0, Outgoing = 0});
             return output;
         }
 

@@ -9,14 +9,7 @@ namespace StatisticsGraphicsInfrastructure
   {
     public bool Equals(GroupingItem x, GroupingItem y)
     {
-      if (x.Key == y.Key)
-      {
-        return true;
-      }
-      else
-      {
-        return false;
-      }
+      return x.Key == y.Key;
     }
 
     public int GetHashCode(GroupingItem obj)

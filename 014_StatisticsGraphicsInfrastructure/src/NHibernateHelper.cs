@@ -3,7 +3,6 @@ using NHibernate.Cfg;
 using StatisticsGraphicsBusiness;
 using StatisticsGraphicsInfrastructure.Mappings;
 using System;
-using System.Linq;
 using System.Linq.Expressions;
 
 namespace StatisticsGraphicsInfrastructure

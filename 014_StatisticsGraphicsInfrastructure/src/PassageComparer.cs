@@ -11,14 +11,7 @@ namespace StatisticsGraphicsInfrastructure
   {
     public bool Equals(Passage x, Passage y)
     {
-      if (x.Time == y.Time)
-      {
-        return true;
-      }
-      else
-      {
-        return false;
-      }
+      return x.Time == y.Time;
     }
 
     public int GetHashCode(Passage obj)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using NHibernate;
-using NHibernate.Linq;
 
 namespace StatisticsGraphicsInfrastructure
 {
@@ -31,9 +30,9 @@ namespace StatisticsGraphicsInfrastructure
             {
                 using (var transaction = session.BeginTransaction())
                 {
-                    foreach (T pass in entities)
+                    foreach (T entity in entities)
                     {
-                        session.Save(pass);
+                        session.Save(entity);
                     }
                     transaction.Commit();
                 }
@@ -61,8 +60,7 @@ namespace StatisticsGraphicsInfrastructure
             {
               using (var transaction = session.BeginTransaction())
               {
-                var q = session.CreateSQLQuery(sql);
-                q.ExecuteUpdate();
+                session.CreateSQLQuery(sql).ExecuteUpdate();
                 transaction.Commit();
               }
             }
@@ -80,9 +78,7 @@ namespace StatisticsGraphicsInfrastructure
 
         public ISession GetSession()
         {
-            var session = NHibernateHelper.OpenSession();
-
-            return session;
+            return NHibernateHelper.OpenSession();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Linq.Expressions;
 using StatisticsGraphicsInfrastructure.Mappings;
  
 namespace StatisticsGraphicsInfrastructure
