@@ -7,7 +7,6 @@ namespace StatisticsGraphicsInfrastructure
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Linq;
-	using System.Runtime.InteropServices;
 	using System.Text.RegularExpressions;
 
 	/// <summary>
@@ -155,17 +154,17 @@ namespace StatisticsGraphicsInfrastructure
 			return tags;
 		}
 
-		private void ud()
+		private void ReleaseCacheFiles()
 		{
 			// The records are read from the cache files list; dropping it releases them.
 			m_cacheFiles = new ArrayList();
 		}
 
-		protected virtual void Dispose ([MarshalAs(UnmanagedType.U1)] bool disposing)
+		protected virtual void Dispose (bool disposing)
 		{
 			if(disposing)
 			{
-				this.ud();
+				this.ReleaseCacheFiles();
 			}
 		}
 		public void Dispose()
