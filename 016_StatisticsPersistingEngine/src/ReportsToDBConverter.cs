@@ -144,33 +144,31 @@ namespace StatisticsPersistingEngine
 
                     //Сначала записываем названия из .ch файлов
 
-                    ArrayList tempFiles = new ArrayList(buildingFilePath);
+                    ArrayList renameFiles = new ArrayList(buildingFilePath);
 
                     DateTimeComparer comparer = new DateTimeComparer();
 
                     // The list is sorted by the timestamps the file names hold, so renames run in
                     // time order, and a later rename file can rename a name produced by an
                     // earlier one.
-                    tempFiles.Sort(comparer);
+                    renameFiles.Sort(comparer);
 
                     
 
-                    foreach(Object fileO in tempFiles)
+                    foreach(String file in renameFiles)
 
                     {
 
-                        String file = (String)fileO;
-
-                        String str = File.ReadAllText(file);
+                        String renameText = File.ReadAllText(file);
 
                         // A .ch file contains "oldName*newName", possibly with trailing newlines
-                        // that are trimmed off. A file without '*' leaves data[1] missing, and the
+                        // that are trimmed off. A file without '*' leaves names[1] missing, and the
                         // indexer throws.
-                        String[] data = str.Trim('\n').Split('*');
+                        String[] names = renameText.Trim('\n').Split('*');
 
                         
 
-                        dba.ChangeShopName(data[0], data[1]);
+                        dba.ChangeShopName(names[0], names[1]);
 
 
 
@@ -182,7 +180,7 @@ namespace StatisticsPersistingEngine
 
                         {
 
-                            // The building name is the text between the last backslash and the
+                            // The building name is the text between the last directory separator and the
                             // first "__". A path with no "__" gives a negative length, and
                             // Substring throws.
                             int index = countFilePath[j].LastIndexOf(Path.DirectorySeparatorChar) + 1;
@@ -194,9 +192,7 @@ namespace StatisticsPersistingEngine
                             // The trailing "-digits" part is stripped to get the shop name. For
                             // "Shop-3" this yields "Shop". A name without that suffix yields an
                             // empty group, which matches nothing.
-                            String checker = @"^(.+)-(\d+)$";
-
-                            System.Text.RegularExpressions.Regex check = new System.Text.RegularExpressions.Regex(checker);
+                            System.Text.RegularExpressions.Regex check = new System.Text.RegularExpressions.Regex(@"^(.+)-(\d+)$");
 
 
 
@@ -206,13 +202,13 @@ namespace StatisticsPersistingEngine
 
 
 
-                            if (shopName == data[0])
+                            if (shopName == names[0])
 
                             {
 
                                 // Replace changes every occurrence of the old name in the file
                                 // name, not only the prefix.
-                                String newFileName = Path.GetFileName(countFilePath[j]).Replace(data[0], data[1]);
+                                String newFileName = Path.GetFileName(countFilePath[j]).Replace(names[0], names[1]);
 
                                 File.Move(countFilePath[j], Path.Combine(Path.GetDirectoryName(countFilePath[j]), newFileName));
 
@@ -227,19 +223,17 @@ namespace StatisticsPersistingEngine
                         // The .dat.count list is read again on each rename as well.
                         countCountFilePath = Directory.GetFiles(folderName, "*.dat.count");
 
-                        foreach (String buildingFilePath1 in countCountFilePath)
+                        foreach (String countCountFile in countCountFilePath)
 
                         {
 
-                            int index = buildingFilePath1.LastIndexOf(Path.DirectorySeparatorChar) + 1;
+                            int index = countCountFile.LastIndexOf(Path.DirectorySeparatorChar) + 1;
 
-                            int endIndex = buildingFilePath1.IndexOf("__");
+                            int endIndex = countCountFile.IndexOf("__");
 
-                            String buildingName = buildingFilePath1.Substring(index, endIndex - index);
+                            String buildingName = countCountFile.Substring(index, endIndex - index);
 
-                            String checker = @"^(.+)-(\d+)$";
-
-                            System.Text.RegularExpressions.Regex check = new System.Text.RegularExpressions.Regex(checker);
+                            System.Text.RegularExpressions.Regex check = new System.Text.RegularExpressions.Regex(@"^(.+)-(\d+)$");
 
 
 
@@ -251,13 +245,13 @@ namespace StatisticsPersistingEngine
 
 
 
-                            if (shopName == data[0])
+                            if (shopName == names[0])
 
                             {
 
-                                String newFileName = Path.GetFileName(buildingFilePath1).Replace(data[0], data[1]);
+                                String newFileName = Path.GetFileName(countCountFile).Replace(names[0], names[1]);
 
-                                File.Move(buildingFilePath1, Path.Combine(Path.GetDirectoryName(buildingFilePath1), newFileName));
+                                File.Move(countCountFile, Path.Combine(Path.GetDirectoryName(countCountFile), newFileName));
 
                             }
 
@@ -319,13 +313,13 @@ namespace StatisticsPersistingEngine
 
 
 
-                foreach (String countCountFilePath1 in countCountFilePath)
+                foreach (String countCountFile in countCountFilePath)
 
                 {
 
-                    String newFileName = Path.Combine(cacheWork.CacheFolder, Path.GetFileName(countCountFilePath1));
+                    String newFileName = Path.Combine(cacheWork.CacheFolder, Path.GetFileName(countCountFile));
 
-                    String oldFileName = Path.GetFullPath(countCountFilePath1);
+                    String oldFileName = Path.GetFullPath(countCountFile);
 
                     // Each count file is copied, not moved, so a failed import leaves it in the
                     // input folder for the next run. It replaces the copy the cache builder made
@@ -340,7 +334,7 @@ namespace StatisticsPersistingEngine
 
 
 
-                // Reading from the cache means only the files moved just above, plus anything the
+                // Reading from the cache means only the files copied just above, plus anything the
                 // cache builder placed there, get imported.
                 for (int i = 0; i < countCountFilePath.Length; i++)
 
@@ -352,7 +346,7 @@ namespace StatisticsPersistingEngine
 
                     DateTime firstDateTime = Utilities.GetFirstDateForFile(countCountFilePath[i]);
 
-                    Heights lastHeights = new Heights();
+                    Heights currentHeights = new Heights();
 
                     int incoming;
 
@@ -375,133 +369,133 @@ namespace StatisticsPersistingEngine
                         // A .dat.count file holds the incoming total on its first line and the
                         // outgoing total on its second. When more lines follow, the third line
                         // carries the 27 space-separated incoming bucket counts and the fourth the
-                        // 27 outgoing ones, so splitter[0] through splitter[26] must all exist, or
+                        // 27 outgoing ones, so bandCounts[0] through bandCounts[26] must all exist, or
                         // the parse throws and the whole import stops.
                         if (sr.Peek() >= 0)
 
                         {
 
-                            String dataStr = sr.ReadLine();
+                            String incomingLine = sr.ReadLine();
 
-                            String dataStrOut = sr.ReadLine();
+                            String outgoingLine = sr.ReadLine();
 
-                            var splitter = dataStr.Split(' ');
-
-
-
-                            lastHeights.I80_85 = Int32.Parse(splitter[0]);
-
-                            lastHeights.I86_90 = Int32.Parse(splitter[1]);
-
-                            lastHeights.I91_95 = Int32.Parse(splitter[2]);
-
-                            lastHeights.I96_100 = Int32.Parse(splitter[3]);
-
-                            lastHeights.I101_105 = Int32.Parse(splitter[4]);
-
-                            lastHeights.I106_110 = Int32.Parse(splitter[5]);
-
-                            lastHeights.I111_115 = Int32.Parse(splitter[6]);
-
-                            lastHeights.I116_120 = Int32.Parse(splitter[7]);
-
-                            lastHeights.I121_125 = Int32.Parse(splitter[8]);
-
-                            lastHeights.I126_130 = Int32.Parse(splitter[9]);
-
-                            lastHeights.I131_135 = Int32.Parse(splitter[10]);
-
-                            lastHeights.I136_140 = Int32.Parse(splitter[11]);
-
-                            lastHeights.I141_145 = Int32.Parse(splitter[12]);
-
-                            lastHeights.I146_150 = Int32.Parse(splitter[13]);
-
-                            lastHeights.I151_155 = Int32.Parse(splitter[14]);
-
-                            lastHeights.I156_160 = Int32.Parse(splitter[15]);
-
-                            lastHeights.I161_165 = Int32.Parse(splitter[16]);
-
-                            lastHeights.I166_170 = Int32.Parse(splitter[17]);
-
-                            lastHeights.I171_175 = Int32.Parse(splitter[18]);
-
-                            lastHeights.I176_180 = Int32.Parse(splitter[19]);
-
-                            lastHeights.I181_185 = Int32.Parse(splitter[20]);
-
-                            lastHeights.I186_190 = Int32.Parse(splitter[21]);
-
-                            lastHeights.I191_195 = Int32.Parse(splitter[22]);
-
-                            lastHeights.I196_200 = Int32.Parse(splitter[23]);
-
-                            lastHeights.I201_205 = Int32.Parse(splitter[24]);
-
-                            lastHeights.I206_210 = Int32.Parse(splitter[25]);
-
-                            lastHeights.I211_215 = Int32.Parse(splitter[26]);
+                            var bandCounts = incomingLine.Split(' ');
 
 
 
-                            splitter = dataStrOut.Split(' ');
+                            currentHeights.I80_85 = Int32.Parse(bandCounts[0]);
+
+                            currentHeights.I86_90 = Int32.Parse(bandCounts[1]);
+
+                            currentHeights.I91_95 = Int32.Parse(bandCounts[2]);
+
+                            currentHeights.I96_100 = Int32.Parse(bandCounts[3]);
+
+                            currentHeights.I101_105 = Int32.Parse(bandCounts[4]);
+
+                            currentHeights.I106_110 = Int32.Parse(bandCounts[5]);
+
+                            currentHeights.I111_115 = Int32.Parse(bandCounts[6]);
+
+                            currentHeights.I116_120 = Int32.Parse(bandCounts[7]);
+
+                            currentHeights.I121_125 = Int32.Parse(bandCounts[8]);
+
+                            currentHeights.I126_130 = Int32.Parse(bandCounts[9]);
+
+                            currentHeights.I131_135 = Int32.Parse(bandCounts[10]);
+
+                            currentHeights.I136_140 = Int32.Parse(bandCounts[11]);
+
+                            currentHeights.I141_145 = Int32.Parse(bandCounts[12]);
+
+                            currentHeights.I146_150 = Int32.Parse(bandCounts[13]);
+
+                            currentHeights.I151_155 = Int32.Parse(bandCounts[14]);
+
+                            currentHeights.I156_160 = Int32.Parse(bandCounts[15]);
+
+                            currentHeights.I161_165 = Int32.Parse(bandCounts[16]);
+
+                            currentHeights.I166_170 = Int32.Parse(bandCounts[17]);
+
+                            currentHeights.I171_175 = Int32.Parse(bandCounts[18]);
+
+                            currentHeights.I176_180 = Int32.Parse(bandCounts[19]);
+
+                            currentHeights.I181_185 = Int32.Parse(bandCounts[20]);
+
+                            currentHeights.I186_190 = Int32.Parse(bandCounts[21]);
+
+                            currentHeights.I191_195 = Int32.Parse(bandCounts[22]);
+
+                            currentHeights.I196_200 = Int32.Parse(bandCounts[23]);
+
+                            currentHeights.I201_205 = Int32.Parse(bandCounts[24]);
+
+                            currentHeights.I206_210 = Int32.Parse(bandCounts[25]);
+
+                            currentHeights.I211_215 = Int32.Parse(bandCounts[26]);
 
 
 
-                            lastHeights.O80_85 = Int32.Parse(splitter[0]);
+                            bandCounts = outgoingLine.Split(' ');
 
-                            lastHeights.O86_90 = Int32.Parse(splitter[1]);
 
-                            lastHeights.O91_95 = Int32.Parse(splitter[2]);
 
-                            lastHeights.O96_100 = Int32.Parse(splitter[3]);
+                            currentHeights.O80_85 = Int32.Parse(bandCounts[0]);
 
-                            lastHeights.O101_105 = Int32.Parse(splitter[4]);
+                            currentHeights.O86_90 = Int32.Parse(bandCounts[1]);
 
-                            lastHeights.O106_110 = Int32.Parse(splitter[5]);
+                            currentHeights.O91_95 = Int32.Parse(bandCounts[2]);
 
-                            lastHeights.O111_115 = Int32.Parse(splitter[6]);
+                            currentHeights.O96_100 = Int32.Parse(bandCounts[3]);
 
-                            lastHeights.O116_120 = Int32.Parse(splitter[7]);
+                            currentHeights.O101_105 = Int32.Parse(bandCounts[4]);
 
-                            lastHeights.O121_125 = Int32.Parse(splitter[8]);
+                            currentHeights.O106_110 = Int32.Parse(bandCounts[5]);
 
-                            lastHeights.O126_130 = Int32.Parse(splitter[9]);
+                            currentHeights.O111_115 = Int32.Parse(bandCounts[6]);
 
-                            lastHeights.O131_135 = Int32.Parse(splitter[10]);
+                            currentHeights.O116_120 = Int32.Parse(bandCounts[7]);
 
-                            lastHeights.O136_140 = Int32.Parse(splitter[11]);
+                            currentHeights.O121_125 = Int32.Parse(bandCounts[8]);
 
-                            lastHeights.O141_145 = Int32.Parse(splitter[12]);
+                            currentHeights.O126_130 = Int32.Parse(bandCounts[9]);
 
-                            lastHeights.O146_150 = Int32.Parse(splitter[13]);
+                            currentHeights.O131_135 = Int32.Parse(bandCounts[10]);
 
-                            lastHeights.O151_155 = Int32.Parse(splitter[14]);
+                            currentHeights.O136_140 = Int32.Parse(bandCounts[11]);
 
-                            lastHeights.O156_160 = Int32.Parse(splitter[15]);
+                            currentHeights.O141_145 = Int32.Parse(bandCounts[12]);
 
-                            lastHeights.O161_165 = Int32.Parse(splitter[16]);
+                            currentHeights.O146_150 = Int32.Parse(bandCounts[13]);
 
-                            lastHeights.O166_170 = Int32.Parse(splitter[17]);
+                            currentHeights.O151_155 = Int32.Parse(bandCounts[14]);
 
-                            lastHeights.O171_175 = Int32.Parse(splitter[18]);
+                            currentHeights.O156_160 = Int32.Parse(bandCounts[15]);
 
-                            lastHeights.O176_180 = Int32.Parse(splitter[19]);
+                            currentHeights.O161_165 = Int32.Parse(bandCounts[16]);
 
-                            lastHeights.O181_185 = Int32.Parse(splitter[20]);
+                            currentHeights.O166_170 = Int32.Parse(bandCounts[17]);
 
-                            lastHeights.O186_190 = Int32.Parse(splitter[21]);
+                            currentHeights.O171_175 = Int32.Parse(bandCounts[18]);
 
-                            lastHeights.O191_195 = Int32.Parse(splitter[22]);
+                            currentHeights.O176_180 = Int32.Parse(bandCounts[19]);
 
-                            lastHeights.O196_200 = Int32.Parse(splitter[23]);
+                            currentHeights.O181_185 = Int32.Parse(bandCounts[20]);
 
-                            lastHeights.O201_205 = Int32.Parse(splitter[24]);
+                            currentHeights.O186_190 = Int32.Parse(bandCounts[21]);
 
-                            lastHeights.O206_210 = Int32.Parse(splitter[25]);
+                            currentHeights.O191_195 = Int32.Parse(bandCounts[22]);
 
-                            lastHeights.O211_215 = Int32.Parse(splitter[26]);
+                            currentHeights.O196_200 = Int32.Parse(bandCounts[23]);
+
+                            currentHeights.O201_205 = Int32.Parse(bandCounts[24]);
+
+                            currentHeights.O206_210 = Int32.Parse(bandCounts[25]);
+
+                            currentHeights.O211_215 = Int32.Parse(bandCounts[26]);
 
 
 
@@ -538,7 +532,7 @@ namespace StatisticsPersistingEngine
 
                                 {
 
-                                    int splitter = System.Convert.ToInt32(sr.ReadLine());
+                                    int height = System.Convert.ToInt32(sr.ReadLine());
 
 
 
@@ -546,113 +540,113 @@ namespace StatisticsPersistingEngine
                                     // dropped without being counted. A non-numeric line makes
                                     // Convert.ToInt32 throw a FormatException, which the
                                     // IOException handler does not catch.
-                                    if (splitter >= 80 && splitter <= 85)
+                                    if (height >= 80 && height <= 85)
 
-                                        lastHeights.I80_85++;
+                                        currentHeights.I80_85++;
 
-                                    else if (splitter >= 86 && splitter <= 90)
+                                    else if (height >= 86 && height <= 90)
 
-                                        lastHeights.I86_90++;
+                                        currentHeights.I86_90++;
 
-                                    else if (splitter >= 91 && splitter <= 95)
+                                    else if (height >= 91 && height <= 95)
 
-                                        lastHeights.I91_95++;
+                                        currentHeights.I91_95++;
 
-                                    else if (splitter >= 96 && splitter <= 100)
+                                    else if (height >= 96 && height <= 100)
 
-                                        lastHeights.I96_100++;
+                                        currentHeights.I96_100++;
 
-                                    else if (splitter >= 101 && splitter <= 105)
+                                    else if (height >= 101 && height <= 105)
 
-                                        lastHeights.I101_105++;
+                                        currentHeights.I101_105++;
 
-                                    else if (splitter >= 106 && splitter <= 110)
+                                    else if (height >= 106 && height <= 110)
 
-                                        lastHeights.I106_110++;
+                                        currentHeights.I106_110++;
 
-                                    else if (splitter >= 111 && splitter <= 115)
+                                    else if (height >= 111 && height <= 115)
 
-                                        lastHeights.I111_115++;
+                                        currentHeights.I111_115++;
 
-                                    else if (splitter >= 116 && splitter <= 120)
+                                    else if (height >= 116 && height <= 120)
 
-                                        lastHeights.I116_120++;
+                                        currentHeights.I116_120++;
 
-                                    else if (splitter >= 121 && splitter <= 125)
+                                    else if (height >= 121 && height <= 125)
 
-                                        lastHeights.I121_125++;
+                                        currentHeights.I121_125++;
 
-                                    else if (splitter >= 126 && splitter <= 130)
+                                    else if (height >= 126 && height <= 130)
 
-                                        lastHeights.I126_130++;
+                                        currentHeights.I126_130++;
 
-                                    else if (splitter >= 131 && splitter <= 135)
+                                    else if (height >= 131 && height <= 135)
 
-                                        lastHeights.I131_135++;
+                                        currentHeights.I131_135++;
 
-                                    else if (splitter >= 136 && splitter <= 140)
+                                    else if (height >= 136 && height <= 140)
 
-                                        lastHeights.I136_140++;
+                                        currentHeights.I136_140++;
 
-                                    else if (splitter >= 141 && splitter <= 145)
+                                    else if (height >= 141 && height <= 145)
 
-                                        lastHeights.I141_145++;
+                                        currentHeights.I141_145++;
 
-                                    else if (splitter >= 146 && splitter <= 150)
+                                    else if (height >= 146 && height <= 150)
 
-                                        lastHeights.I146_150++;
+                                        currentHeights.I146_150++;
 
-                                    else if (splitter >= 151 && splitter <= 155)
+                                    else if (height >= 151 && height <= 155)
 
-                                        lastHeights.I151_155++;
+                                        currentHeights.I151_155++;
 
-                                    else if (splitter >= 156 && splitter <= 160)
+                                    else if (height >= 156 && height <= 160)
 
-                                        lastHeights.I156_160++;
+                                        currentHeights.I156_160++;
 
-                                    else if (splitter >= 161 && splitter <= 165)
+                                    else if (height >= 161 && height <= 165)
 
-                                        lastHeights.I161_165++;
+                                        currentHeights.I161_165++;
 
-                                    else if (splitter >= 166 && splitter <= 170)
+                                    else if (height >= 166 && height <= 170)
 
-                                        lastHeights.I166_170++;
+                                        currentHeights.I166_170++;
 
-                                    else if (splitter >= 171 && splitter <= 175)
+                                    else if (height >= 171 && height <= 175)
 
-                                        lastHeights.I171_175++;
+                                        currentHeights.I171_175++;
 
-                                    else if (splitter >= 176 && splitter <= 180)
+                                    else if (height >= 176 && height <= 180)
 
-                                        lastHeights.I176_180++;
+                                        currentHeights.I176_180++;
 
-                                    else if (splitter >= 181 && splitter <= 185)
+                                    else if (height >= 181 && height <= 185)
 
-                                        lastHeights.I181_185++;
+                                        currentHeights.I181_185++;
 
-                                    else if (splitter >= 186 && splitter <= 190)
+                                    else if (height >= 186 && height <= 190)
 
-                                        lastHeights.I186_190++;
+                                        currentHeights.I186_190++;
 
-                                    else if (splitter >= 191 && splitter <= 195)
+                                    else if (height >= 191 && height <= 195)
 
-                                        lastHeights.I191_195++;
+                                        currentHeights.I191_195++;
 
-                                    else if (splitter >= 196 && splitter <= 200)
+                                    else if (height >= 196 && height <= 200)
 
-                                        lastHeights.I196_200++;
+                                        currentHeights.I196_200++;
 
-                                    else if (splitter >= 201 && splitter <= 205)
+                                    else if (height >= 201 && height <= 205)
 
-                                        lastHeights.I201_205++;
+                                        currentHeights.I201_205++;
 
-                                    else if (splitter >= 206 && splitter <= 210)
+                                    else if (height >= 206 && height <= 210)
 
-                                        lastHeights.I206_210++;
+                                        currentHeights.I206_210++;
 
-                                    else if (splitter >= 211 && splitter <= 215)
+                                    else if (height >= 211 && height <= 215)
 
-                                        lastHeights.I211_215++;
+                                        currentHeights.I211_215++;
 
                                 }
 
@@ -680,117 +674,117 @@ namespace StatisticsPersistingEngine
 
                                 {
 
-                                    int splitter = System.Convert.ToInt32(sr.ReadLine());
+                                    int height = System.Convert.ToInt32(sr.ReadLine());
 
 
 
-                                        if (splitter >= 80 && splitter <= 85)
+                                        if (height >= 80 && height <= 85)
 
-                                            lastHeights.O80_85++;
+                                            currentHeights.O80_85++;
 
-                                        else if (splitter >= 86 && splitter <= 90)
+                                        else if (height >= 86 && height <= 90)
 
-                                            lastHeights.O86_90++;
+                                            currentHeights.O86_90++;
 
-                                        else if (splitter >= 91 && splitter <= 95)
+                                        else if (height >= 91 && height <= 95)
 
-                                            lastHeights.O91_95++;
+                                            currentHeights.O91_95++;
 
-                                        else if (splitter >= 96 && splitter <= 100)
+                                        else if (height >= 96 && height <= 100)
 
-                                            lastHeights.O96_100++;
+                                            currentHeights.O96_100++;
 
-                                        else if (splitter >= 101 && splitter <= 105)
+                                        else if (height >= 101 && height <= 105)
 
-                                            lastHeights.O101_105++;
+                                            currentHeights.O101_105++;
 
-                                        else if (splitter >= 106 && splitter <= 110)
+                                        else if (height >= 106 && height <= 110)
 
-                                            lastHeights.O106_110++;
+                                            currentHeights.O106_110++;
 
-                                        else if (splitter >= 111 && splitter <= 115)
+                                        else if (height >= 111 && height <= 115)
 
-                                            lastHeights.O111_115++;
+                                            currentHeights.O111_115++;
 
-                                        else if (splitter >= 116 && splitter <= 120)
+                                        else if (height >= 116 && height <= 120)
 
-                                            lastHeights.O116_120++;
+                                            currentHeights.O116_120++;
 
-                                        else if (splitter >= 121 && splitter <= 125)
+                                        else if (height >= 121 && height <= 125)
 
-                                            lastHeights.O121_125++;
+                                            currentHeights.O121_125++;
 
-                                        else if (splitter >= 126 && splitter <= 130)
+                                        else if (height >= 126 && height <= 130)
 
-                                            lastHeights.O126_130++;
+                                            currentHeights.O126_130++;
 
-                                        else if (splitter >= 131 && splitter <= 135)
+                                        else if (height >= 131 && height <= 135)
 
-                                            lastHeights.O131_135++;
+                                            currentHeights.O131_135++;
 
-                                        else if (splitter >= 136 && splitter <= 140)
+                                        else if (height >= 136 && height <= 140)
 
-                                            lastHeights.O136_140++;
+                                            currentHeights.O136_140++;
 
-                                        else if (splitter >= 141 && splitter <= 145)
+                                        else if (height >= 141 && height <= 145)
 
-                                            lastHeights.O141_145++;
+                                            currentHeights.O141_145++;
 
-                                        else if (splitter >= 146 && splitter <= 150)
+                                        else if (height >= 146 && height <= 150)
 
-                                            lastHeights.O146_150++;
+                                            currentHeights.O146_150++;
 
-                                        else if (splitter >= 151 && splitter <= 155)
+                                        else if (height >= 151 && height <= 155)
 
-                                            lastHeights.O151_155++;
+                                            currentHeights.O151_155++;
 
-                                        else if (splitter >= 156 && splitter <= 160)
+                                        else if (height >= 156 && height <= 160)
 
-                                            lastHeights.O156_160++;
+                                            currentHeights.O156_160++;
 
-                                        else if (splitter >= 161 && splitter <= 165)
+                                        else if (height >= 161 && height <= 165)
 
-                                            lastHeights.O161_165++;
+                                            currentHeights.O161_165++;
 
-                                        else if (splitter >= 166 && splitter <= 170)
+                                        else if (height >= 166 && height <= 170)
 
-                                            lastHeights.O166_170++;
+                                            currentHeights.O166_170++;
 
-                                        else if (splitter >= 171 && splitter <= 175)
+                                        else if (height >= 171 && height <= 175)
 
-                                            lastHeights.O171_175++;
+                                            currentHeights.O171_175++;
 
-                                        else if (splitter >= 176 && splitter <= 180)
+                                        else if (height >= 176 && height <= 180)
 
-                                            lastHeights.O176_180++;
+                                            currentHeights.O176_180++;
 
-                                        else if (splitter >= 181 && splitter <= 185)
+                                        else if (height >= 181 && height <= 185)
 
-                                            lastHeights.O181_185++;
+                                            currentHeights.O181_185++;
 
-                                        else if (splitter >= 186 && splitter <= 190)
+                                        else if (height >= 186 && height <= 190)
 
-                                            lastHeights.O186_190++;
+                                            currentHeights.O186_190++;
 
-                                        else if (splitter >= 191 && splitter <= 195)
+                                        else if (height >= 191 && height <= 195)
 
-                                            lastHeights.O191_195++;
+                                            currentHeights.O191_195++;
 
-                                        else if (splitter >= 196 && splitter <= 200)
+                                        else if (height >= 196 && height <= 200)
 
-                                            lastHeights.O196_200++;
+                                            currentHeights.O196_200++;
 
-                                        else if (splitter >= 201 && splitter <= 205)
+                                        else if (height >= 201 && height <= 205)
 
-                                            lastHeights.O201_205++;
+                                            currentHeights.O201_205++;
 
-                                        else if (splitter >= 206 && splitter <= 210)
+                                        else if (height >= 206 && height <= 210)
 
-                                            lastHeights.O206_210++;
+                                            currentHeights.O206_210++;
 
-                                        else if (splitter >= 211 && splitter <= 215)
+                                        else if (height >= 211 && height <= 215)
 
-                                            lastHeights.O211_215++;
+                                            currentHeights.O211_215++;
 
                                 }
 
@@ -829,9 +823,9 @@ namespace StatisticsPersistingEngine
 
                     // The link is set in both directions so the height record is saved together
                     // with its passage.
-                    lastHeights.Passage = currentPassage;
+                    currentHeights.Passage = currentPassage;
 
-                    currentPassage.Heights = lastHeights;
+                    currentPassage.Heights = currentHeights;
 
 
 
