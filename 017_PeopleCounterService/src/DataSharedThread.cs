@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using System.Threading;
 using System.Runtime.InteropServices;
 
@@ -56,7 +55,7 @@ namespace PeopleCounterService
             byte logImageType = 1;
 
             // pixels plus width and height of the image
-            int bufferSize = 320 * 240 * 3 + 8;
+            int bufferSize = StatisticsServer.MaxFrameSize;
 
             byte[] data = new byte[bufferSize];
             byte[] resolution = new byte[4 * 2]; //height + width of the mat

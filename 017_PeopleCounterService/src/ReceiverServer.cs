@@ -63,14 +63,7 @@ namespace PeopleCounterService
 
 			if(dataShare!=null)
 			{
-				// This assignment compiles without a cast only because IDataShared derives from
-				// IDisposable, so the null check below repeats the outer one.
-				IDisposable disposableDataShare=dataShare;
-				if(disposableDataShare!=null)
-				{
-					disposableDataShare.Dispose();				
-					disposableDataShare=null;
-				}
+				dataShare.Dispose();
 				dataShare=null;
 			}
 			
@@ -88,12 +81,7 @@ namespace PeopleCounterService
 
 			if(dataShare!=null)
 			{
-				IDisposable disposableDataShare=dataShare;
-				if(disposableDataShare!=null)
-				{
-					disposableDataShare.Dispose();				
-					disposableDataShare=null;
-				}
+				dataShare.Dispose();
 				dataShare=null;
 			}
 		}
@@ -105,7 +93,7 @@ namespace PeopleCounterService
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsConnected()
         {
-            // Connected means only that statisticsServer is non-null; Disconnect is the only shown
+            // Connected means only that statisticsServer is non-null; Disconnect is the only
             // code that clears it.
             return (statisticsServer != null);
         }
@@ -119,7 +107,6 @@ namespace PeopleCounterService
         [return: MarshalAs(UnmanagedType.U1)]
         public bool ConnectToStatisticsServerAPI()
         {
-            Exception exception=null;
             // This runs before the lock is taken. If the connection leaves statisticsServer null,
             // SetIsAPI throws, the catch disconnects, and the method returns false.
             bool success = ConnectToStatisticsServer();
@@ -133,9 +120,8 @@ namespace PeopleCounterService
             }
             catch (Exception e)
             {
-                exception = e;
                 Log.UpdateDevLog(
-                    "Error in StatisticsServer,ReceiverServer::ConnectToStatisticsServerAPI " + exception.Message);
+                    "Error in StatisticsServer,ReceiverServer::ConnectToStatisticsServerAPI " + e.Message);
                 Disconnect();
                 return false;
             }
@@ -168,7 +154,6 @@ namespace PeopleCounterService
 
 		public void SetDesiredResolution(int width,int height)
 		{
-			Exception exception=null;
 			try
 			{
 				Monitor.Enter(this);
@@ -178,9 +163,8 @@ namespace PeopleCounterService
 			}
 			catch(Exception e)
 			{
-				exception=e;
 				Disconnect();
-				throw exception;
+				throw e;
 			}
 			finally
 			{
@@ -190,7 +174,6 @@ namespace PeopleCounterService
 
         public void SetCamIndex(int index)
         {
-            Exception exception = null;
             try
             {
                 Monitor.Enter(this);
@@ -198,9 +181,8 @@ namespace PeopleCounterService
             }
             catch (Exception e)
             {
-                exception = e;
                 Disconnect();
-                throw exception;
+                throw e;
             }
             finally
             {
@@ -210,7 +192,6 @@ namespace PeopleCounterService
 
         public string[] GetEntrancesNames()
         {
-            Exception exception = null;
             try
             {
                 Monitor.Enter(this);
@@ -218,9 +199,8 @@ namespace PeopleCounterService
             }
             catch (Exception e)
             {
-                exception = e;
                 Disconnect();
-                throw exception;
+                throw e;
             }
             finally
             {
@@ -239,11 +219,9 @@ namespace PeopleCounterService
 				{
 					try
 					{
-						object[] param=new object[]{counter, counterOut};
-
 						// Invoke runs the delegate on the form's thread and blocks until it
 						// returns; the array order must match the delegate's parameters.
-						mainForm.Invoke(updateCounter, param);
+						mainForm.Invoke(updateCounter, new object[]{counter, counterOut});
 					}
 					catch(Exception exception)
 					{
@@ -266,10 +244,9 @@ namespace PeopleCounterService
 				{
 					try
 					{
-						object[] param = new object[]{pixels, width, height};
 						// The pixel buffer and its size reach the form's thread together in one
 						// call, so the three never get out of step.
-						mainForm.Invoke(updateFrame, param);
+						mainForm.Invoke(updateFrame, new object[]{pixels, width, height});
 					}
 					catch(Exception exception)
 					{
@@ -286,7 +263,6 @@ namespace PeopleCounterService
 		{
 			// -1 marks "not connected" and cannot be confused with a count; the check runs inside
 			// the lock, so a Disconnect from another thread cannot come between it and the call.
-			Exception exception=null;
 			try
 			{
 				Monitor.Enter(this);
@@ -296,9 +272,8 @@ namespace PeopleCounterService
 			}
 			catch(Exception e)
 			{
-				exception=e;
 				Disconnect();
-				throw exception;
+				throw e;
 			}
 			finally
 			{
@@ -308,7 +283,6 @@ namespace PeopleCounterService
 
 		public int GetOut(int camIndex)
 		{
-			Exception exception=null;
 			try
 			{
 				Monitor.Enter(this);
@@ -318,9 +292,8 @@ namespace PeopleCounterService
 			}
 			catch(Exception e)
 			{
-				exception=e;
 				Disconnect();
-				throw exception;
+				throw e;
 			}
 			finally
 			{
@@ -330,7 +303,6 @@ namespace PeopleCounterService
 
 		public void SetIsCalc([MarshalAs(UnmanagedType.U1)] bool _isCalc,int camIndex)
 		{
-			Exception exception=null;
 			try
 			{
 				Monitor.Enter(this);
@@ -340,9 +312,8 @@ namespace PeopleCounterService
 			}
 			catch(Exception e)
 			{
-				exception=e;
 				Disconnect();
-				throw exception;
+				throw e;
 			}
 			finally
 			{
@@ -352,7 +323,6 @@ namespace PeopleCounterService
 
 		public void SetIsWriteVideo([MarshalAs(UnmanagedType.U1)] bool _isVideo, int camIndex)
 		{
-			Exception exception=null;
 			try
 			{
 				Monitor.Enter(this);
@@ -361,9 +331,8 @@ namespace PeopleCounterService
 			}
 			catch(Exception e)
 			{
-				exception=e;
 				Disconnect();
-				throw exception;
+				throw e;
 			}
 			finally
 			{
@@ -423,7 +392,6 @@ namespace PeopleCounterService
         #region Set options
         public void SetDrawGrid([MarshalAs(UnmanagedType.U1)] bool draw)
         {
-            Exception e = null;
             try
             {
                 Monitor.Enter(this);
@@ -431,9 +399,8 @@ namespace PeopleCounterService
             }
             catch (Exception exception)
             {
-                e = exception;
                 Disconnect();
-                throw e;
+                throw exception;
             }
             finally
             {
@@ -444,7 +411,6 @@ namespace PeopleCounterService
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetShowCounters()
         {
-            Exception e = null;
             try
             {
                 Monitor.Enter(this);
@@ -452,9 +418,8 @@ namespace PeopleCounterService
             }
             catch (Exception exception)
             {
-                e = exception;
                 Disconnect();
-                throw e;
+                throw exception;
             }
             finally
             {
@@ -464,7 +429,6 @@ namespace PeopleCounterService
 
         public void SetShowCounters([MarshalAs(UnmanagedType.U1)] bool counters)
         {
-            Exception e = null;
             try
             {
                 Monitor.Enter(this);
@@ -472,9 +436,8 @@ namespace PeopleCounterService
             }
             catch (Exception exception)
             {
-                e = exception;
                 Disconnect();
-                throw e;
+                throw exception;
             }
             finally
             {
@@ -484,7 +447,6 @@ namespace PeopleCounterService
 
         public void GetStartAndFinishDates(ref DateTime startDate, ref DateTime finishDate)
         {
-            Exception exception = null;
             try
             {
                 Monitor.Enter(this);
@@ -492,9 +454,8 @@ namespace PeopleCounterService
             }
             catch (Exception e)
             {
-                exception = e;
                 Disconnect();
-                throw exception;
+                throw e;
             }
             finally
             {
@@ -508,7 +469,6 @@ namespace PeopleCounterService
         public bool IsUpdateDelegateRegistered()
         {
             // Reports false when there is no server.
-            Exception exception = null;
             try
             {
                 Monitor.Enter(this);
@@ -518,9 +478,8 @@ namespace PeopleCounterService
             }
             catch (Exception e)
             {
-                exception = e;
                 Disconnect();
-                throw exception;
+                throw e;
             }
             finally
             {
@@ -534,7 +493,6 @@ namespace PeopleCounterService
         {
             // A null image means not connected; an exception means the remote call failed and the
             // connection was dropped.
-            Exception exception = null;
             try
             {
                 Monitor.Enter(this);
@@ -544,9 +502,8 @@ namespace PeopleCounterService
             }
             catch(Exception e)
             {
-                exception=e;
                 Disconnect();
-                throw exception;
+                throw e;
             }
             finally
             {

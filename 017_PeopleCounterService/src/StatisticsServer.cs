@@ -85,10 +85,9 @@ namespace PeopleCounterService
         {
             //every 20 minutes a object in the remoting service has to have a life time
             //service object so that the server doesn not lose connection to the client 
-            object obj = null;
             // A null lease makes the remoting object live as long as the process, so it is not
             // dropped between client calls.
-            return obj;
+            return null;
         }
 
         /// <summary>
@@ -384,23 +383,18 @@ namespace PeopleCounterService
 
         public int GetWidth()
         {
-            int res = width;
-
-            return res;
+            return width;
         }
 
         public int GetHeight()
         {
-            int res = height;
-
-            return res;
+            return height;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetDrawGrid()
         {            
-            bool res = drawGrid;
-            return res;
+            return drawGrid;
         }
 
         public void SetDrawGrid([MarshalAs(UnmanagedType.U1)] bool draw)
@@ -411,8 +405,7 @@ namespace PeopleCounterService
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetShowCounters()
         {
-            bool res = showCounters;
-            return res;
+            return showCounters;
         }
 
         public void SetShowCounters([MarshalAs(UnmanagedType.U1)] bool counters)
@@ -428,9 +421,7 @@ namespace PeopleCounterService
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetIsAllEntrances()
         {
-            bool res = m_isAllEntrances;
-
-            return res;
+            return m_isAllEntrances;
         }
         /// <summary>
         /// called by StatisticsThread object to update the latest frame
@@ -538,9 +529,7 @@ namespace PeopleCounterService
                 numFailedLocalAttempts = 0;
             }
 
-            bool ret = dataShare.Write(pixels, realResolution, dataShareDims, (byte)1, ref errStatus);
-
-            return ret;
+            return dataShare.Write(pixels, realResolution, dataShareDims, 1, ref errStatus);
         }
 
         ///////////////////////HANDLERS//////////////////////////
@@ -664,8 +653,7 @@ namespace PeopleCounterService
         {
             // Unlike HaveClients, one handler is enough here and API mode is ignored. The fields
             // are read without the lock.
-            bool isRegistered = videoHandler != null || counterHandler != null;
-            return isRegistered;
+            return videoHandler != null || counterHandler != null;
         }
 
         // close shared memory objects
@@ -907,21 +895,19 @@ namespace PeopleCounterService
             }
             
             StatisticsServer single = null;
-            ApplicationException error = null;
             try
             {
                 single = singleton = new StatisticsServer();
             }
             catch(ApplicationException e)
             {
-                error = e;
                 if (singleton != null)
                 {
                     return singleton;
                 }
                 else
                 {
-                    throw error;
+                    throw e;
                 }
             }
 
