@@ -1,12 +1,9 @@
 using System;
-using System.Text;
 using System.Threading;
 using System.Xml;
 using System.IO;
 using System.Resources;
 using System.Reflection;
-
-using PeopleCounterFunctions;
 
 namespace PeopleCounterFunctions
 {
@@ -203,7 +200,7 @@ namespace PeopleCounterFunctions
             }
             else
             {
-                Log.UpdateDevLog(String.Format("Unable to wait for mutex in OfficeSettings::Save()"));
+                Log.UpdateDevLog("Unable to wait for mutex in OfficeSettings::Save()");
                 return false;
             }
             return true;
@@ -220,7 +217,7 @@ namespace PeopleCounterFunctions
             XmlDocument document = new XmlDocument();
             if (!mutex.WaitOne(5000, true))
             {
-                Log.UpdateDevLog(String.Format("Unable to wait for mutex in OfficeSettings::Reload()"));
+                Log.UpdateDevLog("Unable to wait for mutex in OfficeSettings::Reload()");
                 return false;
             }
             try
@@ -293,7 +290,7 @@ namespace PeopleCounterFunctions
             }
             else
             {
-                Log.UpdateDevLog(String.Format("Unable to wait for mutex in OfficeSettings::Save()"));
+                Log.UpdateDevLog("Unable to wait for mutex in OfficeSettings::Save()");
             }
             return;
         }

@@ -279,9 +279,9 @@ namespace PeopleCounterFunctions
             }
             else if (paramName == "Folder")
             {
-                // The format argument is not used in the string. "Folder" always maps to the
-                // outgoing Reports/Shared/Folder, never to ReportsIn or VideoSurveillance.
-                query = string.Format("/CounterParameters/Reports/Shared/Folder", paramName);
+                // "Folder" always maps to the outgoing Reports/Shared/Folder, never to ReportsIn or
+                // VideoSurveillance.
+                query = "/CounterParameters/Reports/Shared/Folder";
             }
             else if (reportTimes.IndexOf(search) != -1)
             {
@@ -307,8 +307,7 @@ namespace PeopleCounterFunctions
         /// </summary>
         public static string GetXMLParameter(string param)
         {
-            string res = GetXMLParameter(param, "settings.xml");
-            return res;
+            return GetXMLParameter(param, "settings.xml");
         }
 
 
@@ -323,7 +322,6 @@ namespace PeopleCounterFunctions
             string decryptedStr = null;
             BlowfishSimple bf = null;
             XmlDocument xml = null;
-            Exception ex = null;
             try
             {
                 lock (lockObject)
@@ -336,9 +334,8 @@ namespace PeopleCounterFunctions
 
                 res = GetXMLParameter(param, xml);
             }
-            catch (Exception ex_)
+            catch (Exception ex)
             {
-                ex = ex_;
                 Log.UpdateDevLog("Error in XmlFunctions::GetXMLParameter(String^ , String^ ):" + ex.Message);
                 return null;
             }
@@ -355,7 +352,6 @@ namespace PeopleCounterFunctions
         {
             string res = null;
             XmlNode node = null;
-            Exception ex = null;
 
             string query = FromParamNameToQuery(param);
 
@@ -367,15 +363,15 @@ namespace PeopleCounterFunctions
                 if (param == "TimeList" || query == "/CounterParameters/Reports/ReportTimes/TimeList")
                 {
                     res = "";
-                    XmlNodeList xnl = xml.SelectNodes("/CounterParameters/Reports/ReportTimes/TimeList/ReportTime");
-                    if (xnl != null)
+                    XmlNodeList reportTimes = xml.SelectNodes("/CounterParameters/Reports/ReportTimes/TimeList/ReportTime");
+                    if (reportTimes != null)
                     {
-                        foreach (XmlNode xn1 in xnl)
+                        foreach (XmlNode reportTime in reportTimes)
                         {
                             // A ReportTime without Hour or Minute, or with non-numeric text,
                             // throws here. The catch below then turns the whole call into null.
-                            int hour = Convert.ToInt32(xn1["Hour"].InnerText);
-                            int minutes = Convert.ToInt32(xn1["Minute"].InnerText);
+                            int hour = Convert.ToInt32(reportTime["Hour"].InnerText);
+                            int minutes = Convert.ToInt32(reportTime["Minute"].InnerText);
                             if (res != "")
                             {
                                 res += ", ";
@@ -398,9 +394,8 @@ namespace PeopleCounterFunctions
                     return null;
                 }
             }
-            catch (Exception ex_)
+            catch (Exception ex)
             {
-                ex = ex_;
                 Log.UpdateDevLog("Error in XmlFunctions::GetXMLParameter(String^ , XmlDocument^ ):" + ex.Message);
                 return null;
             }
@@ -409,19 +404,16 @@ namespace PeopleCounterFunctions
 
         public static string GetCameraXMLParameter(string param, int cameraIndex)
         {
-            Exception ex = null;
             try
             {
                 // This builds a full XPath. It is not in any list in FromParamNameToQuery, so it
                 // passes through as a query. param must not start with "/", because the slash is
                 // already appended here.
                 param = string.Format("/CounterParameters/Entrances/Entrance[@index='{0}']/", cameraIndex) + param;
-                string res = GetXMLParameter(param);
-                return res;
+                return GetXMLParameter(param);
             }
-            catch (Exception ex_)
+            catch (Exception ex)
             {
-                ex = ex_;
                 Log.UpdateDevLog("Error in XmlFunctions::GetCameraXMLParameter:" + ex.Message);
                 return null;
             }
@@ -441,17 +433,16 @@ namespace PeopleCounterFunctions
             string textToSave = null;
             BlowfishSimple bf = null;
             XmlDocument xml = null;
-            Exception ex = null;
-            HourMinute[] arr = null;
-            HourMinute h = null;
-            XmlNode couterParametersNode = null;
+            HourMinute[] times = null;
+            HourMinute time = null;
+            XmlNode parentNode = null;
             XmlNode node = null;
             XmlNode nodeTimes = null;
             XmlNode nodeIgnorable = null;
             XmlAttribute attrIndex = null;
-            int[] arrIng = null;
+            int[] cells = null;
             int i = 0;
-            int ind = 0;
+            int cell = 0;
 
 
 
@@ -484,28 +475,28 @@ namespace PeopleCounterFunctions
                     }
                     else
                     {
-                        couterParametersNode = xml.SelectSingleNode("/CounterParameters/Reports/ReportTimes");
-                        if (couterParametersNode == null)
+                        parentNode = xml.SelectSingleNode("/CounterParameters/Reports/ReportTimes");
+                        if (parentNode == null)
                             return false;
 
                         nodeTimes = xml.CreateNode(XmlNodeType.Element, "TimeList", null);
-                        couterParametersNode.AppendChild(nodeTimes);
+                        parentNode.AppendChild(nodeTimes);
                     }
 
-                    // This returns null for null, empty or malformed input. arr.Length then
+                    // This returns null for null, empty or malformed input. times.Length then
                     // throws, and the call ends in the catch with false, before anything is
                     // written.
-                    arr = ConvertStringToArrayOfTimes(paramValue);
+                    times = ConvertStringToArrayOfTimes(paramValue);
 
-                    for (i = 0; i < arr.Length; ++i)
+                    for (i = 0; i < times.Length; ++i)
                     {
-                        h = arr[i];
+                        time = times[i];
                         node = xml.CreateNode(XmlNodeType.Element, "ReportTime", null);
                         attrIndex = xml.CreateAttribute("Index");
                         // Index is renumbered 0..n-1 in the order the times were given.
                         attrIndex.Value = i.ToString();
                         node.Attributes.Append(attrIndex);
-                        node.InnerXml = string.Format("<Hour>{0}</Hour><Minute>{1}</Minute>", h.hour, h.minute);
+                        node.InnerXml = string.Format("<Hour>{0}</Hour><Minute>{1}</Minute>", time.hour, time.minute);
                         nodeTimes.AppendChild(node);
                     }
                 }
@@ -513,7 +504,7 @@ namespace PeopleCounterFunctions
                 {
                     // Parsed before the node is cleared, so a bad value throws into the catch
                     // before the document is touched.
-                    arrIng = ConvertStringToArrayOfSells(paramValue);
+                    cells = ConvertStringToArrayOfSells(paramValue);
 
                     nodeIgnorable = xml.SelectSingleNode(paramName);
                     if (nodeIgnorable != null)
@@ -524,19 +515,19 @@ namespace PeopleCounterFunctions
                     {
                         // A missing IgnorableCells node is created under the root, not under the
                         // entrance named in the path.
-                        couterParametersNode = xml.SelectSingleNode("/CounterParameters");
-                        if (couterParametersNode == null)
+                        parentNode = xml.SelectSingleNode("/CounterParameters");
+                        if (parentNode == null)
                             return false;
 
                         nodeIgnorable = xml.CreateNode(XmlNodeType.Element, "IgnorableCells", null);
-                        couterParametersNode.AppendChild(nodeIgnorable);
+                        parentNode.AppendChild(nodeIgnorable);
                     }
 
-                    for (i = 0; i < arrIng.Length; ++i)
+                    for (i = 0; i < cells.Length; ++i)
                     {
-                        ind = arrIng[i];
+                        cell = cells[i];
                         node = xml.CreateNode(XmlNodeType.Element, "CellIndex", null);
-                        node.InnerXml = string.Format("{0}", ind);
+                        node.InnerXml = string.Format("{0}", cell);
                         nodeIgnorable.AppendChild(node);
                     }
                 }
@@ -559,9 +550,8 @@ namespace PeopleCounterFunctions
                 writer.Write(bf.Encrypt(textToSave));
                 writer.Close();
             }
-            catch (Exception ex_)
+            catch (Exception ex)
             {
-                ex = ex_;
                 Log.UpdateDevLog("Error in XmlFunctions::SetXMLParameter:" + ex.Message);
                 return false;
             }
@@ -585,8 +575,7 @@ namespace PeopleCounterFunctions
             // Example: cameraIndex 0 and "Width" give
             // /CounterParameters/Entrances/Entrance[@index='0']/Width.
             param = string.Format("/CounterParameters/Entrances/Entrance[@index='{0}']/", cameraIndex) + param;
-            bool b = SetXMLParameter(param, paramValue);
-            if (b == false)
+            if (!SetXMLParameter(param, paramValue))
             {
                 throw new ApplicationException("ParametersNotSaved");
             }
@@ -604,57 +593,51 @@ namespace PeopleCounterFunctions
         /// </summary>
         public static void UpdateNodeIfPossible(XmlDocument xmlTo, string queryTo, XmlDocument xmlFrom, string queryFrom)
         {
-            string str = null;
-            Exception ex = null;
+            string value = null;
             try
             {
-                str = XmlFunctions.GetXMLParameter(queryFrom, xmlFrom);
-                if (str != null)
+                value = XmlFunctions.GetXMLParameter(queryFrom, xmlFrom);
+                if (value != null)
                 {
-                    xmlTo.SelectSingleNode(queryTo).InnerText = str;
+                    xmlTo.SelectSingleNode(queryTo).InnerText = value;
                 }
             }
-            catch (Exception ex_)
+            catch (Exception ex)
             {
-                ex = ex_;
                 Log.UpdateDevLog("Error in XmlFunctions::UpdateNodeIfPossible3:" + ex.Message);
             }
         }
 
         public static void UpdateNodeIfPossible(XmlDocument xmlTo, string queryTo, string fileNameFrom, string queryFrom)
         {
-            string str = null;
-            Exception ex = null;
+            string value = null;
             try
             {
-                str = XmlFunctions.GetXMLParameter(queryFrom, fileNameFrom);
-                if (str != null)
+                value = XmlFunctions.GetXMLParameter(queryFrom, fileNameFrom);
+                if (value != null)
                 {
-                    xmlTo.SelectSingleNode(queryTo).InnerText = str;
+                    xmlTo.SelectSingleNode(queryTo).InnerText = value;
                 }
             }
-            catch (Exception ex_)
+            catch (Exception ex)
             {
-                ex = ex_;
                 Log.UpdateDevLog("Error in XmlFunctions::UpdateNodeIfPossible2:" + ex.Message);
             }
         }
 
         public static void UpdateNodeIfPossible(XmlDocument xml, string query)
         {
-            string str = null;
-            Exception ex = null;
+            string value = null;
             try
             {
-                str = XmlFunctions.GetXMLParameter(query);
-                if (str != null)
+                value = XmlFunctions.GetXMLParameter(query);
+                if (value != null)
                 {
-                    xml.SelectSingleNode(query).InnerText = str;
+                    xml.SelectSingleNode(query).InnerText = value;
                 }
             }
-            catch (Exception ex_)
+            catch (Exception ex)
             {
-                ex = ex_;
                 Log.UpdateDevLog("Error in XmlFunctions::UpdateNodeIfPossible:" + ex.Message);
             }
         }
@@ -677,8 +660,8 @@ namespace PeopleCounterFunctions
         {
             string piece = null;
 
-            int pos1 = 0;
-            int pos2 = 0;
+            int pieceStart = 0;
+            int pieceEnd = 0;
 
             if (formattedString == null)
                 return null;
@@ -688,23 +671,23 @@ namespace PeopleCounterFunctions
             if (length == 0)
                 return null;
 
-            pos1 = 0;
-            pos2 = formattedString.IndexOf(',', pos1);
-            if (pos2 == -1)
-                pos2 = length;
+            pieceStart = 0;
+            pieceEnd = formattedString.IndexOf(',', pieceStart);
+            if (pieceEnd == -1)
+                pieceEnd = length;
 
             ArrayList lst = new ArrayList();
 
-            while (pos1 < length)
+            while (pieceStart < length)
             {
-                piece = formattedString.Substring(pos1, pos2 - pos1);
+                piece = formattedString.Substring(pieceStart, pieceEnd - pieceStart);
                 piece = piece.Replace(" ", "");
                 piece = piece.Replace("\t", "");
 
                 if (!String.IsNullOrEmpty(piece))
                 {
-                    int ind = piece.IndexOf(':');
-                    if (ind == -1)
+                    int colon = piece.IndexOf(':');
+                    if (colon == -1)
                         return null;
 
                     int hour;
@@ -713,8 +696,8 @@ namespace PeopleCounterFunctions
 
                     try
                     {
-                        hour = Convert.ToInt32(piece.Substring(0, ind));
-                        minute = Convert.ToInt32(piece.Substring(ind + 1));
+                        hour = Convert.ToInt32(piece.Substring(0, colon));
+                        minute = Convert.ToInt32(piece.Substring(colon + 1));
                     }
                     catch (Exception ex)
                     {
@@ -737,20 +720,20 @@ namespace PeopleCounterFunctions
                     }
                 }
 
-                // A trailing comma ends the loop, because pos1 then reaches length.
-                pos1 = pos2 + 1;
-                if (pos1 < length)
+                // A trailing comma ends the loop, because pieceStart then reaches length.
+                pieceStart = pieceEnd + 1;
+                if (pieceStart < length)
                 {
-                    pos2 = formattedString.IndexOf(',', pos1);
-                    if (pos2 == -1)
-                        pos2 = length;
+                    pieceEnd = formattedString.IndexOf(',', pieceStart);
+                    if (pieceEnd == -1)
+                        pieceEnd = length;
                 }
             }
 
-            Array arr = lst.ToArray();
-            HourMinute[] res = new HourMinute[arr.Length];
-            for (int i = 0; i < arr.Length; ++i)
-                res[i] = (HourMinute)arr.GetValue(i);
+            Array times = lst.ToArray();
+            HourMinute[] res = new HourMinute[times.Length];
+            for (int i = 0; i < times.Length; ++i)
+                res[i] = (HourMinute)times.GetValue(i);
 
             return res;
         }
@@ -805,7 +788,7 @@ namespace PeopleCounterFunctions
         /// </summary>
         public static void RecreateSettings()
         {
-            string str = null;
+            string settingsXml = null;
 
             if (File.Exists(ResourcesDepository.GetString("SettingsFile")))
             {
@@ -813,9 +796,9 @@ namespace PeopleCounterFunctions
             }
 
 
-            str = LoadSettingsXmlRelease();
+            settingsXml = LoadSettingsXmlRelease();
 
-            File.WriteAllText(ResourcesDepository.GetString("SettingsFile"), str);
+            File.WriteAllText(ResourcesDepository.GetString("SettingsFile"), settingsXml);
         }
 
 
@@ -823,17 +806,16 @@ namespace PeopleCounterFunctions
 
         public static string LoadSettingsXmlRelease()
         {
-            string str = null;
+            string settingsXml = null;
             ResourceManager resManager = null;
 
 
-            str = null;
             // The resource name "XmlLibrary.Resources" must match the embedded resource in this
             // assembly. Otherwise GetObject returns null and ToString throws.
             resManager = new ResourceManager("XmlLibrary.Resources", Assembly.GetExecutingAssembly());
-            str = resManager.GetObject("settingsxmlrelease").ToString();
+            settingsXml = resManager.GetObject("settingsxmlrelease").ToString();
 
-            return str;
+            return settingsXml;
         }
 
 
@@ -851,9 +833,6 @@ namespace PeopleCounterFunctions
             string xmlStr = null;
             BlowfishSimple bf = null;
 
-            xmlStr = null;
-            bf = null;
-            decryptedStr = null;
             if (!File.Exists(ResourcesDepository.GetString("SettingsFile")))
             {
                 RecreateSettings();
