@@ -346,7 +346,7 @@ namespace StatisticsPersistingEngine
 
                     DateTime firstDateTime = Utilities.GetFirstDateForFile(countCountFilePath[i]);
 
-                    Heights currentHeights = new Heights();
+                    Heights lastHeights = new Heights();
 
                     int incoming;
 
@@ -369,7 +369,7 @@ namespace StatisticsPersistingEngine
                         // A .dat.count file holds the incoming total on its first line and the
                         // outgoing total on its second. When more lines follow, the third line
                         // carries the 27 space-separated incoming bucket counts and the fourth the
-                        // 27 outgoing ones, so bandCounts[0] through bandCounts[26] must all exist, or
+                        // 27 outgoing ones, so splitter[0] through splitter[26] must all exist, or
                         // the parse throws and the whole import stops.
                         if (sr.Peek() >= 0)
 
@@ -379,123 +379,123 @@ namespace StatisticsPersistingEngine
 
                             String outgoingLine = sr.ReadLine();
 
-                            var bandCounts = incomingLine.Split(' ');
+                            var splitter = incomingLine.Split(' ');
 
 
 
-                            currentHeights.I80_85 = Int32.Parse(bandCounts[0]);
+                            lastHeights.I80_85 = Int32.Parse(splitter[0]);
 
-                            currentHeights.I86_90 = Int32.Parse(bandCounts[1]);
+                            lastHeights.I86_90 = Int32.Parse(splitter[1]);
 
-                            currentHeights.I91_95 = Int32.Parse(bandCounts[2]);
+                            lastHeights.I91_95 = Int32.Parse(splitter[2]);
 
-                            currentHeights.I96_100 = Int32.Parse(bandCounts[3]);
+                            lastHeights.I96_100 = Int32.Parse(splitter[3]);
 
-                            currentHeights.I101_105 = Int32.Parse(bandCounts[4]);
+                            lastHeights.I101_105 = Int32.Parse(splitter[4]);
 
-                            currentHeights.I106_110 = Int32.Parse(bandCounts[5]);
+                            lastHeights.I106_110 = Int32.Parse(splitter[5]);
 
-                            currentHeights.I111_115 = Int32.Parse(bandCounts[6]);
+                            lastHeights.I111_115 = Int32.Parse(splitter[6]);
 
-                            currentHeights.I116_120 = Int32.Parse(bandCounts[7]);
+                            lastHeights.I116_120 = Int32.Parse(splitter[7]);
 
-                            currentHeights.I121_125 = Int32.Parse(bandCounts[8]);
+                            lastHeights.I121_125 = Int32.Parse(splitter[8]);
 
-                            currentHeights.I126_130 = Int32.Parse(bandCounts[9]);
+                            lastHeights.I126_130 = Int32.Parse(splitter[9]);
 
-                            currentHeights.I131_135 = Int32.Parse(bandCounts[10]);
+                            lastHeights.I131_135 = Int32.Parse(splitter[10]);
 
-                            currentHeights.I136_140 = Int32.Parse(bandCounts[11]);
+                            lastHeights.I136_140 = Int32.Parse(splitter[11]);
 
-                            currentHeights.I141_145 = Int32.Parse(bandCounts[12]);
+                            lastHeights.I141_145 = Int32.Parse(splitter[12]);
 
-                            currentHeights.I146_150 = Int32.Parse(bandCounts[13]);
+                            lastHeights.I146_150 = Int32.Parse(splitter[13]);
 
-                            currentHeights.I151_155 = Int32.Parse(bandCounts[14]);
+                            lastHeights.I151_155 = Int32.Parse(splitter[14]);
 
-                            currentHeights.I156_160 = Int32.Parse(bandCounts[15]);
+                            lastHeights.I156_160 = Int32.Parse(splitter[15]);
 
-                            currentHeights.I161_165 = Int32.Parse(bandCounts[16]);
+                            lastHeights.I161_165 = Int32.Parse(splitter[16]);
 
-                            currentHeights.I166_170 = Int32.Parse(bandCounts[17]);
+                            lastHeights.I166_170 = Int32.Parse(splitter[17]);
 
-                            currentHeights.I171_175 = Int32.Parse(bandCounts[18]);
+                            lastHeights.I171_175 = Int32.Parse(splitter[18]);
 
-                            currentHeights.I176_180 = Int32.Parse(bandCounts[19]);
+                            lastHeights.I176_180 = Int32.Parse(splitter[19]);
 
-                            currentHeights.I181_185 = Int32.Parse(bandCounts[20]);
+                            lastHeights.I181_185 = Int32.Parse(splitter[20]);
 
-                            currentHeights.I186_190 = Int32.Parse(bandCounts[21]);
+                            lastHeights.I186_190 = Int32.Parse(splitter[21]);
 
-                            currentHeights.I191_195 = Int32.Parse(bandCounts[22]);
+                            lastHeights.I191_195 = Int32.Parse(splitter[22]);
 
-                            currentHeights.I196_200 = Int32.Parse(bandCounts[23]);
+                            lastHeights.I196_200 = Int32.Parse(splitter[23]);
 
-                            currentHeights.I201_205 = Int32.Parse(bandCounts[24]);
+                            lastHeights.I201_205 = Int32.Parse(splitter[24]);
 
-                            currentHeights.I206_210 = Int32.Parse(bandCounts[25]);
+                            lastHeights.I206_210 = Int32.Parse(splitter[25]);
 
-                            currentHeights.I211_215 = Int32.Parse(bandCounts[26]);
-
-
-
-                            bandCounts = outgoingLine.Split(' ');
+                            lastHeights.I211_215 = Int32.Parse(splitter[26]);
 
 
 
-                            currentHeights.O80_85 = Int32.Parse(bandCounts[0]);
+                            splitter = outgoingLine.Split(' ');
 
-                            currentHeights.O86_90 = Int32.Parse(bandCounts[1]);
 
-                            currentHeights.O91_95 = Int32.Parse(bandCounts[2]);
 
-                            currentHeights.O96_100 = Int32.Parse(bandCounts[3]);
+                            lastHeights.O80_85 = Int32.Parse(splitter[0]);
 
-                            currentHeights.O101_105 = Int32.Parse(bandCounts[4]);
+                            lastHeights.O86_90 = Int32.Parse(splitter[1]);
 
-                            currentHeights.O106_110 = Int32.Parse(bandCounts[5]);
+                            lastHeights.O91_95 = Int32.Parse(splitter[2]);
 
-                            currentHeights.O111_115 = Int32.Parse(bandCounts[6]);
+                            lastHeights.O96_100 = Int32.Parse(splitter[3]);
 
-                            currentHeights.O116_120 = Int32.Parse(bandCounts[7]);
+                            lastHeights.O101_105 = Int32.Parse(splitter[4]);
 
-                            currentHeights.O121_125 = Int32.Parse(bandCounts[8]);
+                            lastHeights.O106_110 = Int32.Parse(splitter[5]);
 
-                            currentHeights.O126_130 = Int32.Parse(bandCounts[9]);
+                            lastHeights.O111_115 = Int32.Parse(splitter[6]);
 
-                            currentHeights.O131_135 = Int32.Parse(bandCounts[10]);
+                            lastHeights.O116_120 = Int32.Parse(splitter[7]);
 
-                            currentHeights.O136_140 = Int32.Parse(bandCounts[11]);
+                            lastHeights.O121_125 = Int32.Parse(splitter[8]);
 
-                            currentHeights.O141_145 = Int32.Parse(bandCounts[12]);
+                            lastHeights.O126_130 = Int32.Parse(splitter[9]);
 
-                            currentHeights.O146_150 = Int32.Parse(bandCounts[13]);
+                            lastHeights.O131_135 = Int32.Parse(splitter[10]);
 
-                            currentHeights.O151_155 = Int32.Parse(bandCounts[14]);
+                            lastHeights.O136_140 = Int32.Parse(splitter[11]);
 
-                            currentHeights.O156_160 = Int32.Parse(bandCounts[15]);
+                            lastHeights.O141_145 = Int32.Parse(splitter[12]);
 
-                            currentHeights.O161_165 = Int32.Parse(bandCounts[16]);
+                            lastHeights.O146_150 = Int32.Parse(splitter[13]);
 
-                            currentHeights.O166_170 = Int32.Parse(bandCounts[17]);
+                            lastHeights.O151_155 = Int32.Parse(splitter[14]);
 
-                            currentHeights.O171_175 = Int32.Parse(bandCounts[18]);
+                            lastHeights.O156_160 = Int32.Parse(splitter[15]);
 
-                            currentHeights.O176_180 = Int32.Parse(bandCounts[19]);
+                            lastHeights.O161_165 = Int32.Parse(splitter[16]);
 
-                            currentHeights.O181_185 = Int32.Parse(bandCounts[20]);
+                            lastHeights.O166_170 = Int32.Parse(splitter[17]);
 
-                            currentHeights.O186_190 = Int32.Parse(bandCounts[21]);
+                            lastHeights.O171_175 = Int32.Parse(splitter[18]);
 
-                            currentHeights.O191_195 = Int32.Parse(bandCounts[22]);
+                            lastHeights.O176_180 = Int32.Parse(splitter[19]);
 
-                            currentHeights.O196_200 = Int32.Parse(bandCounts[23]);
+                            lastHeights.O181_185 = Int32.Parse(splitter[20]);
 
-                            currentHeights.O201_205 = Int32.Parse(bandCounts[24]);
+                            lastHeights.O186_190 = Int32.Parse(splitter[21]);
 
-                            currentHeights.O206_210 = Int32.Parse(bandCounts[25]);
+                            lastHeights.O191_195 = Int32.Parse(splitter[22]);
 
-                            currentHeights.O211_215 = Int32.Parse(bandCounts[26]);
+                            lastHeights.O196_200 = Int32.Parse(splitter[23]);
+
+                            lastHeights.O201_205 = Int32.Parse(splitter[24]);
+
+                            lastHeights.O206_210 = Int32.Parse(splitter[25]);
+
+                            lastHeights.O211_215 = Int32.Parse(splitter[26]);
 
 
 
@@ -542,111 +542,111 @@ namespace StatisticsPersistingEngine
                                     // IOException handler does not catch.
                                     if (height >= 80 && height <= 85)
 
-                                        currentHeights.I80_85++;
+                                        lastHeights.I80_85++;
 
                                     else if (height >= 86 && height <= 90)
 
-                                        currentHeights.I86_90++;
+                                        lastHeights.I86_90++;
 
                                     else if (height >= 91 && height <= 95)
 
-                                        currentHeights.I91_95++;
+                                        lastHeights.I91_95++;
 
                                     else if (height >= 96 && height <= 100)
 
-                                        currentHeights.I96_100++;
+                                        lastHeights.I96_100++;
 
                                     else if (height >= 101 && height <= 105)
 
-                                        currentHeights.I101_105++;
+                                        lastHeights.I101_105++;
 
                                     else if (height >= 106 && height <= 110)
 
-                                        currentHeights.I106_110++;
+                                        lastHeights.I106_110++;
 
                                     else if (height >= 111 && height <= 115)
 
-                                        currentHeights.I111_115++;
+                                        lastHeights.I111_115++;
 
                                     else if (height >= 116 && height <= 120)
 
-                                        currentHeights.I116_120++;
+                                        lastHeights.I116_120++;
 
                                     else if (height >= 121 && height <= 125)
 
-                                        currentHeights.I121_125++;
+                                        lastHeights.I121_125++;
 
                                     else if (height >= 126 && height <= 130)
 
-                                        currentHeights.I126_130++;
+                                        lastHeights.I126_130++;
 
                                     else if (height >= 131 && height <= 135)
 
-                                        currentHeights.I131_135++;
+                                        lastHeights.I131_135++;
 
                                     else if (height >= 136 && height <= 140)
 
-                                        currentHeights.I136_140++;
+                                        lastHeights.I136_140++;
 
                                     else if (height >= 141 && height <= 145)
 
-                                        currentHeights.I141_145++;
+                                        lastHeights.I141_145++;
 
                                     else if (height >= 146 && height <= 150)
 
-                                        currentHeights.I146_150++;
+                                        lastHeights.I146_150++;
 
                                     else if (height >= 151 && height <= 155)
 
-                                        currentHeights.I151_155++;
+                                        lastHeights.I151_155++;
 
                                     else if (height >= 156 && height <= 160)
 
-                                        currentHeights.I156_160++;
+                                        lastHeights.I156_160++;
 
                                     else if (height >= 161 && height <= 165)
 
-                                        currentHeights.I161_165++;
+                                        lastHeights.I161_165++;
 
                                     else if (height >= 166 && height <= 170)
 
-                                        currentHeights.I166_170++;
+                                        lastHeights.I166_170++;
 
                                     else if (height >= 171 && height <= 175)
 
-                                        currentHeights.I171_175++;
+                                        lastHeights.I171_175++;
 
                                     else if (height >= 176 && height <= 180)
 
-                                        currentHeights.I176_180++;
+                                        lastHeights.I176_180++;
 
                                     else if (height >= 181 && height <= 185)
 
-                                        currentHeights.I181_185++;
+                                        lastHeights.I181_185++;
 
                                     else if (height >= 186 && height <= 190)
 
-                                        currentHeights.I186_190++;
+                                        lastHeights.I186_190++;
 
                                     else if (height >= 191 && height <= 195)
 
-                                        currentHeights.I191_195++;
+                                        lastHeights.I191_195++;
 
                                     else if (height >= 196 && height <= 200)
 
-                                        currentHeights.I196_200++;
+                                        lastHeights.I196_200++;
 
                                     else if (height >= 201 && height <= 205)
 
-                                        currentHeights.I201_205++;
+                                        lastHeights.I201_205++;
 
                                     else if (height >= 206 && height <= 210)
 
-                                        currentHeights.I206_210++;
+                                        lastHeights.I206_210++;
 
                                     else if (height >= 211 && height <= 215)
 
-                                        currentHeights.I211_215++;
+                                        lastHeights.I211_215++;
 
                                 }
 
@@ -680,111 +680,111 @@ namespace StatisticsPersistingEngine
 
                                         if (height >= 80 && height <= 85)
 
-                                            currentHeights.O80_85++;
+                                            lastHeights.O80_85++;
 
                                         else if (height >= 86 && height <= 90)
 
-                                            currentHeights.O86_90++;
+                                            lastHeights.O86_90++;
 
                                         else if (height >= 91 && height <= 95)
 
-                                            currentHeights.O91_95++;
+                                            lastHeights.O91_95++;
 
                                         else if (height >= 96 && height <= 100)
 
-                                            currentHeights.O96_100++;
+                                            lastHeights.O96_100++;
 
                                         else if (height >= 101 && height <= 105)
 
-                                            currentHeights.O101_105++;
+                                            lastHeights.O101_105++;
 
                                         else if (height >= 106 && height <= 110)
 
-                                            currentHeights.O106_110++;
+                                            lastHeights.O106_110++;
 
                                         else if (height >= 111 && height <= 115)
 
-                                            currentHeights.O111_115++;
+                                            lastHeights.O111_115++;
 
                                         else if (height >= 116 && height <= 120)
 
-                                            currentHeights.O116_120++;
+                                            lastHeights.O116_120++;
 
                                         else if (height >= 121 && height <= 125)
 
-                                            currentHeights.O121_125++;
+                                            lastHeights.O121_125++;
 
                                         else if (height >= 126 && height <= 130)
 
-                                            currentHeights.O126_130++;
+                                            lastHeights.O126_130++;
 
                                         else if (height >= 131 && height <= 135)
 
-                                            currentHeights.O131_135++;
+                                            lastHeights.O131_135++;
 
                                         else if (height >= 136 && height <= 140)
 
-                                            currentHeights.O136_140++;
+                                            lastHeights.O136_140++;
 
                                         else if (height >= 141 && height <= 145)
 
-                                            currentHeights.O141_145++;
+                                            lastHeights.O141_145++;
 
                                         else if (height >= 146 && height <= 150)
 
-                                            currentHeights.O146_150++;
+                                            lastHeights.O146_150++;
 
                                         else if (height >= 151 && height <= 155)
 
-                                            currentHeights.O151_155++;
+                                            lastHeights.O151_155++;
 
                                         else if (height >= 156 && height <= 160)
 
-                                            currentHeights.O156_160++;
+                                            lastHeights.O156_160++;
 
                                         else if (height >= 161 && height <= 165)
 
-                                            currentHeights.O161_165++;
+                                            lastHeights.O161_165++;
 
                                         else if (height >= 166 && height <= 170)
 
-                                            currentHeights.O166_170++;
+                                            lastHeights.O166_170++;
 
                                         else if (height >= 171 && height <= 175)
 
-                                            currentHeights.O171_175++;
+                                            lastHeights.O171_175++;
 
                                         else if (height >= 176 && height <= 180)
 
-                                            currentHeights.O176_180++;
+                                            lastHeights.O176_180++;
 
                                         else if (height >= 181 && height <= 185)
 
-                                            currentHeights.O181_185++;
+                                            lastHeights.O181_185++;
 
                                         else if (height >= 186 && height <= 190)
 
-                                            currentHeights.O186_190++;
+                                            lastHeights.O186_190++;
 
                                         else if (height >= 191 && height <= 195)
 
-                                            currentHeights.O191_195++;
+                                            lastHeights.O191_195++;
 
                                         else if (height >= 196 && height <= 200)
 
-                                            currentHeights.O196_200++;
+                                            lastHeights.O196_200++;
 
                                         else if (height >= 201 && height <= 205)
 
-                                            currentHeights.O201_205++;
+                                            lastHeights.O201_205++;
 
                                         else if (height >= 206 && height <= 210)
 
-                                            currentHeights.O206_210++;
+                                            lastHeights.O206_210++;
 
                                         else if (height >= 211 && height <= 215)
 
-                                            currentHeights.O211_215++;
+                                            lastHeights.O211_215++;
 
                                 }
 
@@ -823,9 +823,9 @@ namespace StatisticsPersistingEngine
 
                     // The link is set in both directions so the height record is saved together
                     // with its passage.
-                    currentHeights.Passage = currentPassage;
+                    lastHeights.Passage = currentPassage;
 
-                    currentPassage.Heights = currentHeights;
+                    currentPassage.Heights = lastHeights;
 
 
 
